@@ -1,0 +1,485 @@
+using System;
+
+[UnityEngine.AddComponentMenu("Map/Map Script")]
+public class MapScript : UnityEngine.MonoBehaviour
+{
+    public BezierSpline bezierPath;
+
+    public string m_mapType;
+
+    //地图模型
+    public UnityEngine.GameObject m_mapPerfab;
+
+    //障碍物实体
+    public UnityEngine.Transform m_barrierGroup;
+
+    //升级道具实体
+    public UnityEngine.Transform m_neutralGroup;
+
+    //加速点
+    public UnityEngine.Transform mergePoint;
+
+    //创建出烘培文件，储存生成点坐标
+    private UnityEngine.Transform d_spawnGroup;
+
+    private UnityEngine.Transform _transform;
+
+    private static MapEventDB mapEventDB;
+    private static BarrierDB barrierDB;
+    private static DropDB dropDB;
+    private static UnityEngine.GameObject mapConfigGO;
+
+    //储存每个生成点和对应障碍物配置文件
+    private System.Collections.Generic.Dictionary<UnityEngine.Transform, BarrierData> d_barrierDic = new System.Collections.Generic.Dictionary<UnityEngine.Transform, BarrierData>();
+
+    //储存每个生成点和对应掉落物配置文件
+    private System.Collections.Generic.Dictionary<UnityEngine.Transform, DropData> d_dropDic = new System.Collections.Generic.Dictionary<UnityEngine.Transform, DropData>();
+
+    //记录关卡总长度
+    public float totalLength
+    {
+        get { return bezierPath.totalLength; }
+    }
+
+    //初始化
+    void Awake()
+    {
+        _transform = transform;
+    }
+
+    //生成生成点
+    public void RefreshMap()
+    {
+        // An empty map type or a missing database leaves the map with no spawn points; a null
+        // m_mapType passes this check and reaches the lookup.
+        if (Database.instance == null || m_mapType == string.Empty)
+            return;
+
+        MapEventData map_event_data = Database.instance.mapEventDB.getMapEventData(m_mapType);
+        if (map_event_data == null) return;
+
+        // The prefab named by the map event config holds the spawn-point layout, with groups named
+        // "Entry_" plus the event id padded to three digits, e.g. id 7 gives "Entry_007".
+        UnityEngine.GameObject pathGO = UnityEngine.Resources.Load<UnityEngine.GameObject>(map_event_data.prefab);
+        UnityEngine.GameObject pathAsset = (UnityEngine.GameObject)UnityEngine.Object.Instantiate((UnityEngine.Object)pathGO);
+        d_spawnGroup = pathAsset.transform;
+        d_spawnGroup.parent = _transform;
+        d_spawnGroup.localPosition = UnityEngine.Vector3.zero;
+        d_spawnGroup.localRotation = UnityEngine.Quaternion.identity;
+
+        // Each event's entry group is looked up both directly under the layout root and one level
+        // down, so a layout may nest its entry groups inside sub-groups.
+        foreach (MapEvent current in map_event_data.mapEvents)
+        {
+            string parent_name = string.Format("Entry_{0:D3}", current.id);
+            UnityEngine.Transform child_transform = d_spawnGroup.Find(parent_name);
+            if (child_transform != null)
+            {
+                SpawnEntriesInGame(child_transform, current);
+            }
+
+            foreach (UnityEngine.Transform child_list in d_spawnGroup)
+            {
+                child_transform = child_list.Find(parent_name);
+                if (child_transform != null)
+                {
+                    SpawnEntriesInGame(child_transform, current);
+                }
+            }
+        }
+
+        // Prefabs are loaded and placed after a one-second delay and then spread over frames by
+        // the coroutine, not spawned inside this call.
+        StartCoroutine(SpawnEntries(1f));
+    }
+
+    //读取配置文件，添加到两个dic里
+    void SpawnEntriesInGame(UnityEngine.Transform entry_xxx, MapEvent map_event)
+    {
+        foreach (UnityEngine.Transform child in entry_xxx)
+        {
+            // Each spawn point draws its own event from the map event, so points in one entry
+            // group can get different obstacles or pickups; -1 leaves the point empty.
+            int event_index = map_event.GetOneEvent();
+            if (event_index == -1) continue;
+
+            if (map_event.GetEventType(event_index))
+            {
+                BarrierData barrier_data = Database.instance.barrierDB.getBarrierData(map_event.GetEventName(event_index));
+                if (barrier_data != null)
+                {
+                    // Dictionary.Add throws on a duplicate key, so a point reached twice before
+                    // OnDisable clears the dictionaries, for example by calling RefreshMap again,
+                    // raises an exception.
+                    d_barrierDic.Add(child, barrier_data);
+                }
+            }
+            else
+            {
+                DropData drop_data = Database.instance.dropDB.getDropData(map_event.GetEventName(event_index));
+                if (drop_data != null)
+                {
+                    d_dropDic.Add(child, drop_data);
+                }
+            }
+        }
+    }
+
+    //清除生成点和障碍物群
+    void OnDisable()
+    {
+        // Both dictionaries are cleared here, so RefreshMap must run again after re-enabling
+        // before anything spawns.
+        d_barrierDic.Clear();
+        d_dropDic.Clear();
+
+        if (m_barrierGroup)
+        {
+            foreach (UnityEngine.Transform child in m_barrierGroup)
+            {
+                // Children whose name contains "Boss" are kept, since SetBossParent may move a
+                // boss onto the previous map while its group is torn down.
+                if (!child.name.Contains("Boss"))
+                {
+                    Destroy(child.gameObject);
+                }
+            }
+        }
+
+        if (m_neutralGroup)
+        {
+            foreach (UnityEngine.Transform child in m_neutralGroup)
+            {
+                Destroy(child.gameObject);
+            }
+        }
+        if (d_spawnGroup)
+            Destroy(d_spawnGroup.gameObject);
+    }
+
+    //读取生成点组，生成障碍物组和掉落物组
+    System.Collections.IEnumerator SpawnEntries(float wait_time)
+    {
+        yield return new UnityEngine.WaitForSeconds(wait_time);
+
+        if (m_barrierGroup != null)
+        {
+            foreach (System.Collections.Generic.KeyValuePair<UnityEngine.Transform, BarrierData> pair in this.d_barrierDic)
+            {
+                UnityEngine.ResourceRequest barrier_request = UnityEngine.Resources.LoadAsync<UnityEngine.GameObject>(pair.Value.prefab);
+                // Each asset load is awaited one at a time, and a frame is yielded after every
+                // placement to spread the instantiation cost.
+                yield return barrier_request;
+                if (barrier_request.asset != null)
+                {
+                    UnityEngine.GameObject barrierGO = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(barrier_request.asset, pair.Key.position, pair.Key.rotation);
+                    barrierGO.transform.parent = this.m_barrierGroup;
+
+                    // The spawn point's world position is projected onto the spline: the nearest t
+                    // is found, then the object sits on the curve point, keeps the spawn point's
+                    // height, and is shifted sideways along the curve's right axis by the spawn
+                    // point's world x.
+                    float pathTime = this.GetTargetTime(pair.Key.position, 0f, 1f);
+                    // up × forward gives the horizontal right-hand axis of the track at that t; it
+                    // is zero if the track direction is vertical.
+                    UnityEngine.Vector3 xAxis = UnityEngine.Vector3.Cross(UnityEngine.Vector3.up, this.bezierPath.GetDirection(pathTime));
+                    xAxis.Normalize();
+                    UnityEngine.Vector3 bPoint = this.GetPoint(pathTime);
+
+                    bPoint.y = pair.Key.position.y;
+                    barrierGO.transform.position = bPoint + xAxis * pair.Key.position.x;
+
+                    Barrier bb = barrierGO.GetComponent<Barrier>();
+                    if (bb != null)
+                    {
+                        bb.barrierData = pair.Value;
+                    }
+                    if (bb != null && bb.calculateBezier)
+                    {
+                        float time = this.GetTargetTime(pair.Key.position, 0f, 1f);
+                        bb.bezierLength = this.GetLength(time);
+                        bb.bezierScript = this;
+                    }
+                    yield return null;
+                }
+
+            }
+        }
+
+        if (m_neutralGroup != null)
+        {
+            foreach (System.Collections.Generic.KeyValuePair<UnityEngine.Transform, DropData> pair in d_dropDic)
+            {
+                UnityEngine.ResourceRequest drop_request = UnityEngine.Resources.LoadAsync<UnityEngine.GameObject>(pair.Value.prefab);
+                yield return drop_request;
+
+                if (drop_request.asset != null)
+                {
+                    UnityEngine.GameObject dropGO = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(drop_request.asset, pair.Key.position, pair.Key.rotation);
+                    dropGO.transform.parent = this.m_neutralGroup;
+
+                    Drop dp = dropGO.GetComponent<Drop>();
+                    // Unlike barriers, a drop prefab is assumed to carry a Drop component; without
+                    // one this line throws and stops the remaining spawns.
+                    dp.dropData = pair.Value;
+                    if (dp.calculateBezier)
+                    {
+                        float time = this.GetTargetTime(pair.Key.position, 0f, 1f);
+                        dp.bezierLength = this.GetLength(time);
+
+                        UnityEngine.Vector3 position = this.GetPoint(time);
+                        UnityEngine.Quaternion rotation = this.GetDirection(time);
+                        UnityEngine.Vector3 right = rotation * UnityEngine.Vector3.right;
+                        UnityEngine.Vector3 vt = pair.Key.position - position;
+                        // Signed lateral offset from the curve: the distance from the curve point,
+                        // negative when the spawn point lies to the left of the travel direction.
+                        dp.bezierDistance = vt.magnitude;
+                        dp.bezierDistance *= ((UnityEngine.Vector3.Dot(right, vt) > 0f) ? 1f : -1f);
+                    }
+                    yield return null;
+                }
+            }
+        }
+    }
+
+    //编辑器读取配置制作关卡
+    public void ConcreteEntry()
+    {
+        // Editor preview reads the config files straight from the cache path into static databases
+        // instead of using Database.instance; any missing file aborts the preview silently.
+        System.Collections.Generic.List<DataConfig> cfgs = GenericHelper.ReadGc(Database.cachePath + "MapEvent.bytes");
+        if (cfgs != null)
+        {
+            mapEventDB = new MapEventDB(cfgs);
+        }
+        else
+        {
+            return;
+        }
+
+        cfgs = GenericHelper.ReadGc(Database.cachePath + "Barrier.bytes");
+        if (cfgs != null)
+        {
+            barrierDB = new BarrierDB(cfgs);
+        }
+        else
+        {
+            return;
+        }
+
+        cfgs = GenericHelper.ReadGc(Database.cachePath + "Drop.bytes");
+        if (cfgs != null)
+        {
+            dropDB = new DropDB(cfgs);
+        }
+        else
+        {
+            return;
+        }
+
+        MapEventData map_event_data = mapEventDB.getMapEventData(m_mapType);
+        if (map_event_data == null)
+        {
+            UnityEngine.Debug.Log("Map Config doesn't exist!");
+            return;
+        }
+
+        // DestroyImmediate is used because this runs in the editor, where deferred Destroy is not
+        // allowed outside play mode.
+        if (d_spawnGroup)
+            DestroyImmediate(d_spawnGroup.gameObject);
+
+        UnityEngine.GameObject pathGo = UnityEngine.Resources.Load<UnityEngine.GameObject>(map_event_data.prefab);
+        mapConfigGO = (UnityEngine.GameObject)UnityEngine.Object.Instantiate((UnityEngine.Object)pathGo);
+        d_spawnGroup = mapConfigGO.transform;
+        d_spawnGroup.parent = base.transform;
+        d_spawnGroup.localPosition = UnityEngine.Vector3.zero;
+        d_spawnGroup.localRotation = UnityEngine.Quaternion.identity;
+
+        foreach (MapEvent current in map_event_data.mapEvents)
+        {
+            string parent_name = string.Format("Entry_{0:D3}", current.id);
+            UnityEngine.Transform child_transform = d_spawnGroup.Find(parent_name);
+            if (child_transform != null)
+            {
+                SpawnEntriesInEditor(child_transform, current);
+            }
+
+            foreach (UnityEngine.Transform child_list in d_spawnGroup)
+            {
+                child_transform = child_list.Find(parent_name);
+                if (child_transform != null)
+                {
+                    SpawnEntriesInEditor(child_transform, current);
+                }
+            }
+        }
+    }
+
+    //编辑器，生成物体
+    void SpawnEntriesInEditor(UnityEngine.Transform entry_xxx, MapEvent map_event)
+    {
+        foreach (UnityEngine.Transform child in entry_xxx)
+        {
+            int event_index = map_event.GetOneEvent();
+            if (event_index == -1) continue;
+
+            if (map_event.GetEventType(event_index))
+            {
+                string event_name = map_event.GetEventName(event_index);
+                BarrierData barrier_data = barrierDB.getBarrierData(event_name);
+                // A missing barrier config is only logged; the next line then dereferences the
+                // null data and throws.
+                if (barrier_data == null) UnityEngine.Debug.Log("没有找到：" + event_name);
+
+                UnityEngine.GameObject barrier_go = UnityEngine.Resources.Load<UnityEngine.GameObject>(barrier_data.prefab);
+                UnityEngine.GameObject barrierGO = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(barrier_go, child.position, child.rotation);
+                // In the editor preview, spawned objects are parented to their spawn point, not to
+                // the barrier or neutral groups.
+                barrierGO.transform.parent = child;
+
+                //位置纠正
+                float time = GetTargetTime(child.position, 0f, 1f);
+                UnityEngine.Vector3 xAxis = UnityEngine.Vector3.Cross(UnityEngine.Vector3.up, bezierPath.GetDirection(time));
+                xAxis.Normalize();
+                UnityEngine.Vector3 bPoint = GetPoint(time);
+                bPoint.y = child.position.y;
+                barrierGO.transform.position = bPoint + xAxis * child.position.x;
+
+                Barrier bb = barrierGO.GetComponent<Barrier>();
+                bb.barrierData = barrier_data;
+            }
+            //生成道具
+            else
+            {
+                DropData drop_data = dropDB.getDropData(map_event.GetEventName(event_index));
+                UnityEngine.GameObject drop_go = UnityEngine.Resources.Load<UnityEngine.GameObject>(drop_data.prefab);
+                UnityEngine.GameObject dropGO = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(drop_go, child.position, child.rotation);
+                dropGO.transform.parent = child;
+
+                Drop dp = dropGO.GetComponent<Drop>();
+                dp.dropData = drop_data;
+            }
+        }
+    }
+
+    public void AbstractEntry()
+    {
+        
+    }
+
+    /// <summary>
+    /// 找到每一关经过的地图 返回得到的长度
+    /// </summary>
+    public bool FindEvent(string find_name, bool is_barrier, ref float ret)
+    {
+        MapEventData map_event_data = Database.instance.mapEventDB.getMapEventData(m_mapType);
+        if (map_event_data == null) return false;
+
+        UnityEngine.GameObject path_go = UnityEngine.Resources.Load<UnityEngine.GameObject>(map_event_data.prefab);
+        UnityEngine.GameObject path_asset = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(path_go, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity);
+        UnityEngine.Transform spawnGroup = path_asset.transform;
+
+        foreach (MapEvent current in map_event_data.mapEvents)
+        {
+            if (current.pointNames.Count != 1 || current.GetEventType(0) != is_barrier)
+                continue;
+
+            string event_name = current.GetEventName(0);
+            if (event_name != find_name)
+                continue;
+
+            string parent_name = string.Format("Entry_{0:D3}", current.id);
+            UnityEngine.Transform child_transform = spawnGroup.Find(parent_name);
+            if (child_transform != null)
+            {
+                foreach (UnityEngine.Transform child_list in child_transform)
+                {
+                    // Only the first child is needed; the loop exits on its first iteration.
+                    ret = child_list.position.z;
+                    UnityEngine.Object.Destroy(path_asset);
+                    return true;
+                }
+            }
+
+            foreach (UnityEngine.Transform child_list in spawnGroup)
+            {
+                child_transform = child_list.Find(parent_name);
+                if (child_transform != null)
+                {
+                    foreach (UnityEngine.Transform child_list2 in child_transform)
+                    {
+                        ret = child_list2.position.z;
+                        UnityEngine.Object.Destroy(path_asset);
+                        return true;
+                    }
+                }
+            }
+        }
+        UnityEngine.Object.Destroy(path_asset);
+        return false;
+    }
+
+    //根据路程计算t
+    public float GetTime(float length)
+    {
+        // Lengths outside [0, totalLength] are clamped, so overshooting the end returns the final
+        // t.
+        length = UnityEngine.Mathf.Clamp(length, 0f, this.bezierPath.totalLength);
+        return this.bezierPath.GetTimeByLength(length);
+    }
+
+    //得到当前t点的世界坐标
+    public UnityEngine.Vector3 GetPoint(float t)
+    {
+        return this.bezierPath.GetPoint(t);
+    }
+
+    //得到当前t点的旋转方向
+    public UnityEngine.Quaternion GetDirection(float t)
+    {
+        UnityEngine.Vector3 velocity = this.bezierPath.GetDirection(t);
+        return UnityEngine.Quaternion.LookRotation(velocity);
+    }
+
+    //得到当前t点，起始到该点的长度
+    public float GetLength(float time)
+    {
+        time = UnityEngine.Mathf.Clamp(time, 0f, 1f);
+        return this.bezierPath.GetLengthByTime(time);
+    }
+
+    //计算路程和对应的t
+    public float GetTargetTime(UnityEngine.Vector3 tar, float st, float et)
+    {
+        UnityEngine.Vector3 sr = this.bezierPath.GetPoint(st);
+        UnityEngine.Vector3 er = this.bezierPath.GetPoint(et);
+        if ((sr - er).magnitude < 0.1f)
+            return (sr - tar).magnitude < (er - tar).magnitude ? st : et;
+
+        return (sr - tar).magnitude < (er - tar).magnitude ? GetTargetTime(tar, st, (st + et) / 2f) : GetTargetTime(tar, (st + et) / 2f, et);
+    }
+
+    //判断是否含有Boss
+    public bool HaveBoss()
+    {
+        UnityEngine.GameObject boss = GenericHelper.FindChildByPartName(m_barrierGroup.gameObject, "Boss", true);
+        return boss != null;
+    }
+
+    //如果含有Boss则挂载到上一个关卡地图上
+    public void SetBossParent(UnityEngine.Transform parent, MapScript parentMS)
+    {
+        UnityEngine.Transform[] bosss = GenericHelper.FindChildByPartName(m_barrierGroup, "Boss", true);
+        foreach (UnityEngine.Transform cur in bosss)
+        {
+            cur.parent = parent;
+            BossBase bossBase = cur.GetComponent<BossBase>();
+            // The boss now follows the parent map's spline, since its own map is about to be torn
+            // down.
+            bossBase.bezierScript = parentMS;
+            bossBase.SetZState();
+            bossBase.OnIlde();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Screen state with no behaviour of its own beyond SceneState.
+/// </summary>
+public class SceneAchievement : SceneState
+{
+
+}

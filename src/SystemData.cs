@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class SystemData
+{
+    public int id;
+    public float hitInvulTime;
+    public float resInvulTime;
+    public int star2score;
+
+    /// <summary>
+    /// Reads only the first row. An empty list throws.
+    /// </summary>
+    public SystemData(List<DataConfig> list_gc)
+    {
+        DataConfig gc = list_gc[0];
+        int index = 0;
+        id = int.Parse(gc.data[index++]);
+        hitInvulTime = float.Parse(gc.data[index++]);
+        resInvulTime = float.Parse(gc.data[index++]);
+        star2score = int.Parse(gc.data[index++]);
+    }
+
+    public override string ToString()
+    {
+        string index = string.Empty;
+        index += id + ", ";
+        index += hitInvulTime + ", ";
+        index += resInvulTime + ", ";
+        index += star2score + ";";
+        return index;
+    }
+}

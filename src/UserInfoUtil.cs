@@ -1,0 +1,9 @@
+/// <summary>
+/// Holds no state or members.
+/// </summary>
+public class UserInfoUtil
+{
+	public UserInfoUtil()
+	{
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Adds nothing to StoreHelper.
+/// </summary>
+public class YeePayStoreHelper : StoreHelper
+{
+}
