@@ -42,6 +42,7 @@ public class Barrier : MonoBehaviour
         Run = 10,
         Disposed = 20,
         Bump = 50,
+        Broken = 60,
         Dead = 100,
     }
     /// <summary>
@@ -136,7 +137,7 @@ public class Barrier : MonoBehaviour
             d_hpTransform.position = UICamera.currentCamera.ScreenToWorldPoint(pos);
         }
     }
-    protected void DisplayBody(bool collider_flag, bool model_flag)
+    protected void DisplayBody(bool collider_flag, bool model_flag = true)
     {
         foreach (GameObject go in m_attackBoxes)
         {

@@ -6,9 +6,6 @@ using Assets.Scripts.InfoGame;
 using Assets.Scripts.Common.GameInfo.InfoGame;
 
 using Assets.Scripts.Battle.Port;
-using Assets.Scripts.Client.GS;
-using Assets.Scripts.Battle.Orbit;
-using Assets.Scripts.Client.DataManager;
 
 /// <summary>
 /// Boss driven along the map path: enters on a track, keeps a fixed distance ahead of the player,
@@ -281,7 +278,7 @@ public class BossBase : Barrier
                     continue;
                 }
 
-                Port port = AddOnePort(parent, portInfo);
+                ShootPort port = AddOnePort(parent, portInfo);
                 portFactory.AddPort(port);
             }
 

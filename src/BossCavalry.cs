@@ -1,7 +1,5 @@
 using UnityEngine;
 using Assets.Scripts.InfoGame;
-using Assets.Scripts.Client.GS;
-using Assets.Scripts.Client.DataManager;
 
 /// <summary>
 /// Variant that keeps the shared movement but skips the boss hint, audio and player slowdown, and

@@ -29,7 +29,7 @@ class FirstCharge : MonoBehaviour
             return;
         }
 
-        if (GameDataMng.UserInfo.StageMode == StageModes.StageNormal)
+        if (GameDataMng.UserInfo.StageMode == StageModeType.Finite)
         {
             return;
         }

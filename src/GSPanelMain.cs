@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using HLibWrap;
 
 [AddComponentMenu("UI/GS Panel Main")]
 public class GSPanelMain : MonoBehaviour

@@ -53,7 +53,7 @@ public class GameSaveLoadMng	{
 			result = File.ReadAllText(tempPath);
 			try
 			{
-				T d = JsonMapper.ToObject<T>(encrypt ? GameEncrypt.decrypt(result) : result);
+				T d = Utility.JsonToObject<T>(JsonMapper.ToObject(encrypt ? GameEncrypt.decrypt(result) : result));
 				File.Move(tempPath, savePath);
 				return d;
 				
@@ -74,7 +74,7 @@ public class GameSaveLoadMng	{
 			result = File.ReadAllText(savePath);
 			try
 			{
-				return JsonMapper.ToObject<T>(encrypt ? GameEncrypt.decrypt(result) : result);
+				return Utility.JsonToObject<T>(JsonMapper.ToObject(encrypt ? GameEncrypt.decrypt(result) : result));
 			}
 			catch(System.Exception e)
 			{

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using GSGame;
 
 /// <summary>
 /// Barrier shown as a caged hostage: shooting it frees her, she plays a kiss, then holds one drop

@@ -4,6 +4,7 @@ public class ItemConfig
     public string Name;
     public string Image;
     public string Desc;
+    public enum ItemID { Money = 1, Diamond = 2, PowerAdd = 3 }
     public ItemConfig()
     {
     }

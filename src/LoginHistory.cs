@@ -43,7 +43,7 @@ public class LoginHistory
         if (Directory.Exists(accountsPath))
         {
             DirectoryInfo accountsFolder = new DirectoryInfo(accountsPath);
-            FileInfo[] files = accountsFolder.GetFiles();
+            System.IO.FileInfo[] files = accountsFolder.GetFiles();
             for (int i = 0; i < accounts.Count; ++i)
             {
                 int j = 0;

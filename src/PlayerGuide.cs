@@ -29,7 +29,7 @@ public class PlayerGuide : MonoBehaviour {
 	public void GuidePlayerStep(GameObject _mRoot, string guideContentStr,Transform parentTF, Transform onClickEventTF, 
 	                                  Vector3 PositionVect, Vector3 RotateVect, Vector3 dialogPostion, Vector3 dialogScale, 
 	                                  Vector3 maskPosition, Vector3 maskScale, 
-	                                  bool needFullBtn, float yPosition = 0,int maskKind = 1,System.Action callback=null)
+	                                  bool needFullBtn = false, float yPosition = 0,int maskKind = 1,System.Action callback=null)
 	{
 		mRoot = _mRoot;//UI Root
 

@@ -469,9 +469,9 @@ foreach (KeyValuePair<int, RankInfo> kv in list) {
 	private void OnbuyRole(GameObject go) {
 		int current = GameRuntimeData.currentSelectPeople;
 		RoleInfo playOne = GameDataMng.UserInfo.GetOneRoleInfo(current);
-		// Only a role with IsLock == 0 can be bought; any other value goes to the upgrade screen
+		// Only a locked role (IsLock == 1) can be bought; an unlocked one goes to the upgrade screen
 		// instead.
-		if (playOne.IsLock == 0) {
+		if (playOne.IsLock == 1) {
 			if (playOne.GetPriceDiamond() > 0) {
 				if (GameDataMng.UserInfo.Diamond >= playOne.GetPriceDiamond()) {
 					// The lock icon and label change before the server replies, and are not

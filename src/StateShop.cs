@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using TORNENO;
 using LitJson;
 
 /// <summary>
@@ -140,7 +139,7 @@ public class StateShop : SceneState
 				// discount; owned weapons never show the hot badge.
 				if(info == null)
 				{
-					info = TORNENO.WeaponInfo.Create(weaponInshop[i].id);
+					info = WeaponInfo.Create(weaponInshop[i].id);
 					hot.SetActive(info.isDiscount(actionType));
 				}
 				// Highlights the current selection by swapping the select sprite in for the

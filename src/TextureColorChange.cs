@@ -146,7 +146,7 @@ public class TextureColorChange : MonoBehaviour
         }
     }
 
-    public void Init(string partName, string partNameExclude)
+    public void Init(string partName, string partNameExclude = null)
     {
         texturePartName = partName;
         texturePartNameExclude = partNameExclude;

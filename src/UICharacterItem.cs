@@ -1,5 +1,4 @@
 using UnityEngine;
-using TORNENO;
 
 /// <summary>
 /// One character slot in the preview: its model, lock overlay and held weapons, tinted by

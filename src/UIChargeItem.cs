@@ -1,4 +1,3 @@
-using TORNENO;
 using UnityEngine;
 
 /// <summary>

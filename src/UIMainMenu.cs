@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using SkillDB;
+using static SkillDB;
 
 [AddComponentMenu("UI/Main Menu")]
 public class UIMainMenu : MonoBehaviour {

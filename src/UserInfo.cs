@@ -569,8 +569,20 @@ public class UserInfo
 		}
 	}
 
+	/// <summary>
+	/// Records the claimed day: SignInDays counts the days claimed in the 7-day cycle (day 7 brings
+	/// it back to 0) and LastLoginTime is the claim time, which StateLoading compares with the end
+	/// of today.
+	/// </summary>
 	public void SignIn(int day)
 	{
+		SignInDays = day % 7;
+		LastLoginTime = Utility.GetCurrent();
+		LoginInfo info;
+		if (loginInfos.TryGetValue(day, out info))
+		{
+			info.Flag = 1;
+		}
 	}
 
 	public int GetDrawCD()

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using Assets.Scripts.Client.GS;
-using Assets.Scripts.Client.DataManager;
 
 namespace Assets.Scripts.Battle.Boss
 {
@@ -74,7 +72,7 @@ namespace Assets.Scripts.Battle.Boss
         protected override void ApplyDrop()
         {
             // Ladder mode drops nothing.
-            if (GameDataMng.UserInfo.StageMode == Assets.Scripts.GameMode.ModeType.Ladder) return;
+            if (GameDataMng.UserInfo.StageMode == StageModeType.Infinite) return;
 
             if (barrierData.hasDrop)
             {

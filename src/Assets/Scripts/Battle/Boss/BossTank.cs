@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 
-using Assets.Scripts.Client.GS;
-using Assets.Scripts.Client.DataManager;
 
 namespace Assets.Scripts.Battle.Boss
 {
@@ -59,7 +57,7 @@ namespace Assets.Scripts.Battle.Boss
         protected override void ApplyDrop()
         {
             // Ladder mode drops nothing.
-            if (GameDataMng.UserInfo.StageMode == Assets.Scripts.GameMode.ModeType.Ladder) return;
+            if (GameDataMng.UserInfo.StageMode == StageModeType.Infinite) return;
 
             if (barrierData.hasDrop)
             {
