@@ -85,7 +85,7 @@ public static class Program
 
 	static GameObject Find(string path)
 	{
-		GameObject go = Engine.Find(path);
+		GameObject go = Engine.Find(path.Trim('"'));
 		if (go == null) throw new Exception("no object " + path);
 		return go;
 	}

@@ -9,17 +9,23 @@ public static class ScreenText
 	{
 		var sb = new StringBuilder();
 		foreach (GameObject root in Engine.Roots)
-			Walk(root.transform, 0, sb);
+			Walk(root.transform, 0, sb, false);
 		return sb.ToString();
 	}
 
-	static void Walk(Transform t, int depth, StringBuilder sb)
+	static void Walk(Transform t, int depth, StringBuilder sb, bool printed)
 	{
 		if (!t.gameObject.activeSelf) return;
 		string value = Value(t.gameObject);
-		if (value != null) sb.Append(' ', depth * 2).Append(t.name).Append(value).Append('\n');
+		if (value != null)
+		{
+			// Under an object that shows nothing (a button, a panel), the parent's name comes first.
+			sb.Append(' ', depth * 2);
+			if (t.parent != null && !printed) sb.Append(t.parent.name).Append('/');
+			sb.Append(t.name).Append(value).Append('\n');
+		}
 		foreach (Transform child in t)
-			Walk(child, value != null ? depth + 1 : depth, sb);
+			Walk(child, value != null ? depth + 1 : depth, sb, value != null);
 	}
 
 	static string Value(GameObject go)

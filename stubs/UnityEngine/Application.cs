@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.Application, Time, Screen, SystemInfo and Debug (Unity 4) as the game's Android device.
+using System.Collections.Generic;
 using System;
 using System.IO;
 
@@ -104,7 +105,9 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
+        /// <summary>Host side: the script exceptions logged since the last Engine.Reset.</summary>
+        public static readonly List<Exception> Exceptions = new List<Exception>();
+        public static void LogException(Exception exception) { Exceptions.Add(exception); Console.Error.WriteLine("Exception: " + exception); }
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }

@@ -88,7 +88,8 @@ namespace UnityEngine
             var uo = v as Object;
             if (uo != null) return map.TryGetValue(uo, out m) ? m : uo;
             var type = v.GetType();
-            if (type.IsValueType || v is string || v is Delegate || v is Type || v is MemberInfo) return v;
+            if (v is Delegate) return Keep;   // Unity does not serialise delegates: the copy keeps its own
+            if (type.IsValueType || v is string || v is Type || v is MemberInfo) return v;
             if (map.TryGetValue(v, out m)) return m;
             if (type.IsArray)
             {

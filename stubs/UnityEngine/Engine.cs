@@ -39,6 +39,8 @@ namespace UnityEngine
             Animation.ResetAll();
             Camera.ResetAll();
             AndroidJavaClass.Calls.Clear();
+            AndroidJavaClass.PaymentAnswer = "OnFailed";
+            Debug.Exceptions.Clear();
             Application.SetDataFolder(dataFolder);
             Application.loadedLevelName = "";
         }
