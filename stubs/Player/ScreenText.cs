@@ -4,7 +4,7 @@ using UnityEngine;
 
 public static class ScreenText
 {
-	/// <summary>Each active object with a label, sprite, slider, toggle or input, indented by depth.</summary>
+	/// <summary>Each active object with a label, sprite, slider, toggle, input or click handler, indented by depth.</summary>
 	public static string Show()
 	{
 		var sb = new StringBuilder();
@@ -36,9 +36,11 @@ public static class ScreenText
 		UISprite sprite = go.GetComponent<UISprite>();
 		if (sprite != null && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append(" sprite=").Append(sprite.spriteName);
 		UISlider slider = go.GetComponent<UISlider>();
-		if (slider != null) sb.Append(" slider=").Append(slider.value.ToString("0.##"));
+		if (slider != null && (slider.foregroundWidget == null || slider.foregroundWidget.enabled)) sb.Append(" slider=").Append(slider.value.ToString("0.##"));
 		UIToggle toggle = go.GetComponent<UIToggle>();
 		if (toggle != null) sb.Append(" toggle=").Append(toggle.value ? "on" : "off");
+		UIEventListener listener = go.GetComponent<UIEventListener>();
+		if (go.GetComponent<UIButton>() != null || (listener != null && listener.onClick != null)) sb.Append(" [click]");
 		UIInput input = go.GetComponent<UIInput>();
 		if (input != null) sb.Append(" input=\"").Append(input.value).Append('"');
 		return sb.Length > 0 ? sb.ToString() : null;
