@@ -14,7 +14,7 @@ namespace UnityEngine
         {
             s_Names[0] = "Default"; s_Names[1] = "TransparentFX"; s_Names[2] = "Ignore Raycast";
             s_Names[4] = "Water"; s_Names[5] = "UI";
-            s_Names[8] = "ModelUI"; s_Names[9] = "Wall"; s_Names[10] = "Rayhit";
+            s_Names[8] = "ModelUI"; s_Names[9] = "Wall"; s_Names[10] = "Rayhit"; s_Names[11] = "Ground";
         }
 
         public int value { get => m_Mask; set => m_Mask = value; }

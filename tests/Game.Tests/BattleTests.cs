@@ -1,0 +1,332 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The battle scene "ShootLevel_2_1", reached the way StatePrepare starts an endless run, and the rules its jobs rest on.</summary>
+public class BattleTests
+{
+	PlayerShoot player;
+
+	public BattleTests()
+	{
+		Engine.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName()));
+		Scenes.Register();
+	}
+
+	/// <summary>A test user in Infinite mode with the tutorial done, the endless map loaded (StatePrepare.LoadStageInfinite), the battle running.</summary>
+	void StartBattle(int weaponId = 0)
+	{
+		AppInfo.Get().Init();
+		GameDataMng.GameInfo = new GameInfo();
+		Database.instance.myInit();
+		GameDataMng.UserInfo = UserInfo.Load("Test");
+		GameDataMng.UserSetting = Setting.Load();
+		GameDataMng.UserInfo.StageMode = StageModeType.Infinite;
+		GameRuntimeData.currentHaveMessage = false; // statics of the game that outlive a scene
+		GameRuntimeData.currentEncounterBoss = false;
+		GameDataMng.UserInfo.AddWeapon(WeaponInfo.Create(weaponId));
+		GameDataMng.UserInfo.MainWeapon = weaponId;
+		GuideManager.Share.Reset();
+		var finish = typeof(GuideManager).GetMethod("FinishGuide", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		for (var t = GuideManager.GuideType.FirstBattlePrepareFight; t <= GuideManager.GuideType.FirstBattleAmmo; t++)
+			if (GuideManager.Share.CheckGuide(t)) finish.Invoke(GuideManager.Share, new object[] { (int)t });
+		GameRuntimeData.SetMission("Fight", 1);
+		MapManager.Share.SetStageFinite(false);
+		MapManager.Share.SetMapNumber(39);
+		MapManager.Share.LoadMap();
+		Engine.LoadScene("ShootLevel_2_1");
+		for (int i = 0; i < 300 && !Running; i++) Engine.Frame();
+		Assert.True(Running, string.Join("\n", Debug.Exceptions) + " guide=" + GuideManager.Share.CheckFinish());
+		player = PlayerShoot.instance;
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	static bool Running { get { return ShootManager.instance != null && ShootManager.instance.gameStatus == ShootStatus.Running; } }
+	static GameObject Ui(string path) { return Engine.Find(path); }
+	static bool Shown(string path) { GameObject go = Engine.Find(path); return go != null && go.activeInHierarchy; }
+	void Until(System.Func<bool> done, int frames)
+	{
+		for (int i = 0; i < frames && !done(); i++) Engine.Frame();
+		Assert.True(done());
+	}
+
+	/// <summary>Clears the map's own spawns so only what a test places meets the player.</summary>
+	static void ClearSpawns()
+	{
+		foreach (Barrier b in Object.FindObjectsOfType<Barrier>()) Object.Destroy(b.gameObject);
+		foreach (Drop d in Object.FindObjectsOfType<Drop>()) Object.Destroy(d.gameObject);
+	}
+
+	/// <summary>A barrier from the Barrier table placed the way MapScript places one.</summary>
+	static Barrier SpawnBarrier(string id, Vector3 position)
+	{
+		BarrierData data = Database.instance.barrierDB.getBarrierData(id);
+		GameObject go = (GameObject)Object.Instantiate(Resources.Load<GameObject>(data.prefab), position, Quaternion.identity);
+		Barrier b = go.GetComponent<Barrier>();
+		b.barrierData = data;
+		return b;
+	}
+
+	/// <summary>A drop from the Drop table placed the way Barrier.ApplyDrop places one.</summary>
+	static Drop SpawnDrop(string id, Vector3 position)
+	{
+		DropData data = Database.instance.dropDB.getDropData(id);
+		GameObject go = (GameObject)Object.Instantiate(Resources.Load<GameObject>(data.prefab), position, Quaternion.identity);
+		Drop d = go.GetComponent<Drop>();
+		d.dropData = data;
+		return d;
+	}
+
+	Vector3 Ahead(float distance) { return player.transform.position + player.transform.forward * distance; }
+
+	/// <summary>Moves a barrier so that its box named `box` sits on the line from the gun to the reticle's aim point, `distance` from the gun.</summary>
+	void PutOnAim(Barrier b, string box, float distance)
+	{
+		Weapon gun = player.GetComponentsInChildren<Weapon>().First(w => !w.isOffHand);
+		Transform sight = GSModuleScore.instance.frontSightParent.transform;
+		Ray r = Camera.main.ScreenPointToRay(UICamera.mainCamera.WorldToScreenPoint(sight.position));
+		Vector3 from = gun.transform.position, to = r.origin + r.direction * gun.weaponData.GetBaseData().range;
+		Vector3 spot = from + (to - from).normalized * distance;
+		Transform t = GenericHelper.FindChildByName(b.gameObject, box, true).transform;
+		b.transform.position += spot - t.position;
+	}
+
+	void Fire(int frames)
+	{
+		NGUIHost.Press(Ui("ButtonFire"));
+		Engine.Frames(frames);
+		NGUIHost.Release(Ui("ButtonFire"));
+		Engine.Frame();
+	}
+
+	// ---- the jobs, through the battle scene ----
+
+	[Fact]
+	public void AnEnemyHitLowersHpAndDeathShowsTheDeadPanelThenTheResults()
+	{
+		StartBattle();
+		ClearSpawns();
+		for (int i = 0; i < 5 && GameScore.hp >= GameScore.maxHp; i++) { ClearSpawns(); SpawnBarrier("BR_Soldier", Ahead(6)); Engine.Frames(60); }
+		Assert.True(GameScore.hp < GameScore.maxHp);
+		Engine.Seconds(1.5f); // the bar eases to the new value
+		Assert.Equal((int)GameScore.hp + "/" + (int)GameScore.maxHp, Ui("SliderHp/Label").GetComponent<UILabel>().text);
+
+		GameScore.hp = 1f;
+		Engine.Seconds(2f);
+		for (int i = 0; i < 5 && ShootManager.instance.gameStatus != ShootStatus.Dead; i++) { ClearSpawns(); SpawnBarrier("BR_Soldier", Ahead(6)); Engine.Frames(60); }
+		Assert.Equal(ShootStatus.Dead, ShootManager.instance.gameStatus);
+		Assert.True(Shown("PanelDead"));
+		Until(() => Shown("PanelFinal"), 600);
+		Assert.False(Shown("PanelDead"));
+		Assert.Equal(GameScore.totalGolden.ToString(), Ui("PanelFinal/LabelGolden").GetComponent<UILabel>().text);
+		Assert.Equal((int)GameScore.mileage, GameDataMng.UserInfo.Mileages);
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void TheTrackTriggersMakeThePlayerJumpAndSlideAndHintsWarnOfWhatIsAhead()
+	{
+		StartBattle();
+		ClearSpawns();
+		Until(() => player.status == PlayerShoot.PlayerStatus.Jumping, 600);
+		Until(() => player.transform.position.y > 1f, 30);
+		Until(() => player.status == PlayerShoot.PlayerStatus.Running && player.transform.position.y < 0.01f, 60);
+		Until(() => player.status == PlayerShoot.PlayerStatus.Slipping, 600);
+
+		ClearSpawns();
+		SpawnBarrier("BR_Soldier", Ahead(20));
+		Until(() => Shown("Hint"), 30);
+		// The destroy hint over a prop to shoot (its clip is a blank placeholder, so the marker goes at once: read the list).
+		Barrier cask = SpawnBarrier("BR_GasolineCask", Ahead(25));
+		var hints = (System.Collections.Generic.Dictionary<GameObject, GameObject>)typeof(GSPanelMain)
+			.GetField("DestroyHintList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GSPanelMain.instance);
+		Until(() => hints.ContainsKey(cask.gameObject), 30);
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Theory]
+	[InlineData(0)] // pistol: hitscan VirtualBulletGun
+	[InlineData(3)] // FlameThrower
+	[InlineData(4)] // LaserGun
+	public void EachWeaponKindFiresAtTheEnemyOnItsAim(int weaponId)
+	{
+		StartBattle(weaponId);
+		ClearSpawns();
+		Barrier soldier = SpawnBarrier("BR_Soldier", Ahead(30));
+		Engine.Frame();
+		Health health = soldier.GetComponent<Health>();
+		float full = health.HealthValue, ammo = GameDataMng.BattleInfo.VolumeLeft;
+		NGUIHost.Press(Ui("ButtonFire"));
+		for (int i = 0; i < 30 && health != null && health.HealthValue >= full; i++) { PutOnAim(soldier, "BodyBox", 4f); Engine.Frame(); }
+		NGUIHost.Release(Ui("ButtonFire"));
+		Assert.True(health == null || health.HealthValue < full, "hp " + (health == null ? 0 : health.HealthValue) + " bullets " + Object.FindObjectsOfType<SpawnerPhysicalBullet>().Length);
+		Assert.True(GameDataMng.BattleInfo.VolumeLeft < ammo);
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void AHeadHitKillsAtOnceShowsTheBannerAndGivesTenPoints()
+	{
+		StartBattle(1);
+		ClearSpawns();
+		Barrier soldier = SpawnBarrier("BR_Soldier", Ahead(30));
+		NGUIHost.Press(Ui("ButtonFire"));
+		PutOnAim(soldier, "HeadBox", 3f);
+		Until(() => GameScore.kills == 1, 10);
+		NGUIHost.Release(Ui("ButtonFire"));
+		Assert.True(Shown("ShootHead"));
+		Engine.Frame();
+		ClearSpawns();
+		int score = GameScore.score;
+		Engine.Seconds(1.2f);
+		Assert.Equal(score + 10, GameScore.score);
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void TheReticleFollowsTheStickAndMarksAnEnemyItIsOver()
+	{
+		StartBattle();
+		ClearSpawns();
+		FrontSight sight = GSModuleScore.instance.frontSightParent.GetComponentInChildren<FrontSight>();
+		Engine.Frame();
+		Assert.True(sight.frontSightNormal.enabled);
+		Assert.False(sight.frontSightGet.enabled);
+
+		Vector3 before = GSModuleScore.instance.frontSightParent.transform.localPosition;
+		Input.SetTouch(0, TouchPhase.Began, new Vector2(200, 150));
+		Engine.Frame();
+		for (int i = 1; i <= 5; i++) { Input.SetTouch(0, TouchPhase.Moved, new Vector2(200 + 10 * i, 150 + 10 * i)); Engine.Frame(); }
+		Vector3 moved = GSModuleScore.instance.frontSightParent.GetComponentInChildren<FrontSight>().transform.parent.localPosition;
+		Input.SetTouch(0, TouchPhase.Ended, new Vector2(250, 200));
+		Engine.Frame();
+		Assert.NotEqual(before, moved);
+
+		Barrier soldier = SpawnBarrier("BR_Soldier", Ahead(30));
+		Engine.Frames(2);
+		Transform fs = GSModuleScore.instance.frontSightParent.transform;
+		Ray r = Camera.main.ScreenPointToRay(UICamera.mainCamera.WorldToScreenPoint(fs.position));
+		soldier.transform.position += r.origin + r.direction * 10f - GenericHelper.FindChildByName(soldier.gameObject, "BodyBox", true).transform.position;
+		Engine.Frame();
+		Assert.True(sight.frontSightGet.enabled);
+		Assert.False(sight.frontSightNormal.enabled);
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void ChainedKillsCountCombosAndTheRunsMission()
+	{
+		StartBattle();
+		ClearSpawns();
+		GameDataMng.BattleInfo.AddMission(101); // 消灭5个士兵: condition Soldier
+		Engine.Seconds(5f); // past the first 5 s, where any kill counts as chained
+		for (int k = 1; k <= 3; k++)
+		{
+			Barrier soldier = SpawnBarrier("BR_Soldier", Ahead(30));
+			NGUIHost.Press(Ui("ButtonFire"));
+			for (int i = 0; i < 60 && GameScore.kills < k; i++) { PutOnAim(soldier, "BodyBox", 4f); Engine.Frame(); }
+			NGUIHost.Release(Ui("ButtonFire"));
+			Assert.Equal(k, GameScore.kills);
+			Engine.Frame();
+			ClearSpawns();
+		}
+		Assert.Equal("2X", Ui("ModuleScore/LabelCombo").GetComponent<UILabel>().text);
+		Assert.True(Ui("ModuleScore/Good").GetComponent<UISprite>().enabled);
+		Assert.Equal(3, GameDataMng.BattleInfo.CurrentMission.Completion);
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void PickUpsHealAndAMagnetShowsItsTimer()
+	{
+		StartBattle();
+		ClearSpawns();
+		GameScore.hp = 50f;
+		SpawnDrop("DP_HpRation", Ahead(5));
+		Until(() => GameScore.hp >= 80f, 60);
+
+		ClearSpawns();
+		SpawnDrop("DP_SK_Magnet", Ahead(5));
+		Until(() => Shown("ButtonMagnet"), 60);
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void PauseFreezesTheRunAndResumeCountsDownBeforeItGoesOn()
+	{
+		StartBattle();
+		NGUIHost.Click(Ui("ButtonPause"));
+		Engine.Frame();
+		Assert.Equal(0f, Time.timeScale);
+		Assert.True(Shown("PanelPause"));
+		float mileage = GameScore.mileage;
+		float x = Ui("PanelPause/Sensitivity/SliderX").GetComponent<UISlider>().value;
+		NGUIHost.Click(Ui("PanelPause/Sensitivity/ButtonMinus"));
+		Engine.Seconds(1f);
+		Assert.Equal(mileage, GameScore.mileage);
+
+		NGUIHost.Click(Ui("PanelPause/ButtonResume"));
+		Assert.False(Shown("PanelPause"));
+		Assert.Equal(x - 0.01f, Ui("PanelPause/Sensitivity/SliderX").GetComponent<UISlider>().value, 3);
+		Engine.Seconds(1f);
+		Assert.Equal(0f, Time.timeScale);
+		Until(() => Time.timeScale == 1f, 600);
+		Engine.Seconds(1f);
+		Assert.True(GameScore.mileage > mileage);
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void BackToTheMenuFromPauseLoadsTheMainMenu()
+	{
+		StartBattle();
+		NGUIHost.Click(Ui("ButtonPause"));
+		NGUIHost.Click(Ui("PanelPause/ButtonMainMenu"));
+		Until(() => Application.loadedLevelName == "MainMenu", 600);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	// ---- the rules ----
+
+	[Fact]
+	public void AHitCostsNineTenthsOfItsDamageAndTheNextWithinTheInvulnerableWindowIsIgnored()
+	{
+		StartBattle();
+		ClearSpawns();
+		player.SendMessage("OnDamage", 10f);
+		Assert.Equal(91f, GameScore.hp, 3);
+		player.SendMessage("OnDamage", 10f);
+		Assert.Equal(91f, GameScore.hp, 3);
+		Engine.Seconds(Database.instance.systemData.hitInvulTime + 0.1f);
+		player.SendMessage("OnDamage", 200f);
+		Assert.True(GameScore.hp < 1f);
+		Until(() => player.status == PlayerShoot.PlayerStatus.Dead || ShootManager.instance.gameStatus == ShootStatus.Dead, 60);
+	}
+
+	[Fact]
+	public void AmmoRefillsOneUnitPerDurationOverVolumeWhileTheTriggerIsUp()
+	{
+		StartBattle();
+		ClearSpawns();
+		float full = GameDataMng.BattleInfo.VolumeLeft;
+		Fire(120);
+		Assert.True(GameDataMng.BattleInfo.VolumeLeft < full);
+		Engine.Seconds(Database.instance.weaponDB.weaponData[0].duration + 0.2f);
+		Assert.Equal(full, GameDataMng.BattleInfo.VolumeLeft);
+	}
+
+	[Fact]
+	public void AStarIsCollectedOnlyWhenThePlayerRunsThroughIt()
+	{
+		StartBattle();
+		ClearSpawns();
+		int score = GameScore.score;
+		Drop aside = SpawnDrop("DP_Star", Ahead(5) + player.transform.right * 4f);
+		SpawnDrop("DP_Star", Ahead(5));
+		Engine.Seconds(1.5f);
+		Assert.Equal(score + 5, GameScore.score);
+		Assert.True(aside != null);
+	}
+}
