@@ -58,6 +58,12 @@ public static class Program
 				NGUIHost.Type(Find(cut < 0 ? rest : rest.Substring(0, cut)), cut < 0 ? "" : rest.Substring(cut + 1));
 				break;
 			}
+			case "select":
+			{
+				int cut = rest.LastIndexOf(' ');
+				NGUIHost.Select(Find(rest.Substring(0, cut)), rest.Substring(cut + 1));
+				break;
+			}
 			case "touch":
 			{
 				string[] a = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);

@@ -62,7 +62,22 @@ namespace UnityEngine
             get { return objects.Where(o => !o.destroyed && o.transform.m_parent == null).ToList(); }
         }
 
-        public static GameObject Find(string path) { return FindObject(path, false); }
+        // "Name#3": the third active object of that name or path (rows cloned from one template share a name).
+        public static GameObject Find(string path)
+        {
+            int hash = path.LastIndexOf('#'), n;
+            if (hash < 0 || !int.TryParse(path.Substring(hash + 1), out n)) return FindObject(path, false);
+            var parts = path.Substring(0, hash).Trim('/').Split('/');
+            var found = new List<GameObject>();
+            foreach (var go in objects)
+                if (!go.destroyed && go.activeInHierarchy && go.name == parts[parts.Length - 1])
+                {
+                    var t = go.transform; int i = parts.Length - 1;
+                    while (i > 0 && t.m_parent != null && t.m_parent.go.name == parts[i - 1]) { t = t.m_parent; i--; }
+                    if (i == 0) found.Add(go);
+                }
+            return n >= 1 && n <= found.Count ? found[n - 1] : null;
+        }
 
         public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
         public static void Seconds(float s) { Frames((int)Math.Ceiling(s * 60f - 1e-3f)); }
