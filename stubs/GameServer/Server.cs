@@ -5,7 +5,8 @@
 // (ID, sid and Diamond are the account as the client has it). The answer is a JSON object:
 //   {"result":"Succeed", ...fields the client reads} or {"result":"Failed","error":CODE, ...}.
 // Error codes: 100 not enough diamonds, 103 signed in today already, 104 reward already taken
-// (WebError.RewardGot), 105 order not paid. Diamonds are worked out from the request: where an
+// (WebError.RewardGot), 105 order not paid (every order, unless a test marks it paid with Pay).
+// Diamonds are worked out from the request: where an
 // action costs diamonds the answer carries the account's new total "Diamond" (the client's count
 // less the price), except for BuyEnergy and Draw, whose callers take the diamonds off themselves.
 // Kept in memory, only what an answer depends on: the day of each account's sign-in (Register),
@@ -49,6 +50,8 @@ namespace GameServer
 		// account id -> (name, score) for the ranks
 		readonly Dictionary<int, (string Name, int Score)> players = new Dictionary<int, (string, int)>();
 		int orders;
+		// order id -> diamonds paid for and not yet handed out (filled only by Pay, a test's call)
+		readonly Dictionary<string, int> paidOrders = new Dictionary<string, int>();
 
 		/// <summary>The port listened on (after Start).</summary>
 		public int Port { get; private set; }
@@ -199,8 +202,7 @@ namespace GameServer
 				case "RequestOrder":
 					return RequestOrder();
 				case "ConfirmOrder":
-					// Billing: no payment reaches this stand-in, so every order is unpaid.
-					return Failed(NotPaid, new JsonObject { ["orderId"] = Str(args, "orderId") });
+					return ConfirmOrder(Str(args, "orderId"), diamond);
 			}
 			return null;
 		}
@@ -291,6 +293,30 @@ namespace GameServer
 				["orderid"] = now.ToString("yyyyMMddHHmmss") + orders.ToString("D4"),
 				["tradetime"] = now.ToString("yyyyMMddHHmmss"),
 			});
+		}
+
+		/// <summary>
+		/// Billing: no payment reaches this stand-in, so an order is unpaid unless a test has called Pay
+		/// for it. A paid order is handed out once: the answer carries the new total "Diamond" (the
+		/// client's count plus the diamonds bought), later confirmations of it answer unpaid.
+		/// </summary>
+		JsonObject ConfirmOrder(string orderId, int have)
+		{
+			int bought;
+			if (orderId == null || !paidOrders.TryGetValue(orderId, out bought))
+				return Failed(NotPaid, new JsonObject { ["orderId"] = orderId });
+			paidOrders.Remove(orderId);
+			return Succeed(new JsonObject { ["orderId"] = orderId, ["Diamond"] = have + bought });
+		}
+
+		/// <summary>
+		/// For a test only (no request or command line reaches it): the billing side reports that the
+		/// order was paid for the given number of diamonds.
+		/// </summary>
+		public void Pay(string orderId, int diamonds)
+		{
+			lock (sync)
+				paidOrders[orderId] = diamonds;
 		}
 
 		long UnixNow()

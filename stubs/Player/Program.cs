@@ -23,6 +23,7 @@ public static class Program
 		{
 			line = line.Trim();
 			if (line.Length == 0 || line.StartsWith("#")) continue;
+			int calls = AndroidJavaClass.Calls.Count;
 			try
 			{
 				if (!Run(line)) return 0;
@@ -31,6 +32,9 @@ public static class Program
 			{
 				Console.WriteLine("error: " + e.Message);
 			}
+			// What the command made the device's Java side do (the back key, payment).
+			for (int i = calls; i < AndroidJavaClass.Calls.Count; i++)
+				if (AndroidJavaClass.Calls[i].Method != null) Console.WriteLine("device: " + AndroidJavaClass.Calls[i]);
 		}
 		return 0;
 	}

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public static class ScreenText
 {
-	/// <summary>Each active object with a label, sprite, slider, toggle, input or click handler, indented by depth.</summary>
+	/// <summary>Each active object with a label, sprite, slider, toggle, input, open popup list or click handler, indented by depth.</summary>
 	public static string Show()
 	{
 		var sb = new StringBuilder();
@@ -43,6 +43,8 @@ public static class ScreenText
 		if (go.GetComponent<UIButton>() != null || (listener != null && listener.onClick != null)) sb.Append(" [click]");
 		UIInput input = go.GetComponent<UIInput>();
 		if (input != null) sb.Append(" input=\"").Append(input.value).Append('"');
+		UIPopupList popup = go.GetComponent<UIPopupList>();
+		if (popup != null && popup.isOpen) sb.Append(" list=[").Append(string.Join(", ", popup.items)).Append(']');
 		return sb.Length > 0 ? sb.ToString() : null;
 	}
 }

@@ -15,7 +15,7 @@ public class BattleTests
 	}
 
 	/// <summary>A test user in Infinite mode with the tutorial done, the endless map loaded (StatePrepare.LoadStageInfinite), the battle running.</summary>
-	void StartBattle(int weaponId = 0)
+	void StartBattle(int weaponId = 0, System.Action<UserInfo> prepare = null)
 	{
 		AppInfo.Get().Init();
 		GameDataMng.GameInfo = new GameInfo();
@@ -25,8 +25,10 @@ public class BattleTests
 		GameDataMng.UserInfo.StageMode = StageModeType.Infinite;
 		GameRuntimeData.currentHaveMessage = false; // statics of the game that outlive a scene
 		GameRuntimeData.currentEncounterBoss = false;
+		GameScore.vehicleArmor = 0f; // a static too: armour left from a ride would absorb this run's hits
 		GameDataMng.UserInfo.AddWeapon(WeaponInfo.Create(weaponId));
 		GameDataMng.UserInfo.MainWeapon = weaponId;
+		if (prepare != null) prepare(GameDataMng.UserInfo);
 		GuideManager.Share.Reset();
 		var finish = typeof(GuideManager).GetMethod("FinishGuide", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 		for (var t = GuideManager.GuideType.FirstBattlePrepareFight; t <= GuideManager.GuideType.FirstBattleAmmo; t++)
@@ -149,6 +151,7 @@ public class BattleTests
 	[InlineData(0)] // pistol: hitscan VirtualBulletGun
 	[InlineData(3)] // FlameThrower
 	[InlineData(4)] // LaserGun
+	[InlineData(5)] // ProjectileLauncher: physical rockets
 	public void EachWeaponKindFiresAtTheEnemyOnItsAim(int weaponId)
 	{
 		StartBattle(weaponId);
@@ -285,6 +288,100 @@ public class BattleTests
 		NGUIHost.Click(Ui("PanelPause/ButtonMainMenu"));
 		Until(() => Application.loadedLevelName == "MainMenu", 600);
 		Assert.Equal(1f, Time.timeScale);
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void ADashRunsFasterUnhurtForItsDurationThenClearsTheEnemiesAround()
+	{
+		StartBattle();
+		ClearSpawns();
+		SpawnDrop("DP_SK_Charge", Ahead(5));
+		Until(() => MapLoop.instance.speedMultiple == 2f, 60); // Skill table: buff 2, duration 5 s
+		Assert.True(Shown("ButtonFastforward"));
+		player.SendMessage("OnDamage", 50f);
+		Assert.Equal(100f, GameScore.hp);
+		for (int i = 0; i < 9; i++) { ClearSpawns(); Engine.Seconds(0.5f); } // no map motor to mount on the way (its speed would stay)
+		Barrier soldier = SpawnBarrier("BR_Soldier", Ahead(40));
+		Until(() => MapLoop.instance.speedMultiple == 1f, 60);
+		Engine.Frame();
+		Assert.True(soldier == null || soldier.GetComponent<Health>().HealthValue <= 0f);
+		Assert.False(player.Invulnerable);
+		Assert.False(Shown("ButtonFastforward"));
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void ShieldsTurnHitsAwayTheSuperShieldForItsTimeThePlasmaShieldOnce()
+	{
+		StartBattle();
+		ClearSpawns();
+		SpawnDrop("DP_SK_SuperShield", Ahead(5));
+		Until(() => Shown("ButtonGuard"), 60);
+		player.SendMessage("OnDamage", 50f);
+		Assert.Equal(100f, GameScore.hp);
+		for (int i = 0; i < 16; i++) { ClearSpawns(); Engine.Seconds(0.5f); } // Skill table: duration 8 s
+		Assert.False(Shown("ButtonGuard"));
+		Assert.False(player.Invulnerable);
+
+		ClearSpawns();
+		SpawnDrop("DP_SK_PlasmaShield", Ahead(5));
+		Until(() => Shown("ButtonCustomShield"), 60);
+		Assert.Equal("1", Ui("ButtonCustomShield/Label").GetComponent<UILabel>().text);
+		player.SendMessage("OnDamage", 50f);
+		Assert.Equal(100f, GameScore.hp);
+		Assert.False(Shown("ButtonCustomShield"));
+		player.SendMessage("OnDamage", 10f);
+		Assert.Equal(91f, GameScore.hp, 3);
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void TheBombButtonCallsAnAirStrikeOnWhatIsAheadAndUsesUpABomb()
+	{
+		int bomb = (int)SkillDB.SkillEnum.Skill_PinpointBomb;
+		StartBattle(0, u => { u.AddItem(bomb); u.AddItem(bomb); });
+		ClearSpawns();
+		Assert.Equal("2", Ui("ButtonBomb/Label").GetComponent<UILabel>().text);
+		Barrier soldier = SpawnBarrier("BR_Soldier", player.transform.position + Vector3.forward * 20f); // under the first bomb
+		NGUIHost.Click(Ui("ButtonBomb"));
+		Assert.Equal("1", Ui("ButtonBomb/Label").GetComponent<UILabel>().text);
+		Assert.Equal(1, GameDataMng.UserInfo.GetItemNum(bomb));
+		Until(() => soldier == null || soldier.GetComponent<Health>().HealthValue <= 0f, 60);
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void RestartFromPauseCostsOneEnergyAndRunsTheStageAgain()
+	{
+		StartBattle();
+		int energy = GameDataMng.UserInfo.Energy;
+		ShootManager before = ShootManager.instance;
+		NGUIHost.Click(Ui("ButtonPause"));
+		NGUIHost.Click(Ui("PanelPause/ButtonRestart"));
+		Assert.Equal(energy - 1, GameDataMng.UserInfo.Energy);
+		Until(() => ShootManager.instance != before && Running, 600);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void ThePauseSettingsTurnMusicAndSoundOffAndKeepThem()
+	{
+		StartBattle();
+		NGUIHost.Click(Ui("ButtonPause"));
+		NGUIHost.Click(Ui("PanelPause/ButtonSetting"));
+		Assert.True(Shown("PanelSetting"));
+		Assert.False(Shown("PanelPause"));
+		NGUIHost.Click(Ui("PanelSetting/ButtonMusicOff"));
+		NGUIHost.Click(Ui("PanelSetting/ButtonVoiceOff"));
+		Assert.False(ShootManager.instance.audio.isPlaying);
+		Assert.False(Shown("PanelSetting/ButtonMusicOff"));
+		NGUIHost.Click(Ui("PanelSetting/ButtonReturn"));
+		Assert.True(Shown("PanelPause"));
+		Assert.Equal(0f, player.GetComponentInChildren<Weapon>().GetComponent<AudioSource>().volume);
+		Setting saved = Setting.Load();
+		Assert.False(saved.IsMusicEnable() || saved.IsAudioEnable());
 		Assert.Empty(Debug.Exceptions);
 	}
 

@@ -1,0 +1,224 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The end of an endless run in "ShootLevel_2_1": the revive offer, the results with their reward cards,
+/// and the developer tuning panel; with the stand-in server where the job goes to it.</summary>
+public class BattleEndTests : IDisposable
+{
+	readonly GameServer.Server server = new GameServer.Server { Log = null };
+	readonly string shippedUrl = ServerURL.instance.Url;
+
+	public BattleEndTests()
+	{
+		Engine.Reset(MenuGame.NewFolder());
+		Scenes.Register();
+		server.Start(0);
+		MainManager.getInstance(); // ticks the server requests
+		Online(false);
+	}
+
+	public void Dispose()
+	{
+		MenuGame.Until(() => false, 200);
+		server.Stop();
+		ServerURL.instance.Url = shippedUrl;
+	}
+
+	/// <summary>The client pointed at the stand-in server, or at a closed port (no network).</summary>
+	void Online(bool on) { ServerURL.instance.Url = "http://127.0.0.1:" + (on ? server.Port : 9) + "/"; }
+
+	/// <summary>An endless run started the way StatePrepare starts it, the tutorial done (as BattleTests does).</summary>
+	static void StartBattle()
+	{
+		GameDataMng.UserInfo = UserInfo.Load("Test");
+		GameDataMng.UserInfo.StageMode = StageModeType.Infinite;
+		GameRuntimeData.currentHaveMessage = false;
+		GameRuntimeData.currentEncounterBoss = false;
+		GameScore.vehicleArmor = 0f;
+		GuideManager.Share.Reset();
+		var finish = typeof(GuideManager).GetMethod("FinishGuide", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		for (var t = GuideManager.GuideType.FirstBattlePrepareFight; t <= GuideManager.GuideType.FirstBattleAmmo; t++)
+			if (GuideManager.Share.CheckGuide(t)) finish.Invoke(GuideManager.Share, new object[] { (int)t });
+		GameRuntimeData.SetMission("Fight", 1);
+		MapManager.Share.SetStageFinite(false);
+		MapManager.Share.SetMapNumber(39);
+		MapManager.Share.LoadMap();
+		Engine.LoadScene("ShootLevel_2_1");
+		Until(() => Running, 300);
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	static void ClearSpawns()
+	{
+		foreach (Barrier b in UnityEngine.Object.FindObjectsOfType<Barrier>()) UnityEngine.Object.Destroy(b.gameObject);
+		foreach (Drop d in UnityEngine.Object.FindObjectsOfType<Drop>()) UnityEngine.Object.Destroy(d.gameObject);
+		Engine.Frame();
+	}
+
+	static bool Running { get { return ShootManager.instance != null && ShootManager.instance.gameStatus == ShootStatus.Running; } }
+	static void Until(Func<bool> done, int frames)
+	{
+		for (int i = 0; i < frames && !done(); i++) Engine.Frame();
+		Assert.True(done());
+	}
+	static void Click(string path) { Assert.True(NGUIHost.Click(MenuGame.Ui(path)), path); Engine.Frame(); }
+	static string Label(string path) { return MenuGame.Label(path); }
+
+	/// <summary>A killing hit, then frames until the dead panel (or the results) shows.</summary>
+	static void Die()
+	{
+		for (int i = 0; i < 5 && GameScore.hp >= 1f; i++)
+		{
+			ClearSpawns();
+			Engine.Seconds(Database.instance.systemData.hitInvulTime + 0.1f); // past the window of a hit by the map's enemies
+			ClearSpawns();
+			PlayerShoot.instance.SendMessage("OnDamage", 1000f);
+		}
+		Until(() => ShootManager.instance.gameStatus == ShootStatus.Dead, 120);
+	}
+
+	// ---- the jobs ----
+
+	[Fact]
+	public void ARevivePaysItsDiamondsThroughTheServerRetriedAfterANetworkErrorAndTheRunGoesOn()
+	{
+		StartBattle();
+		Die();
+		Assert.True(MenuGame.Shown("PanelDead"));
+		Assert.Equal("x10复活", Label("PanelDead/ButtonRevive/Label"));
+		Assert.Equal("本局剩余3次复活机会\n是否复活？", Label("PanelDead/LabelHit"));
+
+		Click("PanelDead/ButtonRevive");
+		Assert.True(MenuGame.Until(() => MenuGame.Shown("Panel - Confirm")));
+		Assert.Equal("您的网络未连接，无法复活", Label("Panel - Confirm/Label - Confirm"));
+		Online(true);
+		Click("Panel - Confirm/Button - Confirm"); // 重试
+		Assert.True(MenuGame.Until(() => !MenuGame.Shown("PanelDead")));
+		Assert.Equal(40, GameDataMng.UserInfo.Diamond);
+		Assert.Equal(2, GameDataMng.BattleInfo.ReviveTime);
+		Assert.Equal("x20复活", Label("PanelDead/ButtonRevive/Label"));
+		Assert.Equal(GameScore.maxHp, GameScore.hp);
+		Until(() => Running && PlayerShoot.instance.status == PlayerShoot.PlayerStatus.Running, 300);
+		float mileage = GameScore.mileage;
+		Engine.Seconds(1f);
+		Assert.True(GameScore.mileage > mileage);
+		Assert.False(MenuGame.Shown("PanelFinal"));
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void TheEndOfARunPaysTheGoldKeepsTheDistanceCountsTheScoreFlipsOneCardAndReplaysForOneEnergy()
+	{
+		StartBattle();
+		Online(true);
+		Engine.Seconds(2f);
+		int gold = GameDataMng.UserInfo.Gold, energy = GameDataMng.UserInfo.Energy;
+		Die();
+		Until(() => MenuGame.Shown("PanelFinal"), 600); // the dead panel's 3-2-1 runs out
+		int mileage = (int)GameScore.mileage;
+		Assert.True(mileage > 0);
+		Assert.Equal(mileage, GameDataMng.UserInfo.Mileages);
+		Assert.Equal(gold + GameScore.totalGolden, GameDataMng.UserInfo.Gold);
+		Assert.Equal(GameScore.totalGolden.ToString(), Label("PanelFinal/LabelGolden"));
+		Until(() => Label("PanelFinal/Label - Mileage") == GameScore.totalScore.ToString("D6"), 300);
+
+		UserInfo user = GameDataMng.UserInfo;
+		int before = user.Gold // reward ids 10, 13, 14 go into bag items 1, 4, 5
+			 + user.Diamond + user.Energy + user.GetItemNum(1) + user.GetItemNum(4) + user.GetItemNum(5);
+		Click("GiftGroup2/Button");
+		Assert.True(MenuGame.Until(() => MenuGame.Shown("PanelFinal/Button - Restart")));
+		int won = int.Parse(Label("GiftGroup2/number"));
+		Assert.Equal(before + won, user.Gold + user.Diamond + user.Energy + user.GetItemNum(1) + user.GetItemNum(4) + user.GetItemNum(5));
+		Assert.True(MenuGame.Shown("PanelFinal/Button - MainMenu"));
+		Assert.False(MenuGame.Shown("PanelFinal/Button - GetAll"));
+
+		ShootManager old = ShootManager.instance;
+		energy = user.Energy;
+		Click("PanelFinal/Button - Restart");
+		Assert.Equal(energy - 1, user.Energy);
+		Until(() => ShootManager.instance != old && Running, 600);
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void TheTuningPanelSetsTheRunSpeedAndTheWeaponsDamageForThreeSeconds()
+	{
+		StartBattle();
+		float speed = GameDataMng.BattleInfo.Speed;
+		Assert.Equal(speed.ToString(), Label("TestFunction/LabelRate"));
+		Click("TestFunction/ButtonPlus");
+		Click("TestFunction/ButtonPlus");
+		Assert.Equal((speed + 2).ToString(), Label("TestFunction/LabelRate"));
+		Click("TestFunction/ButtonDo");
+		Assert.Equal(speed + 2, GameDataMng.BattleInfo.Speed);
+		Engine.Seconds(3.1f);
+		Assert.Equal(speed, GameDataMng.BattleInfo.Speed);
+
+		WeaponData weapon = Arsenal.instance.equipedWeapon.weaponData.GetBaseData();
+		float damage = weapon.damage;
+		Assert.True(NGUIHost.Drag(MenuGame.Ui("Scroll View"), new Vector2(-400, 0))); // two pages on
+		Engine.Frame();
+		Assert.Equal(damage.ToString(), Label("TestFunction2/LabelRate"));
+		Click("TestFunction2/ButtonMinus");
+		Click("TestFunction2/ButtonDo");
+		Assert.Equal(damage - 1, weapon.damage);
+		Engine.Seconds(3.1f);
+		Assert.Equal(damage, weapon.damage);
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	// ---- the rules ----
+
+	[Fact]
+	public void TheRevivePriceDoublesAndTheServersNotEnoughDiamondsEndsTheRun()
+	{
+		BattleInfo info = new BattleInfo();
+		Assert.Equal(new[] { 10, 20, 40 }, new[] { 0, 1, 2 }.Select(n => { info.ReviveTime = 3 - n; return info.GetRevivePrice(); }));
+
+		StartBattle();
+		Online(true);
+		Die();
+		NGUIHost.Click(MenuGame.Ui("PanelDead/ButtonRevive"));
+		GameDataMng.UserInfo.UseDiamond(45); // spent elsewhere before the request goes out: 5 left
+		Assert.True(MenuGame.Until(() => MenuGame.Shown("Panel - Confirm")));
+		Assert.Equal("钻石不足", Label("Panel - Confirm/Label - Confirm"));
+		Assert.Equal(3, GameDataMng.BattleInfo.ReviveTime);
+		Click("Panel - Confirm/Button - Confirm");
+		Assert.True(MenuGame.Shown("PanelFinal"));
+		Assert.False(MenuGame.Shown("PanelDead"));
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void TheGoldPaidIsTheTotalScoreOverThirtyPlusTheRunsGold()
+	{
+		StartBattle();
+		GameScore.score = 900;
+		GameScore.kills = 10;
+		GameScore.mileage = 500f;
+		GameDataMng.BattleInfo.Gold = 7;
+		Assert.Equal(900 + 10 * 23 + 50, GameScore.totalScore);
+		int gold = GameDataMng.UserInfo.Gold;
+		GSPanelMain.instance.OnFinal();
+		Assert.Equal(gold + 1180 / 30 + 7, GameDataMng.UserInfo.Gold);
+	}
+
+	[Fact]
+	public void OpeningAllCardsCostsTenDiamondsThroughTheServerThenTheMenuButtonLeaves()
+	{
+		StartBattle();
+		Online(true);
+		GSPanelMain.instance.OnFinal();
+		Engine.Frame();
+		UserInfo user = GameDataMng.UserInfo;
+		int diamond = user.Diamond;
+		Click("PanelFinal/Button - GetAll");
+		Assert.True(MenuGame.Until(() => MenuGame.Shown("PanelFinal/Button - MainMenu")));
+		Assert.True(user.Diamond >= diamond - 10 && user.Diamond <= diamond - 10 + 5 * 3);
+		Click("PanelFinal/Button - MainMenu");
+		Until(() => Application.loadedLevelName == "MainMenu", 600);
+		Assert.Empty(Debug.Exceptions);
+	}
+}
