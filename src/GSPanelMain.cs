@@ -469,9 +469,9 @@ public class GSPanelMain : MonoBehaviour
 
     public void OnDie()
     {
-        // Mission mode shows the failure panel. Infinite mode offers a revive while revive chances
-        // remain, and otherwise goes straight to the results screen.
-        if (GameDataMng.UserInfo.StageMode == StageModeType.Mission)
+        // A campaign stage (Finite) shows the failure panel. Infinite mode offers a revive while
+        // revive chances remain, and otherwise goes straight to the results screen.
+        if (GameDataMng.UserInfo.StageMode == StageModeType.Finite)
             OnMissionFail();
         if (GameDataMng.UserInfo.StageMode == StageModeType.Infinite)
         {

@@ -310,7 +310,7 @@ namespace UnityEngine
                 else if (w is WaitForEndOfFrame) due = false;
                 else if (co.waitFrame >= Time.frameCount) due = false;
                 else if (w is WaitForSeconds) due = Time.time >= co.waitUntil;
-                else if (w is AsyncOperation) due = ((AsyncOperation)w).isDone;
+                else if (w is AsyncOperation) due = ((AsyncOperation)w).isDone && !(w is ResourceRequest && pendingOp != null); // async loads queue behind a held scene load, as in Unity
                 else if (w is Coroutine) due = ((Coroutine)w).done;
                 else due = true;
                 if (due) Step(co);

@@ -21,11 +21,8 @@ public class BattleStageTests
 	/// a campaign stage, StageModeType.Finite), the battle running.</summary>
 	void StartBattle(int stage = 0)
 	{
-		AppInfo.Get().Init();
-		GameDataMng.GameInfo = new GameInfo();
-		Database.instance.myInit();
+		MainManager.getInstance(); // as the menu left it: tables, settings, the server queue it ticks
 		GameDataMng.UserInfo = UserInfo.Load("Test");
-		GameDataMng.UserSetting = Setting.Load();
 		GameDataMng.UserInfo.StageMode = stage > 0 ? StageModeType.Finite : StageModeType.Infinite;
 		GameRuntimeData.currentHaveMessage = false; // statics of the game that outlive a scene
 		GameRuntimeData.currentEncounterBoss = false;
@@ -181,6 +178,171 @@ public class BattleStageTests
 		Assert.False(Shown("Cage"));
 		Assert.False(Shown("SliderEnergy"));
 		Until(() => hostage == null, 120, "taken ");
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void AMailGivesARandomMissionWhoseKillsCountAndWhoseGoldIsPaidOnCompletionOrWhichIsClosed()
+	{
+		StartBattle();
+		ClearSpawns();
+		SpawnDrop("DP_Mail", 5);
+		Until(() => Shown("PanelMission"), 60, "the mission ");
+		MissionInfo mission = GameDataMng.BattleInfo.CurrentMission;
+		Assert.Contains(mission.ID, new[] { 101, 102, 103, 104 }); // the scene's MapLoop.mapNumber is 0: any but the last
+		Assert.Equal(mission.GetDesc(), Label("PanelMission/Mission/MissionName"));
+		Assert.Equal("0/" + mission.GetTarget(), Label("PanelMission/Mission/MissionNumber"));
+		NGUIHost.Click(Ui("PanelMission/Mission/ButtonClose"));
+		Frame();
+		Assert.False(Shown("PanelMission"));
+		Assert.False(GameDataMng.BattleInfo.HasMission());
+
+		SpawnDrop("DP_Mail", 5);
+		Until(() => Shown("PanelMission"), 60, "the second mission ");
+		mission = GameDataMng.BattleInfo.CurrentMission;
+		string enemy = mission.GetCondition() == "MovedSoldier" ? "BR_FreeSoldier" : "BR_" + mission.GetCondition();
+		int gold = GameDataMng.UserInfo.Gold;
+		for (int k = 1; k <= mission.GetTarget(); k++)
+		{
+			Barrier b = SpawnBarrier(enemy, Ahead(20));
+			Frames(2);
+			b.GetComponent<Health>().OnDamage(1000f, false);
+			Frame();
+			if (k < mission.GetTarget()) Assert.Equal(k + "/" + mission.GetTarget(), Label("PanelMission/Mission/MissionNumber"));
+		}
+		Assert.Equal(gold + mission.GetRewardNum(), GameDataMng.UserInfo.Gold);
+		Until(() => Shown("PanelMission/MissionFinish"), 180, "the finish ");
+		Assert.Equal(mission.GetRewardNum().ToString(), Label("PanelMission/MissionFinish/Spritereward/Label"));
+		Until(() => !Shown("PanelMission"), 300, "closed ");
+		Assert.False(GameDataMng.BattleInfo.HasMission());
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	/// <summary>Frames with short sleeps while a server answer may be on its way.</summary>
+	static bool Answered(System.Func<bool> done)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!done() && clock.ElapsedMilliseconds < 5000) { Frame(); System.Threading.Thread.Sleep(2); }
+		return done();
+	}
+
+	void KillEnemies(int n)
+	{
+		for (int k = 0; k < n; k++)
+		{
+			Barrier b = SpawnBarrier("BR_Soldier", Ahead(20));
+			Frames(2);
+			b.GetComponent<Health>().OnDamage(1000f, false);
+			Frame();
+		}
+	}
+
+	[Fact]
+	public void ACampaignStageCountsItsGoalsEndsAtTheTerminalAndPaysTheFirstClearRewardStarsAndACard()
+	{
+		var server = new GameServer.Server { Log = null };
+		server.Start(0);
+		string shipped = ServerURL.instance.Url;
+		try
+		{
+			StartBattle(1); // goals: 到达终点 (Distance, required), 消灭10个敌人 (Enemy: stars at 5/10/15)
+			ServerURL.instance.Url = "http://127.0.0.1:" + server.Port + "/";
+			ClearSpawns();
+			Assert.True(Shown("StageMission/Toggle2"));
+			Assert.False(Shown("StageMission/Toggle3"));
+			KillEnemies(4);
+			Assert.Equal("消灭10个敌人(4/10)", Label("StageMission/Toggle2/Label"));
+			KillEnemies(6);
+			Assert.Equal("消灭10个敌人(10/10)", Label("StageMission/Toggle2/Label"));
+			Assert.True(Ui("StageMission/Toggle2").GetComponent<UIToggle>().value);
+
+			int gold = GameDataMng.UserInfo.Gold, diamond = GameDataMng.UserInfo.Diamond;
+			SpawnDrop("DP_Terminal", 5);
+			Until(() => Shown("Panel - Success"), 120, "success ");
+			Assert.Equal(new[] { 1, 10 }, MissionManager.Share.GetMissionNumber());
+			Assert.True(Answered(() => Shown("Panel - Success/SpriteFirstReward")), "the first-clear reward");
+			Assert.Equal(gold + 400, GameDataMng.UserInfo.Gold); // StageFinite 1: 1:400|2:5
+			Assert.Equal(diamond + 5, GameDataMng.UserInfo.Diamond);
+			Assert.Equal("×400", Label("Panel - Success/SpriteFirstReward/FirstReGold"));
+			Assert.True(GameDataMng.UserInfo.IsStageFirstRewarded(1));
+			Assert.True(Shown("Panel - Success/TwoStars")); // 10 kills: two stars
+			Assert.Equal(2, GameDataMng.UserInfo.GetStageMissionInfo(1).star);
+
+			NGUIHost.Click(Ui("Panel - Success/GiftGroup2/Button"));
+			Assert.True(Answered(() => Shown("Panel - Success/GiftGroup2/effect")), "the card");
+			Assert.False(Shown("Panel - Success/GiftGroup1/effect"));
+			Assert.NotEqual("", Label("Panel - Success/GiftGroup2/number"));
+			Assert.Empty(Debug.Exceptions);
+		}
+		finally
+		{
+			ServerURL.instance.Url = shipped;
+			server.Stop();
+		}
+	}
+
+	[Fact]
+	public void ABossStageFailsWhenItsTimeIsUpAndARestartCostsItsEnergy()
+	{
+		StartBattle(5); // 击败Boss within 180 s
+		ClearSpawns();
+		GameScore.GameTime = 179.9f; // the run's clock, as MapLoop counts it, near the limit
+		Until(() => Shown("Panel - Failure"), 30, "failure ");
+		Assert.Equal(0f, MapLoop.instance.speedMultiple); // the run stops
+		Frame();
+		int energy = GameDataMng.UserInfo.Energy;
+		ShootManager before = ShootManager.instance;
+		NGUIHost.Click(Ui("Panel - Failure/Button - Restart"));
+		Assert.Equal(energy - (UIStageMission.isBossStage ? 5 : 1), GameDataMng.UserInfo.Energy);
+		Until(() => ShootManager.instance != before && Running, 900, "the stage again ");
+		Assert.False(Shown("Panel - Failure"));
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void DyingInACampaignStageShowsTheFailurePanelWhoseMenuButtonLeavesTheBattle()
+	{
+		StartBattle(1);
+		ClearSpawns();
+		GameScore.hp = 1f;
+		player.SendMessage("OnDamage", 50f);
+		Until(() => Shown("Panel - Failure"), 120, "failure ");
+		Assert.False(Shown("PanelDead")); // no revive in a stage
+		Frame();
+		NGUIHost.Click(Ui("Panel - Failure/Button - MainMenu"));
+		Until(() => Application.loadedLevelName == "MainMenu", 600, "the menu ");
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	// ---- the rules ----
+
+	[Fact]
+	public void AfterTheFreeRideAMotorbikeCostsTwentyDiamondsHeldBackTillTheServerAndUnboughtItGoesAfterFiveSeconds()
+	{
+		StartBattle(1);
+		ClearSpawns();
+		GameDataMng.UserInfo.freeMotorFlag = 1;
+		GameDataMng.UserInfo.UseDiamond(GameDataMng.UserInfo.Diamond - 49); // 49
+		SpawnDrop("DP_Motor", 65);
+		Until(() => Shown("PanelVehicle"), 600, "the offer ");
+		Frame();
+		Assert.Equal("20", Label("PanelVehicle/ButtonBuy/LabelNumber"));
+		NGUIHost.Click(Ui("PanelVehicle/ButtonBuy"));
+		Frame();
+		Assert.Equal(20, GameDataMng.UserInfo.DiamondDelay);
+		Assert.Equal(29, GameDataMng.UserInfo.Diamond); // held back until the next server answer settles it
+		Until(() => Riding, 600, "mounted ");
+		GameScore.vehicleArmor = 0f;
+		Until(() => player.GetComponentInChildren<VehicleGun>() == null && player.status == PlayerShoot.PlayerStatus.Running, 300, "off ");
+
+		GameDataMng.UserInfo.UseDiamond(10); // 19: too few
+		Drop unbought = SpawnDrop("DP_Motor", 65);
+		Until(() => Shown("PanelVehicle"), 600, "the second offer ");
+		Frame();
+		Assert.False(Ui("PanelVehicle/ButtonBuy").GetComponent<UIButton>().isEnabled);
+		Seconds(5.1f);
+		Assert.False(Shown("PanelVehicle"));
+		Assert.True(unbought == null);
 		Assert.Empty(Debug.Exceptions);
 	}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 
@@ -16,6 +17,7 @@ public class MenuGame : IDisposable
 	/// <summary>A fresh start; with a server, the client is pointed at it (else at a closed port).</summary>
 	public MenuGame(bool withServer, string dataFolder = null)
 	{
+		ResetGameStatics();
 		Engine.Reset(dataFolder ?? NewFolder());
 		Scenes.Register();
 		if (withServer)
@@ -26,6 +28,22 @@ public class MenuGame : IDisposable
 		Engine.LoadScene("MainMenu");
 		Engine.Frame();
 		ServerURL.instance.Url = "http://127.0.0.1:" + (withServer ? Server.Port : 9) + "/";
+	}
+
+	/// <summary>The game's statics that a new process would start without (they outlive a scene load).</summary>
+	public static void ResetGameStatics()
+	{
+		MainMenuManager.isLoading = true;
+		GameDataMng.UserInfo = null;
+		GameRuntimeData.currentSelectPeople = 0;
+		Static(typeof(LoginHistory), "instance");
+		Static(typeof(WebRequestManager), "mInst");
+		Static(typeof(WebMessageDisposer), "mInst");
+	}
+
+	static void Static(Type type, string field)
+	{
+		type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
 	public static string NewFolder() { return Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName()); }

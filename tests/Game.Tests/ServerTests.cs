@@ -18,6 +18,7 @@ public class ServerTests : IDisposable
 
 	public ServerTests()
 	{
+		MenuGame.ResetGameStatics();
 		Engine.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName()));
 		server.Start(0);
 		MainManager.getInstance();

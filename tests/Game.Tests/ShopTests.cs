@@ -38,6 +38,13 @@ public class ShopTests
 
 	static UserInfo User { get { return GameDataMng.UserInfo; } }
 
+	/// <summary>Energy as after spending it just now (no refill yet).</summary>
+	static void SetEnergy(int energy)
+	{
+		User.Energy = energy;
+		User.LastEnergyTime = Utility.GetCurrent();
+	}
+
 	static string Box() { return MenuGame.Shown("Panel - Confirm") ? MenuGame.Label("Label - Confirm") : null; }
 
 	/// <summary>A tap on an object, then one frame.</summary>
@@ -311,7 +318,7 @@ public class ShopTests
 			Assert.Equal(energy - 1, User.Energy);
 			Assert.Equal(4, User.StageMissionTimes(1));
 			Assert.Equal(1, User.StageIdSelected);
-			Assert.Equal("1." + GameDataMng.GameInfo.StageMissionConfigs[1].stageMission[0].description, MenuGame.Label("Panel - Temp/LabelTip").Substring(0, 6));
+			Assert.StartsWith("1." + GameDataMng.GameInfo.StageMissionConfigs[1].stageMission[0].description + "  ", MenuGame.Label("Panel - Temp/LabelTip"));
 			Assert.Empty(Debug.Exceptions);
 			Assert.True(LoadsTheBattle());
 			Assert.Empty(Debug.Exceptions);
@@ -349,8 +356,10 @@ public class ShopTests
 	{
 		using (Start(withServer: true))
 		{
-			OnlineHome("settings");
 			AudioSource music = MainMenuManager.instance.GetComponent<AudioSource>();
+			music.clip = Resources.Load<AudioClip>("Audios/MainMenu");   // the scene's looping music
+			music.loop = true;
+			OnlineHome("settings");
 			Assert.True(music.isPlaying);
 			MenuGame.Click("ButtonSetting");
 			Assert.True(User.ID > 0);
@@ -619,7 +628,7 @@ public class ShopTests
 			MenuGame.LogInOffline("boss");
 			Assert.True(GameDataMng.GameInfo.StageMissionConfigs[5].stageMission[0].time > 0);   // a timed boss goal
 			User.GetStageMissionInfo(5).locked = 1;
-			User.Energy = 4;
+			SetEnergy(4);
 			OpenStage(5);
 			Assert.Equal("×5", MenuGame.Label("Panel - StageMission/LabelEnergy"));
 			MenuGame.Click("Panel - StageMission/ButtonAcquire");
@@ -629,7 +638,7 @@ public class ShopTests
 			MenuGame.Click("Button - Confirm");
 			MenuGame.Click("panel_Stage/ButtonReturn");
 
-			User.Energy = 0;
+			SetEnergy(0);
 			MenuGame.Click("ButtonEndless");
 			MenuGame.Click("ButtonStart");
 			Assert.Equal("体力不足", Box());
@@ -637,7 +646,7 @@ public class ShopTests
 			MenuGame.Click("Button - Confirm");
 			MenuGame.Click("Panel_Prepare/ButtonReturn");
 
-			User.Energy = 10;
+			SetEnergy(10);
 			OpenStage(5);
 			MenuGame.Click("Panel - StageMission/ButtonAcquire");
 			Assert.Equal(4, User.Energy);
@@ -656,7 +665,7 @@ public class ShopTests
 			int gold = User.Gold;
 
 			// The pinpoint bomb on the stage popup: 20 at most, 800 gold each.
-			User.AddItem(5, 20 - User.GetItemNum(5));
+			User.userItems[5] = 20;
 			OpenStage(1);
 			MenuGame.Click("ButtonBuyBoom");
 			Assert.Equal("道具数量已经达到最大值(20)", Box());
@@ -664,7 +673,7 @@ public class ShopTests
 			Assert.Equal(gold, User.Gold);
 			MenuGame.Click("Button - Confirm");
 			User.Gold = 799;
-			User.AddItem(5, -1);
+			User.userItems[5] = 19;
 			MenuGame.Click("ButtonBuyBoom");
 			Assert.Equal("金币不足", Box());
 			Assert.Equal(19, User.GetItemNum(5));
@@ -675,7 +684,7 @@ public class ShopTests
 			// The endless run's consumables: the Skill table's hold, then gold short goes to the gold tab.
 			User.Gold = gold;
 			SkillDB.SkillData charge = Database.instance.skillDB.getSkillData((SkillDB.SkillEnum)1);
-			User.AddItem(1, charge.hold);
+			User.userItems[1] = charge.hold;
 			MenuGame.Click("ButtonEndless");
 			Tap(Child(ItemRow(1).GetComponent<UIItemItem>(), "ButtonItem"));
 			Assert.Equal("道具数量已经达到最大值(" + charge.hold + ")", Box());
