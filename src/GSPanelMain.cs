@@ -489,10 +489,9 @@ public class GSPanelMain : MonoBehaviour
     public void OnFinal()
     {
         m_panelDead.GetComponent<GSPanelRelive>().Stop();
-        // The score and distance are stored before ToFinalPanel reads them to pay out gold and
-        // update mission progress.
+        // The score is stored here; the distance goes through SetMileages in ToFinalPanel, which
+        // keeps the best.
         GameDataMng.UserInfo.Score = GameScore.score;
-        GameDataMng.UserInfo.Mileages = (int)GameScore.mileage;
         ToFinalPanel();
     }
 

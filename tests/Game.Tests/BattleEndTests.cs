@@ -115,11 +115,11 @@ public class BattleEndTests : IDisposable
 		Online(true);
 		Engine.Seconds(2f);
 		int gold = GameDataMng.UserInfo.Gold, energy = GameDataMng.UserInfo.Energy;
+		GameDataMng.UserInfo.Mileages = 100000; // a longer run before: the best distance stays
 		Die();
 		Until(() => MenuGame.Shown("PanelFinal"), 600); // the dead panel's 3-2-1 runs out
-		int mileage = (int)GameScore.mileage;
-		Assert.True(mileage > 0);
-		Assert.Equal(mileage, GameDataMng.UserInfo.Mileages);
+		Assert.True(GameScore.mileage > 0);
+		Assert.Equal(100000, GameDataMng.UserInfo.Mileages);
 		Assert.Equal(gold + GameScore.totalGolden, GameDataMng.UserInfo.Gold);
 		Assert.Equal(GameScore.totalGolden.ToString(), Label("PanelFinal/LabelGolden"));
 		Until(() => Label("PanelFinal/Label - Mileage") == GameScore.totalScore.ToString("D6"), 300);

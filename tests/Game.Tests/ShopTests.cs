@@ -36,6 +36,25 @@ public class ShopTests
 		Assert.True(MenuGame.Shown("panel_Homepage"));
 	}
 
+	/// <summary>
+	/// Offline log-in to the home screen, and the home screen's ranks request settled (with no server its network error
+	/// builds the local list): an answer that came after the menu is gone would fill a list no longer there.
+	/// </summary>
+	static void OfflineHome(string account)
+	{
+		MenuGame.LogInOffline(account);
+		Assert.True(MenuGame.Until(NoRequests));
+	}
+
+	/// <summary>No server request waiting or under way (the shared queue outlives a test).</summary>
+	static bool NoRequests()
+	{
+		WebRequestManager queue = WebRequestManager.getInstance();
+		Func<string, int> count = name => ((System.Collections.ICollection)typeof(WebRequestManager)
+			.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(queue)).Count;
+		return count("mWaiting") == 0 && count("mSending") == 0;
+	}
+
 	static UserInfo User { get { return GameDataMng.UserInfo; } }
 
 	/// <summary>Energy as after spending it just now (no refill yet).</summary>
@@ -135,7 +154,7 @@ public class ShopTests
 	{
 		using (Start(withServer: false))
 		{
-			MenuGame.LogInOffline("topup");
+			OfflineHome("topup");
 			MenuGame.Click("Button - Energy");
 			Assert.True(MenuGame.Shown("panel_Charge"));
 			Assert.Equal("changelabel1", TabSprite("Button - BuyExperience"));
@@ -258,7 +277,7 @@ public class ShopTests
 	{
 		using (Start(withServer: false))
 		{
-			MenuGame.LogInOffline("miles");
+			OfflineHome("miles");
 			MilestoneConfig first = Database.instance.milestoneConfigDB.GetMilestoneConfig(0);
 			User.Mileages = first.condition1 + 100;   // as after a run
 			int gold = User.Gold;
@@ -281,7 +300,7 @@ public class ShopTests
 	{
 		using (Start(withServer: false))
 		{
-			MenuGame.LogInOffline("stages");
+			OfflineHome("stages");
 			OpenStage(1);
 			List<StageMissionConfig> goals = GameDataMng.GameInfo.StageMissionConfigs[1].stageMission;
 			Dictionary<int, int> first = GameDataMng.GameInfo.StageFiniteConfigs[1].firstReward;
@@ -311,7 +330,7 @@ public class ShopTests
 	{
 		using (Start(withServer: false))
 		{
-			MenuGame.LogInOffline("campaign");
+			OfflineHome("campaign");
 			int energy = User.Energy;
 			OpenStage(1);
 			MenuGame.Click("Panel - StageMission/ButtonAcquire");
@@ -330,7 +349,7 @@ public class ShopTests
 	{
 		using (Start(withServer: false))
 		{
-			MenuGame.LogInOffline("endless");
+			OfflineHome("endless");
 			int energy = User.Energy, gold = User.Gold;
 			MenuGame.Click("ButtonEndless");
 			Assert.True(MenuGame.Shown("Panel_Prepare"));
@@ -396,7 +415,7 @@ public class ShopTests
 	{
 		using (Start(withServer: false))
 		{
-			MenuGame.LogInOffline("leaver");
+			OfflineHome("leaver");
 			MenuGame.Click("ButtonEndless");
 			Tap(Child(ItemRow(1).GetComponent<UIItemItem>(), "ButtonItem"));   // bought, not saved yet
 			int gold = User.Gold;
@@ -409,7 +428,7 @@ public class ShopTests
 			Assert.Equal(gold, (int)saved["Gold"]);
 			Assert.Equal(1, (int)saved["userItems"]["1"]);
 
-			MenuGame.LogInOffline("leaver");
+			OfflineHome("leaver");
 			Assert.Equal(gold, User.Gold);
 			MenuGame.Click("ButtonEndless");
 			Tap(Child(ItemRow(1).GetComponent<UIItemItem>(), "ButtonItem"));
@@ -418,6 +437,7 @@ public class ShopTests
 			Assert.True(MenuGame.Shown("panel_Account"));
 			saved = LitJson.JsonMapper.ToObject(File.ReadAllText(GameSaveLoadMng.getSavePath(Utility.GetAccountPath("leaver"))));
 			Assert.Equal(1, (int)saved["userItems"]["1"]);   // the second buy was not saved
+			Assert.True(MenuGame.Until(NoRequests));
 			Assert.Empty(Debug.Exceptions);
 		}
 	}
@@ -427,7 +447,7 @@ public class ShopTests
 	{
 		using (Start(withServer: false))
 		{
-			MenuGame.LogInOffline("newbie");
+			OfflineHome("newbie");
 			GameObject arrow = MenuGame.Ui("GuideArrow(Clone)");
 			Assert.True(arrow.activeInHierarchy);
 			Assert.Equal(MenuGame.Ui("ButtonEndless").transform, arrow.transform.parent);
@@ -462,7 +482,7 @@ public class ShopTests
 	{
 		using (Start(withServer: false))
 		{
-			MenuGame.LogInOffline("tabs");
+			OfflineHome("tabs");
 			foreach ((string button, int product) in new[] { ("Button - BuyExperience", 3), ("Button - BuyGolden", 1), ("Button - BuyDiamond", 2) })
 			{
 				if (!MenuGame.Shown("panel_Charge")) MenuGame.Click("Button - Golden");
@@ -567,7 +587,7 @@ public class ShopTests
 	{
 		using (Start(withServer: false))
 		{
-			MenuGame.LogInOffline("order");
+			OfflineHome("order");
 			User.Mileages = Database.instance.milestoneConfigDB.GetMilestoneConfig(1).condition1;
 			MenuGame.Click("Button - Milestone");
 			MenuGame.Click("panel_Milestone/Group1/Reward1");   // reached, but milestone 0 is not claimed
@@ -594,7 +614,7 @@ public class ShopTests
 	{
 		using (Start(withServer: false))
 		{
-			MenuGame.LogInOffline("tries");
+			OfflineHome("tries");
 			StageMissionInfo stage = User.GetStageMissionInfo(1);
 			User.StageMissionTimes(1);
 			stage.Times = 0;
@@ -625,7 +645,7 @@ public class ShopTests
 	{
 		using (Start(withServer: false))
 		{
-			MenuGame.LogInOffline("boss");
+			OfflineHome("boss");
 			Assert.True(GameDataMng.GameInfo.StageMissionConfigs[5].stageMission[0].time > 0);   // a timed boss goal
 			User.GetStageMissionInfo(5).locked = 1;
 			SetEnergy(4);
@@ -653,6 +673,7 @@ public class ShopTests
 			Assert.Equal(4, User.StageMissionTimes(5));
 			Assert.True(MenuGame.Shown("Panel - Temp"));
 			Assert.Empty(Debug.Exceptions);
+			UIStageMission.isBossStage = false;   // a static the battle reads: not left for other tests
 		}
 	}
 
@@ -661,7 +682,7 @@ public class ShopTests
 	{
 		using (Start(withServer: false))
 		{
-			MenuGame.LogInOffline("caps");
+			OfflineHome("caps");
 			int gold = User.Gold;
 
 			// The pinpoint bomb on the stage popup: 20 at most, 800 gold each.
