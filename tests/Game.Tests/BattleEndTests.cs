@@ -12,7 +12,7 @@ public class BattleEndTests : IDisposable
 
 	public BattleEndTests()
 	{
-		Engine.Reset(MenuGame.NewFolder());
+		MenuGame.Fresh();
 		Scenes.Register();
 		server.Start(0);
 		MainManager.getInstance(); // ticks the server requests

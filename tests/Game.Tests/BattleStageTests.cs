@@ -13,7 +13,7 @@ public class BattleStageTests
 
 	public BattleStageTests()
 	{
-		Engine.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName()));
+		MenuGame.Fresh();
 		Scenes.Register();
 	}
 
@@ -21,8 +21,6 @@ public class BattleStageTests
 	/// a campaign stage, StageModeType.Finite), the battle running.</summary>
 	void StartBattle(int stage = 0)
 	{
-		// A fresh server queue (a static that outlives a scene): no answer to an earlier test's request reaches this one.
-		typeof(WebRequestManager).GetField("mInst", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		MainManager.getInstance(); // as the menu left it: tables, settings, the server queue it ticks
 		GameDataMng.UserInfo = UserInfo.Load("Test");
 		GameDataMng.UserInfo.StageMode = stage > 0 ? StageModeType.Finite : StageModeType.Infinite;

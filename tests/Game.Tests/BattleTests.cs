@@ -10,7 +10,7 @@ public class BattleTests
 
 	public BattleTests()
 	{
-		Engine.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName()));
+		MenuGame.Fresh();
 		Scenes.Register();
 	}
 

@@ -12,7 +12,7 @@ public class DataTests
 
 	public DataTests()
 	{
-		Engine.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName()));
+		MenuGame.Fresh();
 		// Database is a singleton that outlives Engine.Reset: empty it so this start has to fill it.
 		Database db = Database.instance;
 		db.systemData = null; db.playerDB = null; db.weaponDB = null; db.skillDB = null; db.mapEventDB = null;

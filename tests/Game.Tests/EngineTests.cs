@@ -20,7 +20,7 @@ public class EngineTests
 {
 	public EngineTests()
 	{
-		Engine.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName()));
+		MenuGame.Fresh();
 		RecordingState.log.Clear();
 	}
 

@@ -15,7 +15,7 @@ public class MenuGame : IDisposable
 	readonly string shippedUrl = ServerURL.instance.Url;
 
 	/// <summary>A fresh start; with a server, the client is pointed at it (else at a closed port).</summary>
-	public MenuGame(bool withServer, string dataFolder = null)
+	public MenuGame(bool withServer = false, string dataFolder = null)
 	{
 		ResetGameStatics();
 		Engine.Reset(dataFolder ?? NewFolder());
@@ -44,6 +44,13 @@ public class MenuGame : IDisposable
 	static void Static(Type type, string field)
 	{
 		type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+	}
+
+	/// <summary>A new process's start: the game's statics cleared, the engine reset on a fresh data folder.</summary>
+	public static void Fresh()
+	{
+		ResetGameStatics();
+		Engine.Reset(NewFolder());
 	}
 
 	public static string NewFolder() { return Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName()); }

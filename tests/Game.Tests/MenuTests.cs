@@ -13,15 +13,6 @@ using Xunit;
 /// <summary>The menu after log-in: daily reward, home screen, heroes, weapons, leaderboard, lottery.</summary>
 public class MenuTests
 {
-	/// <summary>A start as a new process makes it (the statics the menu keeps for its lifetime cleared), then MenuGame.</summary>
-	static MenuGame Start(bool withServer)
-	{
-		MainMenuManager.isLoading = true;
-		typeof(LoginHistory).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		GameDataMng.UserInfo = null;
-		GameRuntimeData.currentSelectPeople = 0;
-		return new MenuGame(withServer);
-	}
 
 	/// <summary>Online log-in past the notice to the daily reward.</summary>
 	static void ToDailyReward(string account)
@@ -100,7 +91,7 @@ public class MenuTests
 	[Fact]
 	public void TheDailyRewardIsClaimedAfterLogInAndASecondClaimTheSameDayIsRefused()
 	{
-		using (Start(withServer: true))
+		using (new MenuGame(withServer: true))
 		{
 			ToDailyReward("daily");
 			LoginRewordConfig day1 = GameDataMng.GameInfo.LoginRewardConfig[1];
@@ -138,7 +129,7 @@ public class MenuTests
 	[Fact]
 	public void DraggingTheCarouselSelectsAHeroAndShowsItsNameLevelAndButton()
 	{
-		using (Start(withServer: false))
+		using (new MenuGame(withServer: false))
 		{
 			MenuGame.LogInOffline("spinner");
 			Assert.Equal(Role(0).GetNameUI(), MenuGame.Label("ButtonRoleInfor/LabelName"));
@@ -168,7 +159,7 @@ public class MenuTests
 	[Fact]
 	public void AHeroIsUnlockedForDiamondsThroughTheServerOnTheHeroScreen()
 	{
-		using (Start(withServer: true))
+		using (new MenuGame(withServer: true))
 		{
 			OnlineHome("buyer");
 			RoleInfo hero = Role(2);
@@ -193,7 +184,7 @@ public class MenuTests
 	[Fact]
 	public void TheHomeScreenShowsTheServersRanks()
 	{
-		using (Start(withServer: true))
+		using (new MenuGame(withServer: true))
 		{
 			OnlineHome("ranked");
 			Assert.True(MenuGame.Until(() => User.GetRankList().Count > 0));
@@ -209,7 +200,7 @@ public class MenuTests
 	[Fact]
 	public void TheBadgesCountClaimableMissionsAndMilestones()
 	{
-		using (Start(withServer: false))
+		using (new MenuGame(withServer: false))
 		{
 			MenuGame.LogInOffline("badges");
 			Assert.False(MenuGame.Shown("ButtonMission/LabelMessage"));
@@ -234,7 +225,7 @@ public class MenuTests
 	[Fact]
 	public void AHeroGoesUpOneLevelForGoldAndToTheMaximumForDiamonds()
 	{
-		using (Start(withServer: true))
+		using (new MenuGame(withServer: true))
 		{
 			OnlineHome("trainer");
 			RoleInfo hero = Role(0);
@@ -266,7 +257,7 @@ public class MenuTests
 	[Fact]
 	public void TheWeaponShopSellsUpgradesAndEquipsWeapons()
 	{
-		using (Start(withServer: true))
+		using (new MenuGame(withServer: true))
 		{
 			OnlineHome("gunner");
 			MenuGame.Click("ButtonShop");
@@ -312,7 +303,7 @@ public class MenuTests
 	[Fact]
 	public void TheFreeLotteryGivesAPrizeThenCountsDownTwoMinutes()
 	{
-		using (Start(withServer: false))
+		using (new MenuGame(withServer: false))
 		{
 			MenuGame.LogInOffline("lucky");
 			MenuGame.Click("ButtonShop");
@@ -337,7 +328,7 @@ public class MenuTests
 	[Fact]
 	public void ASecondSignInOnTheSameDeviceTheSameDayIsNotOffered()
 	{
-		using (Start(withServer: true))
+		using (new MenuGame(withServer: true))
 		{
 			OnlineHome("twice");
 			Assert.Equal(1, User.SignInDays);
@@ -365,7 +356,7 @@ public class MenuTests
 	[Fact]
 	public void WithoutAServerTheRanksAreBuiltLocallyWithThePlayerFirst()
 	{
-		using (Start(withServer: false))
+		using (new MenuGame(withServer: false))
 		{
 			MenuGame.LogInOffline("loner");
 			Assert.True(MenuGame.Until(() => Engine.Find("Grid/Template_Item#2") != null));
@@ -387,7 +378,7 @@ public class MenuTests
 	[Fact]
 	public void TheHeroScreensUnlockNeedsAHeroAtTheMaximumAndEnoughMoney()
 	{
-		using (Start(withServer: false))
+		using (new MenuGame(withServer: false))
 		{
 			MenuGame.LogInOffline("picky");
 			RoleInfo second = Role(1), third = Role(2);
@@ -436,7 +427,7 @@ public class MenuTests
 	[Fact]
 	public void AHeroUpgradeShortOfGoldOffersTheTopUpAndTheMaximumShortOfDiamondsToo()
 	{
-		using (Start(withServer: false))
+		using (new MenuGame(withServer: false))
 		{
 			MenuGame.LogInOffline("poor");
 			RoleInfo hero = Role(0);
@@ -461,7 +452,7 @@ public class MenuTests
 	[Fact]
 	public void TheServersErrorsToADiamondUpgradeAreHandled()
 	{
-		using (Start(withServer: false))
+		using (new MenuGame(withServer: false))
 		using (Answering server = new Answering())
 		{
 			MenuGame.LogInOffline("disputed");
@@ -506,7 +497,7 @@ public class MenuTests
 	[Fact]
 	public void AWeaponShortOfMoneyOffersTheTopUpAndALockedOneCannotBeBought()
 	{
-		using (Start(withServer: false))
+		using (new MenuGame(withServer: false))
 		{
 			MenuGame.LogInOffline("window");
 			MenuGame.Click("ButtonShop");
@@ -547,7 +538,7 @@ public class MenuTests
 	[Fact]
 	public void TheLotteryIsRefusedUntilItsTwoMinutesHavePassed()
 	{
-		using (Start(withServer: false))
+		using (new MenuGame(withServer: false))
 		{
 			MenuGame.LogInOffline("eager");
 			MenuGame.Click("ButtonShop");

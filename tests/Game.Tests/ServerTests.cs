@@ -18,8 +18,7 @@ public class ServerTests : IDisposable
 
 	public ServerTests()
 	{
-		MenuGame.ResetGameStatics();
-		Engine.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName()));
+		MenuGame.Fresh();
 		server.Start(0);
 		MainManager.getInstance();
 		ServerURL.instance.Url = Address(server.Port);

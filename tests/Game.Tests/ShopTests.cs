@@ -13,16 +13,6 @@ using Xunit;
 /// </summary>
 public class ShopTests
 {
-	/// <summary>A start as a new process makes it (the statics the menu keeps for its lifetime cleared), then MenuGame.</summary>
-	static MenuGame Start(bool withServer)
-	{
-		MainMenuManager.isLoading = true;
-		typeof(LoginHistory).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		GameDataMng.UserInfo = null;
-		GameRuntimeData.currentSelectPeople = 0;
-		AndroidJavaClass.Calls.Clear();
-		return new MenuGame(withServer);
-	}
 
 	/// <summary>Online log-in past the notice and today's reward: the home screen.</summary>
 	static void OnlineHome(string account)
@@ -152,7 +142,7 @@ public class ShopTests
 	[Fact]
 	public void TheTopUpScreenOpensOnTheTabOfTheTopBarButtonAndOfTheShortageBox()
 	{
-		using (Start(withServer: false))
+		using (new MenuGame(withServer: false))
 		{
 			OfflineHome("topup");
 			MenuGame.Click("Button - Energy");
@@ -184,7 +174,7 @@ public class ShopTests
 	[Fact]
 	public void EnergyAndGoldAreBoughtWithDiamondsThroughTheServer()
 	{
-		using (Start(withServer: true))
+		using (new MenuGame(withServer: true))
 		{
 			OnlineHome("buyer");
 			ChargeConfig energy = GameDataMng.GameInfo.ChargeConfig[7], gold = GameDataMng.GameInfo.ChargeConfig[1];
@@ -211,7 +201,7 @@ public class ShopTests
 	[Fact]
 	public void DiamondsBoughtForMoneyArriveWhenTheServerConfirmsThePaidOrderOnARetry()
 	{
-		using (MenuGame game = Start(withServer: true))
+		using (MenuGame game = new MenuGame(withServer: true))
 		{
 			RequestLog log = new RequestLog();
 			game.Server.Log = log;
@@ -252,7 +242,7 @@ public class ShopTests
 	[Fact]
 	public void AFinishedDailyMissionsRewardIsClaimedThroughTheServer()
 	{
-		using (Start(withServer: true))
+		using (new MenuGame(withServer: true))
 		{
 			OnlineHome("missions");
 			MissionInfo mission = Mission(1);
@@ -275,7 +265,7 @@ public class ShopTests
 	[Fact]
 	public void AReachedMilestonesRewardIsClaimed()
 	{
-		using (Start(withServer: false))
+		using (new MenuGame(withServer: false))
 		{
 			OfflineHome("miles");
 			MilestoneConfig first = Database.instance.milestoneConfigDB.GetMilestoneConfig(0);
@@ -298,7 +288,7 @@ public class ShopTests
 	[Fact]
 	public void AStagesPopupShowsItsGoalsRewardsTriesAndEnergyAndSellsABomb()
 	{
-		using (Start(withServer: false))
+		using (new MenuGame(withServer: false))
 		{
 			OfflineHome("stages");
 			OpenStage(1);
@@ -328,7 +318,7 @@ public class ShopTests
 	[Fact]
 	public void ACampaignBattleStartsFromTheStagePopupTakingATryAndEnergy()
 	{
-		using (Start(withServer: false))
+		using (new MenuGame(withServer: false))
 		{
 			OfflineHome("campaign");
 			int energy = User.Energy;
@@ -347,7 +337,7 @@ public class ShopTests
 	[Fact]
 	public void AnEndlessRunStartsAfterBuyingAConsumableForGold()
 	{
-		using (Start(withServer: false))
+		using (new MenuGame(withServer: false))
 		{
 			OfflineHome("endless");
 			int energy = User.Energy, gold = User.Gold;
@@ -373,7 +363,7 @@ public class ShopTests
 	[Fact]
 	public void TheSettingsSaveSensitivityMusicAndSoundAndShowThePlayersId()
 	{
-		using (Start(withServer: true))
+		using (new MenuGame(withServer: true))
 		{
 			AudioSource music = MainMenuManager.instance.GetComponent<AudioSource>();
 			music.clip = Resources.Load<AudioClip>("Audios/MainMenu");   // the scene's looping music
@@ -413,7 +403,7 @@ public class ShopTests
 	[Fact]
 	public void LogOffSavesAndGoesToTheAccountScreenAndTheHomeExitGoesThereWithoutSaving()
 	{
-		using (Start(withServer: false))
+		using (new MenuGame(withServer: false))
 		{
 			OfflineHome("leaver");
 			MenuGame.Click("ButtonEndless");
@@ -445,7 +435,7 @@ public class ShopTests
 	[Fact]
 	public void TheMenusTutorialStepsPointAtTheEndlessRunTheFirstItemAndTheStart()
 	{
-		using (Start(withServer: false))
+		using (new MenuGame(withServer: false))
 		{
 			OfflineHome("newbie");
 			GameObject arrow = MenuGame.Ui("GuideArrow(Clone)");
@@ -480,7 +470,7 @@ public class ShopTests
 	[Fact]
 	public void EachTopUpTabListsTheChargeRowsOfItsProductWithTheirPrice()
 	{
-		using (Start(withServer: false))
+		using (new MenuGame(withServer: false))
 		{
 			OfflineHome("tabs");
 			foreach ((string button, int product) in new[] { ("Button - BuyExperience", 3), ("Button - BuyGolden", 1), ("Button - BuyDiamond", 2) })
@@ -506,7 +496,7 @@ public class ShopTests
 	[Fact]
 	public void AnUnpaidPaymentAddsNoDiamondsAndConfirmsNoOrder()
 	{
-		using (MenuGame game = Start(withServer: true))
+		using (MenuGame game = new MenuGame(withServer: true))
 		{
 			RequestLog log = new RequestLog();
 			game.Server.Log = log;
@@ -533,7 +523,7 @@ public class ShopTests
 	[Fact]
 	public void EnergyAndGoldShortOfDiamondsAreRefusedBeforeTheServer()
 	{
-		using (MenuGame game = Start(withServer: true))
+		using (MenuGame game = new MenuGame(withServer: true))
 		{
 			RequestLog log = new RequestLog();
 			game.Server.Log = log;
@@ -560,7 +550,7 @@ public class ShopTests
 	[Fact]
 	public void AMissionRewardTakenTodayAlreadyShowsTheCodesMessage()
 	{
-		using (Start(withServer: true))
+		using (new MenuGame(withServer: true))
 		{
 			OnlineHome("twice");
 			MissionInfo mission = Mission(1);
@@ -585,7 +575,7 @@ public class ShopTests
 	[Fact]
 	public void MilestonesAreClaimedOnceAndInOrder()
 	{
-		using (Start(withServer: false))
+		using (new MenuGame(withServer: false))
 		{
 			OfflineHome("order");
 			User.Mileages = Database.instance.milestoneConfigDB.GetMilestoneConfig(1).condition1;
@@ -612,7 +602,7 @@ public class ShopTests
 	[Fact]
 	public void AStageHasFiveTriesADayAndNoneLeftRefusesTheFightWithoutTakingEnergy()
 	{
-		using (Start(withServer: false))
+		using (new MenuGame(withServer: false))
 		{
 			OfflineHome("tries");
 			StageMissionInfo stage = User.GetStageMissionInfo(1);
@@ -643,7 +633,7 @@ public class ShopTests
 	[Fact]
 	public void ABossStageNeedsFiveEnergyAndTakesSixAndNoEnergyRefusesAnEndlessRun()
 	{
-		using (Start(withServer: false))
+		using (new MenuGame(withServer: false))
 		{
 			OfflineHome("boss");
 			Assert.True(GameDataMng.GameInfo.StageMissionConfigs[5].stageMission[0].time > 0);   // a timed boss goal
@@ -680,7 +670,7 @@ public class ShopTests
 	[Fact]
 	public void ItemCapsAndShortGoldStopTheBombAndConsumableBuys()
 	{
-		using (Start(withServer: false))
+		using (new MenuGame(withServer: false))
 		{
 			OfflineHome("caps");
 			int gold = User.Gold;

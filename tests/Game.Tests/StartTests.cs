@@ -1,23 +1,11 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 /// <summary>The start: the menu scene up to the home screen.</summary>
 public class StartTests
 {
-	/// <summary>
-	/// A start as a new process makes it: the statics the menu keeps for the process's lifetime are cleared (the
-	/// logo flag that the home screen clears, the login history read once, the logged-in user), then MenuGame.
-	/// </summary>
-	static MenuGame Start(bool withServer = false, string dataFolder = null)
-	{
-		MainMenuManager.isLoading = true;
-		typeof(LoginHistory).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		GameDataMng.UserInfo = null;
-		return new MenuGame(withServer, dataFolder);
-	}
 
 	static string AccountFile(string account) { return GameSaveLoadMng.getSavePath(Utility.GetAccountPath(account)); }
 
@@ -28,7 +16,7 @@ public class StartTests
 	[Fact]
 	public void TheLogoShowsForThreeSecondsThenTheAccountScreen()
 	{
-		using (Start())
+		using (new MenuGame())
 		{
 			Assert.NotNull(Engine.Find("MainManager").GetComponent<OnAndroidBack>());
 			Assert.NotNull(Engine.Find("Store").GetComponent<UucunStoreHelper>());
@@ -46,7 +34,7 @@ public class StartTests
 	[Fact]
 	public void ANewNameMakesTheAccountFromTheTablesAndLogsInOnlineToTheNoticeAndHome()
 	{
-		using (MenuGame game = Start(withServer: true))
+		using (MenuGame game = new MenuGame(withServer: true))
 		{
 			MenuGame.LogIn("newcomer");
 			Assert.False(File.Exists(AccountFile("newcomer")));
@@ -69,7 +57,7 @@ public class StartTests
 	[Fact]
 	public void AKnownNameLoadsItsSave()
 	{
-		using (Start())
+		using (new MenuGame())
 		{
 			UserInfo saved = new UserInfo("veteran");
 			saved.Gold = 4321;
@@ -84,7 +72,7 @@ public class StartTests
 	[Fact]
 	public void WithNoServerTheBoxOffersRetryAndOfflinePlayGoesHome()
 	{
-		using (Start())
+		using (new MenuGame())
 		{
 			MenuGame.LogIn("tester");
 			Assert.True(MenuGame.Until(() => MenuGame.Shown("Panel - Confirm")));
@@ -106,7 +94,7 @@ public class StartTests
 	[Fact]
 	public void AnEmptyNameIsRefused()
 	{
-		using (Start())
+		using (new MenuGame())
 		{
 			MenuGame.LogIn("");
 			Assert.True(MenuGame.Shown("Panel - Confirm"));
@@ -123,7 +111,7 @@ public class StartTests
 	[Fact]
 	public void TheDiceRollsANicknameOnePartFromEachRow()
 	{
-		using (Start())
+		using (new MenuGame())
 		{
 			Engine.Seconds(3.5f);
 			MenuGame.Click("btnDice");
@@ -141,12 +129,12 @@ public class StartTests
 	{
 		string folder = MenuGame.NewFolder();
 		foreach (string account in new[] { "first", "second" })
-			using (Start(dataFolder: folder))
+			using (new MenuGame(dataFolder: folder))
 			{
 				MenuGame.LogInOffline(account);
 				Engine.ApplicationQuit();
 			}
-		using (Start(dataFolder: folder))
+		using (new MenuGame(dataFolder: folder))
 		{
 			Engine.Seconds(3.5f);
 			Assert.Equal("second", MenuGame.Ui("InputAccount").GetComponent<UIInput>().value);
@@ -166,7 +154,7 @@ public class StartTests
 	[Fact]
 	public void TheTopBarShowsEnergyWithItsCountdownGoldAndDiamonds()
 	{
-		using (Start())
+		using (new MenuGame())
 		{
 			MenuGame.LogInOffline("tester");
 			UserInfo user = GameDataMng.UserInfo;
@@ -186,7 +174,7 @@ public class StartTests
 	[Fact]
 	public void PauseAndQuitSaveWhatChanged()
 	{
-		using (Start())
+		using (new MenuGame())
 		{
 			MenuGame.LogInOffline("saver");
 			Assert.False(File.Exists(AccountFile("saver")));
@@ -206,7 +194,7 @@ public class StartTests
 	[Fact]
 	public void TheBackKeyGoesToTheActivity()
 	{
-		using (Start())
+		using (new MenuGame())
 		{
 			Engine.Seconds(3.5f);
 			Input.SetKeyUp(KeyCode.Escape);
