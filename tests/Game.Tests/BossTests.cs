@@ -1,0 +1,288 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The bosses of issue 9 job 7 in the battle scene "ShootLevel_2_1" on boss stage 5: the tank, the helicopter and the
+/// cavalry enter, fire their ports' bullets at the player, take damage on the boss bar (the cavalry on its own hp bar), die
+/// and drop their drops; then the rules: the boss segment brings a boss, the frenzy at AngryTime, the ports' intervals.
+/// </summary>
+public class BossTests
+{
+	PlayerShoot player;
+
+	public BossTests()
+	{
+		MenuGame.Fresh();
+		Scenes.Register();
+	}
+
+	/// <summary>A test user with the tutorial done on campaign stage `stage` (StageModeType.Finite, the map loaded the way
+	/// StatePrepare does), the battle running.</summary>
+	void StartBattle(int stage = 5)
+	{
+		MainManager.getInstance();
+		GameDataMng.UserInfo = UserInfo.Load("Test");
+		GameDataMng.UserInfo.StageMode = StageModeType.Finite;
+		GameRuntimeData.currentHaveMessage = false; // statics of the game that outlive a scene
+		GameRuntimeData.currentEncounterBoss = false;
+		GameScore.vehicleArmor = 0;
+		GameDataMng.UserInfo.AddWeapon(WeaponInfo.Create(0));
+		GameDataMng.UserInfo.MainWeapon = 0;
+		GuideManager.Share.Reset();
+		var finish = typeof(GuideManager).GetMethod("FinishGuide", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		for (var t = GuideManager.GuideType.FirstBattlePrepareFight; t <= GuideManager.GuideType.FirstBattleAmmo; t++)
+			if (GuideManager.Share.CheckGuide(t)) finish.Invoke(GuideManager.Share, new object[] { (int)t });
+		GameRuntimeData.SetMission("Fight", 1);
+		GameDataMng.UserInfo.StageIdSelected = stage;
+		MapManager.Share.SetStageId(stage);
+		MapManager.Share.SetStageFinite(true);
+		MapManager.Share.SetMapNumber(GameDataMng.GameInfo.StageFiniteConfigs[stage].stageMax);
+		MapManager.Share.LoadMap();
+		Engine.LoadScene("ShootLevel_2_1");
+		for (int i = 0; i < 300 && !Running; i++) Engine.Frame();
+		Assert.True(Running, string.Join("\n", Debug.Exceptions));
+		player = PlayerShoot.instance;
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	static bool Running { get { return ShootManager.instance != null && ShootManager.instance.gameStatus == ShootStatus.Running; } }
+	static GameObject Ui(string path) { return Engine.Find(path); }
+	static bool Shown(string path) { GameObject go = Engine.Find(path); return go != null && go.activeInHierarchy; }
+	static float Bar() { return Ui("SliderBoss").GetComponent<UISlider>().value; }
+	static void Until(System.Func<bool> done, int frames, string what = "")
+	{
+		for (int i = 0; i < frames && !done(); i++) Frame();
+		Assert.True(done(), what + string.Join("\n", Debug.Exceptions));
+	}
+	static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
+
+	/// <summary>One frame, after which what the map spawned (under its segments' groups) is cleared, bosses apart, so only
+	/// the boss meets the player.</summary>
+	static void Frame()
+	{
+		Engine.Frame();
+		foreach (MapScript map in Object.FindObjectsOfType<MapScript>())
+			foreach (Transform group in new[] { map.m_barrierGroup, map.m_neutralGroup })
+				foreach (Transform t in group) if (!t.name.Contains("Boss")) Object.Destroy(t.gameObject);
+	}
+
+	/// <summary>A boss from the Barrier table placed `distance` ahead on the current segment the way MapScript places a
+	/// barrier (its data, the segment and the length along it).</summary>
+	BossBase SpawnBoss(string id, float distance)
+	{
+		BarrierData data = Database.instance.barrierDB.getBarrierData(id);
+		MapScript map = MapLoop.instance.GetCurrentMapScript();
+		GameObject go = (GameObject)Object.Instantiate(Resources.Load<GameObject>(data.prefab), player.transform.position + player.transform.forward * distance, player.transform.rotation);
+		BossBase boss = go.GetComponent<BossBase>();
+		boss.barrierData = data;
+		boss.bezierScript = map;
+		boss.bezierLength = MapLoop.instance.curMapLength + distance;
+		return boss;
+	}
+
+	/// <summary>The boss bullets of one class (BulletStraight, BulletVirtical, BulletAimed) in flight.</summary>
+	static List<MonoBehaviour> Bullets(string kind)
+	{
+		return Object.FindObjectsOfType<MonoBehaviour>().Where(m => m.GetType().Name == kind).ToList();
+	}
+
+	static int Drops(string id)
+	{
+		DropData data = Database.instance.dropDB.getDropData(id);
+		return Object.FindObjectsOfType<Drop>().Count(d => d.dropData == data);
+	}
+
+	/// <summary>Runs until the entry is over (the boss can be hurt) and gives the time it was.</summary>
+	static float Entered(BossBase boss)
+	{
+		Health health = boss.GetComponent<Health>();
+		Until(() => health.HealthValue > 0 && !health.invincible, 600, "the entry ");
+		return Time.time;
+	}
+
+	static float HpLost(float damage) { return GameRuntimeData.CalculateHpMinus(damage); }
+
+	// ---- the bosses, through the battle scene ----
+
+	[Fact]
+	public void TheTankDrivesInFiresItsGunAtThePlayerFallsOnTheBossBarAndDiesInExplosionsLeavingItsGemShower()
+	{
+		StartBattle();
+		float speed = GameDataMng.BattleInfo.Speed;
+		BossBase boss = SpawnBoss("BR_BossTank", 20);
+		Health health = boss.GetComponent<Health>();
+		Frames(2);
+		Assert.True(Shown("HintBoss"));
+		Assert.True(Shown("SliderBoss"));
+		Assert.Equal(1f, Bar());
+		Assert.Equal(speed / 2, GameDataMng.BattleInfo.Speed); // the player slows for the fight
+		health.OnDamage(100f, false);
+		Assert.Equal(1500f, health.HealthValue); // invincible while it drives in
+		Entered(boss);
+		Assert.Equal(boss.barrierData.displayDistance, boss.transform.position.z - player.transform.position.z, 0);
+
+		float hp = GameScore.hp;
+		Until(() => Bullets("BulletStraight").Count > 0, 200, "the gun's bullet ");
+		Until(() => GameScore.hp < hp, 120, "the bullet hits ");
+		Assert.Equal(hp - HpLost(10), GameScore.hp, 2); // Bullet 1: 10
+
+		health.OnDamage(750f, false);
+		Assert.Equal(0.5f, Bar(), 3);
+		health.OnDamage(750f, false);
+		Assert.False(Shown("HintBoss"));
+		Frames(15);
+		Assert.Equal(3, Object.FindObjectsOfType<Transform>().Count(t => t.name == "Explode(Clone)"));
+		Until(() => boss == null, 60, "gone after a second ");
+		Assert.Equal(new[] { 1, 26, 16, 5, 5 }, new[] { "DP_SK_Magnet", "DP_Emerald", "DP_Sapphire", "DP_Topaz", "DP_Ruby" }.Select(Drops));
+		Assert.False(Shown("SliderBoss"));
+		Assert.Equal(speed, GameDataMng.BattleInfo.Speed);
+		Assert.Equal(new[] { 1, 0 }, MissionManager.Share.GetMissionNumber()); // 击败Boss, 消灭15个敌人 (not a boss)
+		Assert.True(Shown("Panel - Success"));
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void TheHelicopterFliesInLobsShellsOntoTheLanesOneOfWhichHitsTheBossBarFallsAndItsWreckLeavesItsGemShower()
+	{
+		StartBattle();
+		BossBase boss = SpawnBoss("BR_BossHelicopter", 15);
+		Health health = boss.GetComponent<Health>();
+		Entered(boss);
+		Assert.True(Shown("SliderBoss"));
+
+		// Port 3 on Slot1..3: a shell per port, each on its own lane; the player's lane takes Bullet 2's 15.
+		float[] lanes = { -3.7f, -1.75f, 0f, 1.75f, 3.7f };
+		var losses = new List<float>();
+		var landed = new HashSet<MonoBehaviour>();
+		for (int i = 0; i < 900 && !losses.Any(l => Mathf.Abs(l - HpLost(15)) < 0.01f); i++)
+		{
+			float hp = GameScore.hp;
+			Frame();
+			if (GameScore.hp < hp) losses.Add(hp - GameScore.hp);
+			foreach (MonoBehaviour shell in Bullets("BulletAimed"))
+				if (shell.transform.position.y < player.transform.position.y + 0.2f && landed.Add(shell))
+					Assert.Contains(lanes, x => Mathf.Abs(shell.transform.position.x - MapLoop.instance.vpPosition.x - x) < 0.2f);
+		}
+		Assert.Contains(losses, l => Mathf.Abs(l - HpLost(15)) < 0.01f);
+		Assert.NotEmpty(landed);
+
+		health.OnDamage(300f, false);
+		Assert.Equal(0.75f, Bar(), 3);
+		health.OnDamage(900f, false);
+		Until(() => boss == null, 30, "the wreck goes ");
+		Assert.Equal(new[] { 1, 26, 16, 5, 5 }, new[] { "DP_SK_Magnet", "DP_Emerald", "DP_Sapphire", "DP_Topaz", "DP_Ruby" }.Select(Drops));
+		Assert.False(Shown("SliderBoss"));
+		Assert.False(GameRuntimeData.currentEncounterBoss);
+		Assert.True(Shown("Panel - Success"));
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void TheCavalryRidesInWithoutTheBossBarShootsThePlayerFallsOnItsOwnHpBarAndDropsOneDropUncounted()
+	{
+		StartBattle();
+		BossBase boss = SpawnBoss("BR_BossCavalry", 14);
+		Health health = boss.GetComponent<Health>();
+		Frames(2);
+		Assert.False(Shown("HintBoss"));
+		Assert.False(Shown("SliderBoss"));
+		Assert.False(GameRuntimeData.currentEncounterBoss);
+		Entered(boss);
+		Frame();
+		UISlider bar = Ui("EnemyHpBars").GetComponentInChildren<UISlider>();
+		Assert.True(bar.foregroundWidget.enabled);
+		Assert.Equal(1f, bar.value);
+
+		float hp = GameScore.hp;
+		Until(() => GameScore.hp < hp, 300, "the rider's shot ");
+		Assert.Equal(hp - HpLost(10), GameScore.hp, 2);
+
+		health.OnDamage(400f, false);
+		Frame();
+		Assert.Equal(0.5f, bar.value, 3);
+		Assert.False(Shown("SliderBoss"));
+		Vector3 at = boss.transform.position;
+		health.OnDamage(400f, false);
+		Until(() => boss == null, 30, "gone ");
+		Drop drop = Object.FindObjectsOfType<Drop>().Single();
+		Assert.Contains(drop.dropData.name, new[] { "DP_Ruby", "DP_SK_Magnet" }); // BR_BossCavalry drops
+		Assert.Equal(at, drop.transform.position);
+		Assert.Equal(new[] { 0, 0 }, MissionManager.Share.GetMissionNumber()); // neither 击败Boss nor 消灭15个敌人
+		Assert.False(Shown("Panel - Success"));
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	// ---- the rules ----
+
+	[Fact]
+	public void TheBossSegmentOfABossStageBringsOneOfTheThreeBossesWithTheEnemyRowItsConfigIdNames()
+	{
+		StartBattle(5); // Map_Town, Map_Desert, Map_Boss, Map_End
+		BossBase boss = null;
+		Until(() => (boss = Object.FindObjectOfType<BossBase>()) != null && boss.bossInfo != null, 1500, "the boss ");
+		Assert.Equal("Map_Boss(Clone)", boss.transform.parent.parent.name);
+		Assert.Equal(boss.barrierData.config_id, boss.bossInfo.ID);
+		Assert.Equal(boss.bossInfo.model + "(Clone)", boss.name); // Enemy.model names the boss prefab
+		Health health = boss.GetComponent<Health>();
+		Until(() => health.invincible, 1500, "the encounter "); // within its displayDistance: it enters
+		Assert.Equal(boss.name != "BossCavalry(Clone)", Shown("SliderBoss"));
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void AtAngryTimeTheFrenzyWarningEndsEveryBombPortFiresTheBarFlashesAndTheTimelineStartsAgain()
+	{
+		StartBattle();
+		BossBase boss = SpawnBoss("BR_BossTank", 20);
+		float angry = GameDataMng.GameInfo.BossesConfig[boss.barrierData.config_id].AngryTime; // Enemy 1: 20 s
+		float t0 = Entered(boss);
+		Until(() => Shown("BossFrenzy"), 1500, "the warning ");
+		Assert.Equal(angry - 1, Time.time - t0, 1);
+		var before = new HashSet<MonoBehaviour>(Bullets("BulletVirtical"));
+		Until(() => !Shown("BossFrenzy"), 120, "the frenzy ");
+		Assert.Equal(angry, Time.time - t0, 1);
+		Assert.True(Ui("SliderBoss").GetComponent<TweenColor>().enabled);
+		Frame();
+		Assert.Equal(3, Bullets("BulletVirtical").Count(b => !before.Contains(b))); // port 2 (type 2) on Slot1..3
+		float t1 = Time.time;
+		var straight = new HashSet<MonoBehaviour>(Bullets("BulletStraight")); // the volley before still flying
+		Until(() => Bullets("BulletStraight").Any(b => !straight.Contains(b)), 200, "the gun again ");
+		Assert.Equal(2f, Time.time - t1, 1); // AtkTimeLine 2~1 from the start
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void APortFiresEveryIntervalForItsDurationAtItsTimeAndAFanPortFiresArryCntBulletsAcrossItsRange()
+	{
+		StartBattle();
+		BossBase boss = SpawnBoss("BR_BossTank", 20); // AtkTimeLine 2~1;5~2;8~4
+		var gun = GameDataMng.GameInfo.PortsConfig[1];   // type 1: 0.5 s for 2 s
+		var fan = GameDataMng.GameInfo.PortsConfig[4];   // type 4: 5 bullets over 40°, every 1 s for 2 s
+		float t0 = Entered(boss);
+		var seen = new HashSet<MonoBehaviour>();
+		var shots = new List<KeyValuePair<float, List<MonoBehaviour>>>();
+		while (Time.time - t0 < 10.5f)
+		{
+			Frame();
+			var fresh = Bullets("BulletStraight").Where(seen.Add).ToList();
+			if (fresh.Count > 0) shots.Add(new KeyValuePair<float, List<MonoBehaviour>>(Time.time - t0, fresh));
+		}
+		var gunShots = shots.Where(s => s.Key < 6).ToList();
+		Assert.Equal(gun.repeat, gunShots.Count); // (int)(2/0.5) = 4
+		Assert.Equal(2f, gunShots[0].Key, 1);
+		for (int i = 1; i < gunShots.Count; i++)
+			Assert.InRange(gunShots[i].Key - gunShots[i - 1].Key, gun.interval, gun.interval + 2 / 60f);
+		Assert.All(gunShots, s => Assert.Single(s.Value));
+
+		var fanShots = shots.Where(s => s.Key > 6 && s.Key < 10).ToList();
+		Assert.Equal(fan.repeat, fanShots.Count); // (int)(2/1) = 2
+		Assert.Equal(8f, fanShots[0].Key, 1);
+		Assert.All(fanShots, s => Assert.Equal(fan.arryCnt, s.Value.Count));
+		var angles = fanShots[0].Value.Select(b => ((Vector3)b.GetType().GetField("orgRotate").GetValue(b)).y).OrderBy(a => a).ToArray();
+		Assert.Equal(-fan.range / 2, angles.First(), 3);
+		Assert.Equal(fan.range / 2, angles.Last(), 3);
+		Assert.Empty(Debug.Exceptions);
+	}
+}
