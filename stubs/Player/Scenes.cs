@@ -22,6 +22,9 @@ public static class Scenes
 			MapLoop loop = new GameObject("MapLoop").AddComponent<MapLoop>();
 			loop.m_spawnLength = 5f;
 			loop.m_groundLayer = 1 << 11;
+			// The endless run's map count (StatePrepare: SetMapNumber(39)): the mail mission draws from the first three
+			// missions over the first two thirds of it.
+			loop.mapNumber = 39;
 			GameObject lines = new GameObject("SpeedLine");
 			SpeedLine speedLine = lines.AddComponent<SpeedLine>();
 			speedLine.lineLength = 20f;
