@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static BattleGame;
 
 /// <summary>The end of an endless run in "ShootLevel_2_1": the revive offer, the results with their reward cards,
 /// and the developer tuning panel; with the stand-in server where the job goes to it.</summary>
@@ -29,51 +30,16 @@ public class BattleEndTests : IDisposable
 	/// <summary>The client pointed at the stand-in server, or at a closed port (no network).</summary>
 	void Online(bool on) { ServerURL.instance.Url = "http://127.0.0.1:" + (on ? server.Port : 9) + "/"; }
 
-	/// <summary>An endless run started the way StatePrepare starts it, the tutorial done (as BattleTests does).</summary>
-	static void StartBattle()
-	{
-		GameDataMng.UserInfo = UserInfo.Load("Test");
-		GameDataMng.UserInfo.StageMode = StageModeType.Infinite;
-		GameRuntimeData.currentHaveMessage = false;
-		GameRuntimeData.currentEncounterBoss = false;
-		GameScore.vehicleArmor = 0f;
-		GuideManager.Share.Reset();
-		var finish = typeof(GuideManager).GetMethod("FinishGuide", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-		for (var t = GuideManager.GuideType.FirstBattlePrepareFight; t <= GuideManager.GuideType.FirstBattleAmmo; t++)
-			if (GuideManager.Share.CheckGuide(t)) finish.Invoke(GuideManager.Share, new object[] { (int)t });
-		GameRuntimeData.SetMission("Fight", 1);
-		MapManager.Share.SetStageFinite(false);
-		MapManager.Share.SetMapNumber(39);
-		MapManager.Share.LoadMap();
-		Engine.LoadScene("ShootLevel_2_1");
-		Until(() => Running, 300);
-		Assert.Empty(Debug.Exceptions);
-	}
-
-	static void ClearSpawns()
-	{
-		foreach (Barrier b in UnityEngine.Object.FindObjectsOfType<Barrier>()) UnityEngine.Object.Destroy(b.gameObject);
-		foreach (Drop d in UnityEngine.Object.FindObjectsOfType<Drop>()) UnityEngine.Object.Destroy(d.gameObject);
-		Engine.Frame();
-	}
-
-	static bool Running { get { return ShootManager.instance != null && ShootManager.instance.gameStatus == ShootStatus.Running; } }
-	static void Until(Func<bool> done, int frames)
-	{
-		for (int i = 0; i < frames && !done(); i++) Engine.Frame();
-		Assert.True(done());
-	}
-	static void Click(string path) { Assert.True(NGUIHost.Click(MenuGame.Ui(path)), path); Engine.Frame(); }
-	static string Label(string path) { return MenuGame.Label(path); }
-
 	/// <summary>A killing hit, then frames until the dead panel (or the results) shows.</summary>
 	static void Die()
 	{
 		for (int i = 0; i < 5 && GameScore.hp >= 1f; i++)
 		{
 			ClearSpawns();
+			Engine.Frame();
 			Engine.Seconds(Database.instance.systemData.hitInvulTime + 0.1f); // past the window of a hit by the map's enemies
 			ClearSpawns();
+			Engine.Frame();
 			PlayerShoot.instance.SendMessage("OnDamage", 1000f);
 		}
 		Until(() => ShootManager.instance.gameStatus == ShootStatus.Dead, 120);
@@ -87,18 +53,18 @@ public class BattleEndTests : IDisposable
 		StartBattle();
 		Die();
 		Assert.True(MenuGame.Shown("PanelDead"));
-		Assert.Equal("x10复活", Label("PanelDead/ButtonRevive/Label"));
-		Assert.Equal("本局剩余3次复活机会\n是否复活？", Label("PanelDead/LabelHit"));
+		Assert.Equal("x10复活", MenuGame.Label("PanelDead/ButtonRevive/Label"));
+		Assert.Equal("本局剩余3次复活机会\n是否复活？", MenuGame.Label("PanelDead/LabelHit"));
 
-		Click("PanelDead/ButtonRevive");
+		MenuGame.Click("PanelDead/ButtonRevive");
 		Assert.True(MenuGame.Until(() => MenuGame.Shown("Panel - Confirm")));
-		Assert.Equal("您的网络未连接，无法复活", Label("Panel - Confirm/Label - Confirm"));
+		Assert.Equal("您的网络未连接，无法复活", MenuGame.Label("Panel - Confirm/Label - Confirm"));
 		Online(true);
-		Click("Panel - Confirm/Button - Confirm"); // 重试
+		MenuGame.Click("Panel - Confirm/Button - Confirm"); // 重试
 		Assert.True(MenuGame.Until(() => !MenuGame.Shown("PanelDead")));
 		Assert.Equal(40, GameDataMng.UserInfo.Diamond);
 		Assert.Equal(2, GameDataMng.BattleInfo.ReviveTime);
-		Assert.Equal("x20复活", Label("PanelDead/ButtonRevive/Label"));
+		Assert.Equal("x20复活", MenuGame.Label("PanelDead/ButtonRevive/Label"));
 		Assert.Equal(GameScore.maxHp, GameScore.hp);
 		Until(() => Running && PlayerShoot.instance.status == PlayerShoot.PlayerStatus.Running, 300);
 		float mileage = GameScore.mileage;
@@ -121,22 +87,22 @@ public class BattleEndTests : IDisposable
 		Assert.True(GameScore.mileage > 0);
 		Assert.Equal(100000, GameDataMng.UserInfo.Mileages);
 		Assert.Equal(gold + GameScore.totalGolden, GameDataMng.UserInfo.Gold);
-		Assert.Equal(GameScore.totalGolden.ToString(), Label("PanelFinal/LabelGolden"));
-		Until(() => Label("PanelFinal/Label - Mileage") == GameScore.totalScore.ToString("D6"), 300);
+		Assert.Equal(GameScore.totalGolden.ToString(), MenuGame.Label("PanelFinal/LabelGolden"));
+		Until(() => MenuGame.Label("PanelFinal/Label - Mileage") == GameScore.totalScore.ToString("D6"), 300);
 
 		UserInfo user = GameDataMng.UserInfo;
 		int before = user.Gold // reward ids 10, 13, 14 go into bag items 1, 4, 5
 			 + user.Diamond + user.Energy + user.GetItemNum(1) + user.GetItemNum(4) + user.GetItemNum(5);
-		Click("GiftGroup2/Button");
+		MenuGame.Click("GiftGroup2/Button");
 		Assert.True(MenuGame.Until(() => MenuGame.Shown("PanelFinal/Button - Restart")));
-		int won = int.Parse(Label("GiftGroup2/number"));
+		int won = int.Parse(MenuGame.Label("GiftGroup2/number"));
 		Assert.Equal(before + won, user.Gold + user.Diamond + user.Energy + user.GetItemNum(1) + user.GetItemNum(4) + user.GetItemNum(5));
 		Assert.True(MenuGame.Shown("PanelFinal/Button - MainMenu"));
 		Assert.False(MenuGame.Shown("PanelFinal/Button - GetAll"));
 
 		ShootManager old = ShootManager.instance;
 		energy = user.Energy;
-		Click("PanelFinal/Button - Restart");
+		MenuGame.Click("PanelFinal/Button - Restart");
 		Assert.Equal(energy - 1, user.Energy);
 		Until(() => ShootManager.instance != old && Running, 600);
 		Assert.Empty(Debug.Exceptions);
@@ -147,11 +113,11 @@ public class BattleEndTests : IDisposable
 	{
 		StartBattle();
 		float speed = GameDataMng.BattleInfo.Speed;
-		Assert.Equal(speed.ToString(), Label("TestFunction/LabelRate"));
-		Click("TestFunction/ButtonPlus");
-		Click("TestFunction/ButtonPlus");
-		Assert.Equal((speed + 2).ToString(), Label("TestFunction/LabelRate"));
-		Click("TestFunction/ButtonDo");
+		Assert.Equal(speed.ToString(), MenuGame.Label("TestFunction/LabelRate"));
+		MenuGame.Click("TestFunction/ButtonPlus");
+		MenuGame.Click("TestFunction/ButtonPlus");
+		Assert.Equal((speed + 2).ToString(), MenuGame.Label("TestFunction/LabelRate"));
+		MenuGame.Click("TestFunction/ButtonDo");
 		Assert.Equal(speed + 2, GameDataMng.BattleInfo.Speed);
 		Engine.Seconds(3.1f);
 		Assert.Equal(speed, GameDataMng.BattleInfo.Speed);
@@ -160,9 +126,9 @@ public class BattleEndTests : IDisposable
 		float damage = weapon.damage;
 		Assert.True(NGUIHost.Drag(MenuGame.Ui("Scroll View"), new Vector2(-400, 0))); // two pages on
 		Engine.Frame();
-		Assert.Equal(damage.ToString(), Label("TestFunction2/LabelRate"));
-		Click("TestFunction2/ButtonMinus");
-		Click("TestFunction2/ButtonDo");
+		Assert.Equal(damage.ToString(), MenuGame.Label("TestFunction2/LabelRate"));
+		MenuGame.Click("TestFunction2/ButtonMinus");
+		MenuGame.Click("TestFunction2/ButtonDo");
 		Assert.Equal(damage - 1, weapon.damage);
 		Engine.Seconds(3.1f);
 		Assert.Equal(damage, weapon.damage);
@@ -183,9 +149,9 @@ public class BattleEndTests : IDisposable
 		NGUIHost.Click(MenuGame.Ui("PanelDead/ButtonRevive"));
 		GameDataMng.UserInfo.UseDiamond(45); // spent elsewhere before the request goes out: 5 left
 		Assert.True(MenuGame.Until(() => MenuGame.Shown("Panel - Confirm")));
-		Assert.Equal("钻石不足", Label("Panel - Confirm/Label - Confirm"));
+		Assert.Equal("钻石不足", MenuGame.Label("Panel - Confirm/Label - Confirm"));
 		Assert.Equal(3, GameDataMng.BattleInfo.ReviveTime);
-		Click("Panel - Confirm/Button - Confirm");
+		MenuGame.Click("Panel - Confirm/Button - Confirm");
 		Assert.True(MenuGame.Shown("PanelFinal"));
 		Assert.False(MenuGame.Shown("PanelDead"));
 		Assert.Empty(Debug.Exceptions);
@@ -214,10 +180,10 @@ public class BattleEndTests : IDisposable
 		Engine.Frame();
 		UserInfo user = GameDataMng.UserInfo;
 		int diamond = user.Diamond;
-		Click("PanelFinal/Button - GetAll");
+		MenuGame.Click("PanelFinal/Button - GetAll");
 		Assert.True(MenuGame.Until(() => MenuGame.Shown("PanelFinal/Button - MainMenu")));
 		Assert.True(user.Diamond >= diamond - 10 && user.Diamond <= diamond - 10 + 5 * 3);
-		Click("PanelFinal/Button - MainMenu");
+		MenuGame.Click("PanelFinal/Button - MainMenu");
 		Until(() => Application.loadedLevelName == "MainMenu", 600);
 		Assert.Empty(Debug.Exceptions);
 	}

@@ -2,11 +2,12 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static BattleGame;
 
 /// <summary>The battle scene "ShootLevel_2_1", reached the way StatePrepare starts an endless run, and the rules its jobs rest on.</summary>
 public class BattleTests
 {
-	PlayerShoot player;
+	static PlayerShoot player { get { return PlayerShoot.instance; } }
 
 	public BattleTests()
 	{
@@ -14,91 +15,11 @@ public class BattleTests
 		Scenes.Register();
 	}
 
-	/// <summary>A test user in Infinite mode with the tutorial done, the endless map loaded (StatePrepare.LoadStageInfinite), the battle running.</summary>
-	void StartBattle(int weaponId = 0, System.Action<UserInfo> prepare = null)
-	{
-		AppInfo.Get().Init();
-		GameDataMng.GameInfo = new GameInfo();
-		Database.instance.myInit();
-		GameDataMng.UserInfo = UserInfo.Load("Test");
-		GameDataMng.UserSetting = Setting.Load();
-		GameDataMng.UserInfo.StageMode = StageModeType.Infinite;
-		GameRuntimeData.currentHaveMessage = false; // statics of the game that outlive a scene
-		GameRuntimeData.currentEncounterBoss = false;
-		GameScore.vehicleArmor = 0f; // a static too: armour left from a ride would absorb this run's hits
-		GameDataMng.UserInfo.AddWeapon(WeaponInfo.Create(weaponId));
-		GameDataMng.UserInfo.MainWeapon = weaponId;
-		if (prepare != null) prepare(GameDataMng.UserInfo);
-		GuideManager.Share.Reset();
-		var finish = typeof(GuideManager).GetMethod("FinishGuide", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-		for (var t = GuideManager.GuideType.FirstBattlePrepareFight; t <= GuideManager.GuideType.FirstBattleAmmo; t++)
-			if (GuideManager.Share.CheckGuide(t)) finish.Invoke(GuideManager.Share, new object[] { (int)t });
-		GameRuntimeData.SetMission("Fight", 1);
-		MapManager.Share.SetStageFinite(false);
-		MapManager.Share.SetMapNumber(39);
-		MapManager.Share.LoadMap();
-		Engine.LoadScene("ShootLevel_2_1");
-		for (int i = 0; i < 300 && !Running; i++) Engine.Frame();
-		Assert.True(Running, string.Join("\n", Debug.Exceptions) + " guide=" + GuideManager.Share.CheckFinish());
-		player = PlayerShoot.instance;
-		Assert.Empty(Debug.Exceptions);
-	}
-
-	static bool Running { get { return ShootManager.instance != null && ShootManager.instance.gameStatus == ShootStatus.Running; } }
-	static GameObject Ui(string path) { return Engine.Find(path); }
-	static bool Shown(string path) { GameObject go = Engine.Find(path); return go != null && go.activeInHierarchy; }
-	void Until(System.Func<bool> done, int frames)
-	{
-		for (int i = 0; i < frames && !done(); i++) Engine.Frame();
-		Assert.True(done());
-	}
-
-	/// <summary>Clears the map's own spawns so only what a test places meets the player.</summary>
-	static void ClearSpawns()
-	{
-		foreach (Barrier b in Object.FindObjectsOfType<Barrier>()) Object.Destroy(b.gameObject);
-		foreach (Drop d in Object.FindObjectsOfType<Drop>()) Object.Destroy(d.gameObject);
-	}
-
-	/// <summary>A barrier from the Barrier table placed the way MapScript places one.</summary>
-	static Barrier SpawnBarrier(string id, Vector3 position)
-	{
-		BarrierData data = Database.instance.barrierDB.getBarrierData(id);
-		GameObject go = (GameObject)Object.Instantiate(Resources.Load<GameObject>(data.prefab), position, Quaternion.identity);
-		Barrier b = go.GetComponent<Barrier>();
-		b.barrierData = data;
-		return b;
-	}
-
-	/// <summary>A drop from the Drop table placed the way Barrier.ApplyDrop places one.</summary>
-	static Drop SpawnDrop(string id, Vector3 position)
-	{
-		DropData data = Database.instance.dropDB.getDropData(id);
-		GameObject go = (GameObject)Object.Instantiate(Resources.Load<GameObject>(data.prefab), position, Quaternion.identity);
-		Drop d = go.GetComponent<Drop>();
-		d.dropData = data;
-		return d;
-	}
-
-	Vector3 Ahead(float distance) { return player.transform.position + player.transform.forward * distance; }
-
-	/// <summary>Moves a barrier so that its box named `box` sits on the line from the gun to the reticle's aim point, `distance` from the gun.</summary>
-	void PutOnAim(Barrier b, string box, float distance)
-	{
-		Weapon gun = player.GetComponentsInChildren<Weapon>().First(w => !w.isOffHand);
-		Transform sight = GSModuleScore.instance.frontSightParent.transform;
-		Ray r = Camera.main.ScreenPointToRay(UICamera.mainCamera.WorldToScreenPoint(sight.position));
-		Vector3 from = gun.transform.position, to = r.origin + r.direction * gun.weaponData.GetBaseData().range;
-		Vector3 spot = from + (to - from).normalized * distance;
-		Transform t = GenericHelper.FindChildByName(b.gameObject, box, true).transform;
-		b.transform.position += spot - t.position;
-	}
-
 	void Fire(int frames)
 	{
-		NGUIHost.Press(Ui("ButtonFire"));
+		NGUIHost.Press(MenuGame.Ui("ButtonFire"));
 		Engine.Frames(frames);
-		NGUIHost.Release(Ui("ButtonFire"));
+		NGUIHost.Release(MenuGame.Ui("ButtonFire"));
 		Engine.Frame();
 	}
 
@@ -112,16 +33,16 @@ public class BattleTests
 		for (int i = 0; i < 5 && GameScore.hp >= GameScore.maxHp; i++) { ClearSpawns(); SpawnBarrier("BR_Soldier", Ahead(6)); Engine.Frames(60); }
 		Assert.True(GameScore.hp < GameScore.maxHp);
 		Engine.Seconds(1.5f); // the bar eases to the new value
-		Assert.Equal((int)GameScore.hp + "/" + (int)GameScore.maxHp, Ui("SliderHp/Label").GetComponent<UILabel>().text);
+		Assert.Equal((int)GameScore.hp + "/" + (int)GameScore.maxHp, MenuGame.Label("SliderHp/Label"));
 
 		GameScore.hp = 1f;
 		Engine.Seconds(2f);
 		for (int i = 0; i < 5 && ShootManager.instance.gameStatus != ShootStatus.Dead; i++) { ClearSpawns(); SpawnBarrier("BR_Soldier", Ahead(6)); Engine.Frames(60); }
 		Assert.Equal(ShootStatus.Dead, ShootManager.instance.gameStatus);
-		Assert.True(Shown("PanelDead"));
-		Until(() => Shown("PanelFinal"), 600);
-		Assert.False(Shown("PanelDead"));
-		Assert.Equal(GameScore.totalGolden.ToString(), Ui("PanelFinal/LabelGolden").GetComponent<UILabel>().text);
+		Assert.True(MenuGame.Shown("PanelDead"));
+		Until(() => MenuGame.Shown("PanelFinal"), 600);
+		Assert.False(MenuGame.Shown("PanelDead"));
+		Assert.Equal(GameScore.totalGolden.ToString(), MenuGame.Label("PanelFinal/LabelGolden"));
 		Assert.Equal((int)GameScore.mileage, GameDataMng.UserInfo.Mileages);
 		Assert.Empty(Debug.Exceptions);
 	}
@@ -138,7 +59,7 @@ public class BattleTests
 
 		ClearSpawns();
 		SpawnBarrier("BR_Soldier", Ahead(20));
-		Until(() => Shown("Hint"), 30);
+		Until(() => MenuGame.Shown("Hint"), 30);
 		// The destroy hint over a prop to shoot (its clip is a blank placeholder, so the marker goes at once: read the list).
 		Barrier cask = SpawnBarrier("BR_GasolineCask", Ahead(25));
 		var hints = (System.Collections.Generic.Dictionary<GameObject, GameObject>)typeof(GSPanelMain)
@@ -154,15 +75,15 @@ public class BattleTests
 	[InlineData(5)] // ProjectileLauncher: physical rockets
 	public void EachWeaponKindFiresAtTheEnemyOnItsAim(int weaponId)
 	{
-		StartBattle(weaponId);
+		StartBattle(weaponId: weaponId);
 		ClearSpawns();
 		Barrier soldier = SpawnBarrier("BR_Soldier", Ahead(30));
 		Engine.Frame();
 		Health health = soldier.GetComponent<Health>();
 		float full = health.HealthValue, ammo = GameDataMng.BattleInfo.VolumeLeft;
-		NGUIHost.Press(Ui("ButtonFire"));
+		NGUIHost.Press(MenuGame.Ui("ButtonFire"));
 		for (int i = 0; i < 30 && health != null && health.HealthValue >= full; i++) { PutOnAim(soldier, "BodyBox", 4f); Engine.Frame(); }
-		NGUIHost.Release(Ui("ButtonFire"));
+		NGUIHost.Release(MenuGame.Ui("ButtonFire"));
 		Assert.True(health == null || health.HealthValue < full, "hp " + (health == null ? 0 : health.HealthValue) + " bullets " + Object.FindObjectsOfType<SpawnerPhysicalBullet>().Length);
 		Assert.True(GameDataMng.BattleInfo.VolumeLeft < ammo);
 		Assert.Empty(Debug.Exceptions);
@@ -171,14 +92,14 @@ public class BattleTests
 	[Fact]
 	public void AHeadHitKillsAtOnceShowsTheBannerAndGivesTenPoints()
 	{
-		StartBattle(1);
+		StartBattle(weaponId: 1);
 		ClearSpawns();
 		Barrier soldier = SpawnBarrier("BR_Soldier", Ahead(30));
-		NGUIHost.Press(Ui("ButtonFire"));
+		NGUIHost.Press(MenuGame.Ui("ButtonFire"));
 		PutOnAim(soldier, "HeadBox", 3f);
 		Until(() => GameScore.kills == 1, 10);
-		NGUIHost.Release(Ui("ButtonFire"));
-		Assert.True(Shown("ShootHead"));
+		NGUIHost.Release(MenuGame.Ui("ButtonFire"));
+		Assert.True(MenuGame.Shown("ShootHead"));
 		Engine.Frame();
 		ClearSpawns();
 		int score = GameScore.score;
@@ -227,15 +148,15 @@ public class BattleTests
 		for (int k = 1; k <= 3; k++)
 		{
 			Barrier soldier = SpawnBarrier("BR_Soldier", Ahead(30));
-			NGUIHost.Press(Ui("ButtonFire"));
+			NGUIHost.Press(MenuGame.Ui("ButtonFire"));
 			for (int i = 0; i < 60 && GameScore.kills < k; i++) { PutOnAim(soldier, "BodyBox", 4f); Engine.Frame(); }
-			NGUIHost.Release(Ui("ButtonFire"));
+			NGUIHost.Release(MenuGame.Ui("ButtonFire"));
 			Assert.Equal(k, GameScore.kills);
 			Engine.Frame();
 			ClearSpawns();
 		}
-		Assert.Equal("2X", Ui("ModuleScore/LabelCombo").GetComponent<UILabel>().text);
-		Assert.True(Ui("ModuleScore/Good").GetComponent<UISprite>().enabled);
+		Assert.Equal("2X", MenuGame.Label("ModuleScore/LabelCombo"));
+		Assert.True(MenuGame.Ui("ModuleScore/Good").GetComponent<UISprite>().enabled);
 		Assert.Equal(3, GameDataMng.BattleInfo.CurrentMission.Completion);
 		Assert.Empty(Debug.Exceptions);
 	}
@@ -251,7 +172,7 @@ public class BattleTests
 
 		ClearSpawns();
 		SpawnDrop("DP_SK_Magnet", Ahead(5));
-		Until(() => Shown("ButtonMagnet"), 60);
+		Until(() => MenuGame.Shown("ButtonMagnet"), 60);
 		Assert.Empty(Debug.Exceptions);
 	}
 
@@ -259,19 +180,19 @@ public class BattleTests
 	public void PauseFreezesTheRunAndResumeCountsDownBeforeItGoesOn()
 	{
 		StartBattle();
-		NGUIHost.Click(Ui("ButtonPause"));
+		NGUIHost.Click(MenuGame.Ui("ButtonPause"));
 		Engine.Frame();
 		Assert.Equal(0f, Time.timeScale);
-		Assert.True(Shown("PanelPause"));
+		Assert.True(MenuGame.Shown("PanelPause"));
 		float mileage = GameScore.mileage;
-		float x = Ui("PanelPause/Sensitivity/SliderX").GetComponent<UISlider>().value;
-		NGUIHost.Click(Ui("PanelPause/Sensitivity/ButtonMinus"));
+		float x = MenuGame.Ui("PanelPause/Sensitivity/SliderX").GetComponent<UISlider>().value;
+		NGUIHost.Click(MenuGame.Ui("PanelPause/Sensitivity/ButtonMinus"));
 		Engine.Seconds(1f);
 		Assert.Equal(mileage, GameScore.mileage);
 
-		NGUIHost.Click(Ui("PanelPause/ButtonResume"));
-		Assert.False(Shown("PanelPause"));
-		Assert.Equal(x - 0.01f, Ui("PanelPause/Sensitivity/SliderX").GetComponent<UISlider>().value, 3);
+		NGUIHost.Click(MenuGame.Ui("PanelPause/ButtonResume"));
+		Assert.False(MenuGame.Shown("PanelPause"));
+		Assert.Equal(x - 0.01f, MenuGame.Ui("PanelPause/Sensitivity/SliderX").GetComponent<UISlider>().value, 3);
 		Engine.Seconds(1f);
 		Assert.Equal(0f, Time.timeScale);
 		Until(() => Time.timeScale == 1f, 600);
@@ -284,8 +205,8 @@ public class BattleTests
 	public void BackToTheMenuFromPauseLoadsTheMainMenu()
 	{
 		StartBattle();
-		NGUIHost.Click(Ui("ButtonPause"));
-		NGUIHost.Click(Ui("PanelPause/ButtonMainMenu"));
+		NGUIHost.Click(MenuGame.Ui("ButtonPause"));
+		NGUIHost.Click(MenuGame.Ui("PanelPause/ButtonMainMenu"));
 		Until(() => Application.loadedLevelName == "MainMenu", 600);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Empty(Debug.Exceptions);
@@ -298,7 +219,7 @@ public class BattleTests
 		ClearSpawns();
 		SpawnDrop("DP_SK_Charge", Ahead(5));
 		Until(() => MapLoop.instance.speedMultiple == 2f, 60); // Skill table: buff 2, duration 5 s
-		Assert.True(Shown("ButtonFastforward"));
+		Assert.True(MenuGame.Shown("ButtonFastforward"));
 		player.SendMessage("OnDamage", 50f);
 		Assert.Equal(100f, GameScore.hp);
 		for (int i = 0; i < 9; i++) { ClearSpawns(); Engine.Seconds(0.5f); } // no map motor to mount on the way (its speed would stay)
@@ -307,7 +228,7 @@ public class BattleTests
 		Engine.Frame();
 		Assert.True(soldier == null || soldier.GetComponent<Health>().HealthValue <= 0f);
 		Assert.False(player.Invulnerable);
-		Assert.False(Shown("ButtonFastforward"));
+		Assert.False(MenuGame.Shown("ButtonFastforward"));
 		Assert.Empty(Debug.Exceptions);
 	}
 
@@ -317,20 +238,20 @@ public class BattleTests
 		StartBattle();
 		ClearSpawns();
 		SpawnDrop("DP_SK_SuperShield", Ahead(5));
-		Until(() => Shown("ButtonGuard"), 60);
+		Until(() => MenuGame.Shown("ButtonGuard"), 60);
 		player.SendMessage("OnDamage", 50f);
 		Assert.Equal(100f, GameScore.hp);
 		for (int i = 0; i < 16; i++) { ClearSpawns(); Engine.Seconds(0.5f); } // Skill table: duration 8 s
-		Assert.False(Shown("ButtonGuard"));
+		Assert.False(MenuGame.Shown("ButtonGuard"));
 		Assert.False(player.Invulnerable);
 
 		ClearSpawns();
 		SpawnDrop("DP_SK_PlasmaShield", Ahead(5));
-		Until(() => Shown("ButtonCustomShield"), 60);
-		Assert.Equal("1", Ui("ButtonCustomShield/Label").GetComponent<UILabel>().text);
+		Until(() => MenuGame.Shown("ButtonCustomShield"), 60);
+		Assert.Equal("1", MenuGame.Label("ButtonCustomShield/Label"));
 		player.SendMessage("OnDamage", 50f);
 		Assert.Equal(100f, GameScore.hp);
-		Assert.False(Shown("ButtonCustomShield"));
+		Assert.False(MenuGame.Shown("ButtonCustomShield"));
 		player.SendMessage("OnDamage", 10f);
 		Assert.Equal(91f, GameScore.hp, 3);
 		Assert.Empty(Debug.Exceptions);
@@ -340,12 +261,12 @@ public class BattleTests
 	public void TheBombButtonCallsAnAirStrikeOnWhatIsAheadAndUsesUpABomb()
 	{
 		int bomb = (int)SkillDB.SkillEnum.Skill_PinpointBomb;
-		StartBattle(0, u => { u.AddItem(bomb); u.AddItem(bomb); });
+		StartBattle(prepare: u => { u.AddItem(bomb); u.AddItem(bomb); });
 		ClearSpawns();
-		Assert.Equal("2", Ui("ButtonBomb/Label").GetComponent<UILabel>().text);
+		Assert.Equal("2", MenuGame.Label("ButtonBomb/Label"));
 		Barrier soldier = SpawnBarrier("BR_Soldier", player.transform.position + Vector3.forward * 20f); // under the first bomb
-		NGUIHost.Click(Ui("ButtonBomb"));
-		Assert.Equal("1", Ui("ButtonBomb/Label").GetComponent<UILabel>().text);
+		NGUIHost.Click(MenuGame.Ui("ButtonBomb"));
+		Assert.Equal("1", MenuGame.Label("ButtonBomb/Label"));
 		Assert.Equal(1, GameDataMng.UserInfo.GetItemNum(bomb));
 		Until(() => soldier == null || soldier.GetComponent<Health>().HealthValue <= 0f, 60);
 		Assert.Empty(Debug.Exceptions);
@@ -357,8 +278,8 @@ public class BattleTests
 		StartBattle();
 		int energy = GameDataMng.UserInfo.Energy;
 		ShootManager before = ShootManager.instance;
-		NGUIHost.Click(Ui("ButtonPause"));
-		NGUIHost.Click(Ui("PanelPause/ButtonRestart"));
+		NGUIHost.Click(MenuGame.Ui("ButtonPause"));
+		NGUIHost.Click(MenuGame.Ui("PanelPause/ButtonRestart"));
 		Assert.Equal(energy - 1, GameDataMng.UserInfo.Energy);
 		Until(() => ShootManager.instance != before && Running, 600);
 		Assert.Equal(1f, Time.timeScale);
@@ -369,16 +290,16 @@ public class BattleTests
 	public void ThePauseSettingsTurnMusicAndSoundOffAndKeepThem()
 	{
 		StartBattle();
-		NGUIHost.Click(Ui("ButtonPause"));
-		NGUIHost.Click(Ui("PanelPause/ButtonSetting"));
-		Assert.True(Shown("PanelSetting"));
-		Assert.False(Shown("PanelPause"));
-		NGUIHost.Click(Ui("PanelSetting/ButtonMusicOff"));
-		NGUIHost.Click(Ui("PanelSetting/ButtonVoiceOff"));
+		NGUIHost.Click(MenuGame.Ui("ButtonPause"));
+		NGUIHost.Click(MenuGame.Ui("PanelPause/ButtonSetting"));
+		Assert.True(MenuGame.Shown("PanelSetting"));
+		Assert.False(MenuGame.Shown("PanelPause"));
+		NGUIHost.Click(MenuGame.Ui("PanelSetting/ButtonMusicOff"));
+		NGUIHost.Click(MenuGame.Ui("PanelSetting/ButtonVoiceOff"));
 		Assert.False(ShootManager.instance.audio.isPlaying);
-		Assert.False(Shown("PanelSetting/ButtonMusicOff"));
-		NGUIHost.Click(Ui("PanelSetting/ButtonReturn"));
-		Assert.True(Shown("PanelPause"));
+		Assert.False(MenuGame.Shown("PanelSetting/ButtonMusicOff"));
+		NGUIHost.Click(MenuGame.Ui("PanelSetting/ButtonReturn"));
+		Assert.True(MenuGame.Shown("PanelPause"));
 		Assert.Equal(0f, player.GetComponentInChildren<Weapon>().GetComponent<AudioSource>().volume);
 		Setting saved = Setting.Load();
 		Assert.False(saved.IsMusicEnable() || saved.IsAudioEnable());

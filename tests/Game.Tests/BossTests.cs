@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static BattleGame;
 
 /// <summary>
 /// The bosses of issue 9 job 7 in the battle scene "ShootLevel_2_1" on boss stage 5: the tank, the helicopter and the
@@ -10,7 +11,7 @@ using Xunit;
 /// </summary>
 public class BossTests
 {
-	PlayerShoot player;
+	static PlayerShoot player { get { return PlayerShoot.instance; } }
 
 	public BossTests()
 	{
@@ -18,55 +19,7 @@ public class BossTests
 		Scenes.Register();
 	}
 
-	/// <summary>A test user with the tutorial done on campaign stage `stage` (StageModeType.Finite, the map loaded the way
-	/// StatePrepare does), the battle running.</summary>
-	void StartBattle(int stage = 5)
-	{
-		MainManager.getInstance();
-		GameDataMng.UserInfo = UserInfo.Load("Test");
-		GameDataMng.UserInfo.StageMode = StageModeType.Finite;
-		GameRuntimeData.currentHaveMessage = false; // statics of the game that outlive a scene
-		GameRuntimeData.currentEncounterBoss = false;
-		GameScore.vehicleArmor = 0;
-		GameDataMng.UserInfo.AddWeapon(WeaponInfo.Create(0));
-		GameDataMng.UserInfo.MainWeapon = 0;
-		GuideManager.Share.Reset();
-		var finish = typeof(GuideManager).GetMethod("FinishGuide", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-		for (var t = GuideManager.GuideType.FirstBattlePrepareFight; t <= GuideManager.GuideType.FirstBattleAmmo; t++)
-			if (GuideManager.Share.CheckGuide(t)) finish.Invoke(GuideManager.Share, new object[] { (int)t });
-		GameRuntimeData.SetMission("Fight", 1);
-		GameDataMng.UserInfo.StageIdSelected = stage;
-		MapManager.Share.SetStageId(stage);
-		MapManager.Share.SetStageFinite(true);
-		MapManager.Share.SetMapNumber(GameDataMng.GameInfo.StageFiniteConfigs[stage].stageMax);
-		MapManager.Share.LoadMap();
-		Engine.LoadScene("ShootLevel_2_1");
-		for (int i = 0; i < 300 && !Running; i++) Engine.Frame();
-		Assert.True(Running, string.Join("\n", Debug.Exceptions));
-		player = PlayerShoot.instance;
-		Assert.Empty(Debug.Exceptions);
-	}
-
-	static bool Running { get { return ShootManager.instance != null && ShootManager.instance.gameStatus == ShootStatus.Running; } }
-	static GameObject Ui(string path) { return Engine.Find(path); }
-	static bool Shown(string path) { GameObject go = Engine.Find(path); return go != null && go.activeInHierarchy; }
-	static float Bar() { return Ui("SliderBoss").GetComponent<UISlider>().value; }
-	static void Until(System.Func<bool> done, int frames, string what = "")
-	{
-		for (int i = 0; i < frames && !done(); i++) Frame();
-		Assert.True(done(), what + string.Join("\n", Debug.Exceptions));
-	}
-	static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
-
-	/// <summary>One frame, after which what the map spawned (under its segments' groups) is cleared, bosses apart, so only
-	/// the boss meets the player.</summary>
-	static void Frame()
-	{
-		Engine.Frame();
-		foreach (MapScript map in Object.FindObjectsOfType<MapScript>())
-			foreach (Transform group in new[] { map.m_barrierGroup, map.m_neutralGroup })
-				foreach (Transform t in group) if (!t.name.Contains("Boss")) Object.Destroy(t.gameObject);
-	}
+	static float Bar() { return MenuGame.Ui("SliderBoss").GetComponent<UISlider>().value; }
 
 	/// <summary>A boss from the Barrier table placed `distance` ahead on the current segment the way MapScript places a
 	/// barrier (its data, the segment and the length along it).</summary>
@@ -98,7 +51,7 @@ public class BossTests
 	static float Entered(BossBase boss)
 	{
 		Health health = boss.GetComponent<Health>();
-		Until(() => health.HealthValue > 0 && !health.invincible, 600, "the entry ");
+		QuietUntil(() => health.HealthValue > 0 && !health.invincible, 600, "the entry ");
 		return Time.time;
 	}
 
@@ -109,13 +62,13 @@ public class BossTests
 	[Fact]
 	public void TheTankDrivesInFiresItsGunAtThePlayerFallsOnTheBossBarAndDiesInExplosionsLeavingItsGemShower()
 	{
-		StartBattle();
+		StartBattle(5);
 		float speed = GameDataMng.BattleInfo.Speed;
 		BossBase boss = SpawnBoss("BR_BossTank", 20);
 		Health health = boss.GetComponent<Health>();
-		Frames(2);
-		Assert.True(Shown("HintBoss"));
-		Assert.True(Shown("SliderBoss"));
+		QuietFrames(2);
+		Assert.True(MenuGame.Shown("HintBoss"));
+		Assert.True(MenuGame.Shown("SliderBoss"));
 		Assert.Equal(1f, Bar());
 		Assert.Equal(speed / 2, GameDataMng.BattleInfo.Speed); // the player slows for the fight
 		health.OnDamage(100f, false);
@@ -124,33 +77,33 @@ public class BossTests
 		Assert.Equal(boss.barrierData.displayDistance, boss.transform.position.z - player.transform.position.z, 0);
 
 		float hp = GameScore.hp;
-		Until(() => Bullets("BulletStraight").Count > 0, 200, "the gun's bullet ");
-		Until(() => GameScore.hp < hp, 120, "the bullet hits ");
+		QuietUntil(() => Bullets("BulletStraight").Count > 0, 200, "the gun's bullet ");
+		QuietUntil(() => GameScore.hp < hp, 120, "the bullet hits ");
 		Assert.Equal(hp - HpLost(10), GameScore.hp, 2); // Bullet 1: 10
 
 		health.OnDamage(750f, false);
 		Assert.Equal(0.5f, Bar(), 3);
 		health.OnDamage(750f, false);
-		Assert.False(Shown("HintBoss"));
-		Frames(15);
+		Assert.False(MenuGame.Shown("HintBoss"));
+		QuietFrames(15);
 		Assert.Equal(3, Object.FindObjectsOfType<Transform>().Count(t => t.name == "Explode(Clone)"));
-		Until(() => boss == null, 60, "gone after a second ");
+		QuietUntil(() => boss == null, 60, "gone after a second ");
 		Assert.Equal(new[] { 1, 26, 16, 5, 5 }, new[] { "DP_SK_Magnet", "DP_Emerald", "DP_Sapphire", "DP_Topaz", "DP_Ruby" }.Select(Drops));
-		Assert.False(Shown("SliderBoss"));
+		Assert.False(MenuGame.Shown("SliderBoss"));
 		Assert.Equal(speed, GameDataMng.BattleInfo.Speed);
 		Assert.Equal(new[] { 1, 0 }, MissionManager.Share.GetMissionNumber()); // 击败Boss, 消灭15个敌人 (not a boss)
-		Assert.True(Shown("Panel - Success"));
+		Assert.True(MenuGame.Shown("Panel - Success"));
 		Assert.Empty(Debug.Exceptions);
 	}
 
 	[Fact]
 	public void TheHelicopterFliesInLobsShellsOntoTheLanesOneOfWhichHitsTheBossBarFallsAndItsWreckLeavesItsGemShower()
 	{
-		StartBattle();
+		StartBattle(5);
 		BossBase boss = SpawnBoss("BR_BossHelicopter", 15);
 		Health health = boss.GetComponent<Health>();
 		Entered(boss);
-		Assert.True(Shown("SliderBoss"));
+		Assert.True(MenuGame.Shown("SliderBoss"));
 
 		// Port 3 on Slot1..3: a shell per port, each on its own lane; the player's lane takes Bullet 2's 15.
 		float[] lanes = { -3.7f, -1.75f, 0f, 1.75f, 3.7f };
@@ -159,7 +112,7 @@ public class BossTests
 		for (int i = 0; i < 900 && !losses.Any(l => Mathf.Abs(l - HpLost(15)) < 0.01f); i++)
 		{
 			float hp = GameScore.hp;
-			Frame();
+			QuietFrame();
 			if (GameScore.hp < hp) losses.Add(hp - GameScore.hp);
 			foreach (MonoBehaviour shell in Bullets("BulletAimed"))
 				if (shell.transform.position.y < player.transform.position.y + 0.2f && landed.Add(shell))
@@ -171,46 +124,46 @@ public class BossTests
 		health.OnDamage(300f, false);
 		Assert.Equal(0.75f, Bar(), 3);
 		health.OnDamage(900f, false);
-		Until(() => boss == null, 30, "the wreck goes ");
+		QuietUntil(() => boss == null, 30, "the wreck goes ");
 		Assert.Equal(new[] { 1, 26, 16, 5, 5 }, new[] { "DP_SK_Magnet", "DP_Emerald", "DP_Sapphire", "DP_Topaz", "DP_Ruby" }.Select(Drops));
-		Assert.False(Shown("SliderBoss"));
+		Assert.False(MenuGame.Shown("SliderBoss"));
 		Assert.False(GameRuntimeData.currentEncounterBoss);
-		Assert.True(Shown("Panel - Success"));
+		Assert.True(MenuGame.Shown("Panel - Success"));
 		Assert.Empty(Debug.Exceptions);
 	}
 
 	[Fact]
 	public void TheCavalryRidesInWithoutTheBossBarShootsThePlayerFallsOnItsOwnHpBarAndDropsOneDropUncounted()
 	{
-		StartBattle();
+		StartBattle(5);
 		BossBase boss = SpawnBoss("BR_BossCavalry", 14);
 		Health health = boss.GetComponent<Health>();
-		Frames(2);
-		Assert.False(Shown("HintBoss"));
-		Assert.False(Shown("SliderBoss"));
+		QuietFrames(2);
+		Assert.False(MenuGame.Shown("HintBoss"));
+		Assert.False(MenuGame.Shown("SliderBoss"));
 		Assert.False(GameRuntimeData.currentEncounterBoss);
 		Entered(boss);
-		Frame();
-		UISlider bar = Ui("EnemyHpBars").GetComponentInChildren<UISlider>();
+		QuietFrame();
+		UISlider bar = MenuGame.Ui("EnemyHpBars").GetComponentInChildren<UISlider>();
 		Assert.True(bar.foregroundWidget.enabled);
 		Assert.Equal(1f, bar.value);
 
 		float hp = GameScore.hp;
-		Until(() => GameScore.hp < hp, 300, "the rider's shot ");
+		QuietUntil(() => GameScore.hp < hp, 300, "the rider's shot ");
 		Assert.Equal(hp - HpLost(10), GameScore.hp, 2);
 
 		health.OnDamage(400f, false);
-		Frame();
+		QuietFrame();
 		Assert.Equal(0.5f, bar.value, 3);
-		Assert.False(Shown("SliderBoss"));
+		Assert.False(MenuGame.Shown("SliderBoss"));
 		Vector3 at = boss.transform.position;
 		health.OnDamage(400f, false);
-		Until(() => boss == null, 30, "gone ");
+		QuietUntil(() => boss == null, 30, "gone ");
 		Drop drop = Object.FindObjectsOfType<Drop>().Single();
 		Assert.Contains(drop.dropData.name, new[] { "DP_Ruby", "DP_SK_Magnet" }); // BR_BossCavalry drops
 		Assert.Equal(at, drop.transform.position);
 		Assert.Equal(new[] { 0, 0 }, MissionManager.Share.GetMissionNumber()); // neither 击败Boss nor 消灭15个敌人
-		Assert.False(Shown("Panel - Success"));
+		Assert.False(MenuGame.Shown("Panel - Success"));
 		Assert.Empty(Debug.Exceptions);
 	}
 
@@ -221,34 +174,34 @@ public class BossTests
 	{
 		StartBattle(5); // Map_Town, Map_Desert, Map_Boss, Map_End
 		BossBase boss = null;
-		Until(() => (boss = Object.FindObjectOfType<BossBase>()) != null && boss.bossInfo != null, 1500, "the boss ");
+		QuietUntil(() => (boss = Object.FindObjectOfType<BossBase>()) != null && boss.bossInfo != null, 1500, "the boss ");
 		Assert.Equal("Map_Boss(Clone)", boss.transform.parent.parent.name);
 		Assert.Equal(boss.barrierData.config_id, boss.bossInfo.ID);
 		Assert.Equal(boss.bossInfo.model + "(Clone)", boss.name); // Enemy.model names the boss prefab
 		Health health = boss.GetComponent<Health>();
-		Until(() => health.invincible, 1500, "the encounter "); // within its displayDistance: it enters
-		Assert.Equal(boss.name != "BossCavalry(Clone)", Shown("SliderBoss"));
+		QuietUntil(() => health.invincible, 1500, "the encounter "); // within its displayDistance: it enters
+		Assert.Equal(boss.name != "BossCavalry(Clone)", MenuGame.Shown("SliderBoss"));
 		Assert.Empty(Debug.Exceptions);
 	}
 
 	[Fact]
 	public void AtAngryTimeTheFrenzyWarningEndsEveryBombPortFiresTheBarFlashesAndTheTimelineStartsAgain()
 	{
-		StartBattle();
+		StartBattle(5);
 		BossBase boss = SpawnBoss("BR_BossTank", 20);
 		float angry = GameDataMng.GameInfo.BossesConfig[boss.barrierData.config_id].AngryTime; // Enemy 1: 20 s
 		float t0 = Entered(boss);
-		Until(() => Shown("BossFrenzy"), 1500, "the warning ");
+		QuietUntil(() => MenuGame.Shown("BossFrenzy"), 1500, "the warning ");
 		Assert.Equal(angry - 1, Time.time - t0, 1);
 		var before = new HashSet<MonoBehaviour>(Bullets("BulletVirtical"));
-		Until(() => !Shown("BossFrenzy"), 120, "the frenzy ");
+		QuietUntil(() => !MenuGame.Shown("BossFrenzy"), 120, "the frenzy ");
 		Assert.Equal(angry, Time.time - t0, 1);
-		Assert.True(Ui("SliderBoss").GetComponent<TweenColor>().enabled);
-		Frame();
+		Assert.True(MenuGame.Ui("SliderBoss").GetComponent<TweenColor>().enabled);
+		QuietFrame();
 		Assert.Equal(3, Bullets("BulletVirtical").Count(b => !before.Contains(b))); // port 2 (type 2) on Slot1..3
 		float t1 = Time.time;
 		var straight = new HashSet<MonoBehaviour>(Bullets("BulletStraight")); // the volley before still flying
-		Until(() => Bullets("BulletStraight").Any(b => !straight.Contains(b)), 200, "the gun again ");
+		QuietUntil(() => Bullets("BulletStraight").Any(b => !straight.Contains(b)), 200, "the gun again ");
 		Assert.Equal(2f, Time.time - t1, 1); // AtkTimeLine 2~1 from the start
 		Assert.Empty(Debug.Exceptions);
 	}
@@ -256,7 +209,7 @@ public class BossTests
 	[Fact]
 	public void APortFiresEveryIntervalForItsDurationAtItsTimeAndAFanPortFiresArryCntBulletsAcrossItsRange()
 	{
-		StartBattle();
+		StartBattle(5);
 		BossBase boss = SpawnBoss("BR_BossTank", 20); // AtkTimeLine 2~1;5~2;8~4
 		var gun = GameDataMng.GameInfo.PortsConfig[1];   // type 1: 0.5 s for 2 s
 		var fan = GameDataMng.GameInfo.PortsConfig[4];   // type 4: 5 bullets over 40°, every 1 s for 2 s
@@ -265,7 +218,7 @@ public class BossTests
 		var shots = new List<KeyValuePair<float, List<MonoBehaviour>>>();
 		while (Time.time - t0 < 10.5f)
 		{
-			Frame();
+			QuietFrame();
 			var fresh = Bullets("BulletStraight").Where(seen.Add).ToList();
 			if (fresh.Count > 0) shots.Add(new KeyValuePair<float, List<MonoBehaviour>>(Time.time - t0, fresh));
 		}
