@@ -110,4 +110,25 @@ public class MenuGame : IDisposable
 		Click("Button - Cancel");   // 直接游戏
 		Engine.Seconds(1f);
 	}
+	/// <summary>Online log-in past the notice to the daily reward.</summary>
+	public static void ToDailyReward(string account)
+	{
+		LogIn(account);
+		Xunit.Assert.True(Until(() => Shown("panel_Notice")));
+		Click("ButtonConfirm");
+		Xunit.Assert.True(Shown("panel_Loading/Signin"));
+	}
+
+	/// <summary>Online log-in, today's reward claimed and its popup closed: the home screen.</summary>
+	public static void OnlineHome(string account)
+	{
+		ToDailyReward(account);
+		Click("ButtonSignin");
+		Xunit.Assert.True(Until(() => Shown("ui_rewardShow/Mask")));
+		Click("ui_rewardShow/Mask");
+		Xunit.Assert.True(Shown("panel_Homepage"));
+	}
+
+	/// <summary>The text of the message box on screen, or null.</summary>
+	public static string Box() { return Shown("Panel - Confirm") ? Label("Label - Confirm") : null; }
 }

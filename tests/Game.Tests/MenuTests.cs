@@ -14,25 +14,6 @@ using Xunit;
 public class MenuTests
 {
 
-	/// <summary>Online log-in past the notice to the daily reward.</summary>
-	static void ToDailyReward(string account)
-	{
-		MenuGame.LogIn(account);
-		Assert.True(MenuGame.Until(() => MenuGame.Shown("panel_Notice")));
-		MenuGame.Click("ButtonConfirm");
-		Assert.True(MenuGame.Shown("panel_Loading/Signin"));
-	}
-
-	/// <summary>Online log-in, today's reward claimed and its popup closed: the home screen.</summary>
-	static void OnlineHome(string account)
-	{
-		ToDailyReward(account);
-		MenuGame.Click("ButtonSignin");
-		Assert.True(MenuGame.Until(() => MenuGame.Shown("ui_rewardShow/Mask")));
-		MenuGame.Click("ui_rewardShow/Mask");
-		Assert.True(MenuGame.Shown("panel_Homepage"));
-	}
-
 	static UserInfo User { get { return GameDataMng.UserInfo; } }
 
 	static RoleInfo Role(int id) { return User.GetOneRoleInfo(id); }
@@ -44,8 +25,6 @@ public class MenuTests
 		string file = GameSaveLoadMng.getSavePath(Utility.GetAccountPath(User.Account));
 		return LitJson.JsonMapper.ToObject(File.ReadAllText(file));
 	}
-
-	static string Box() { return MenuGame.Shown("Panel - Confirm") ? MenuGame.Label("Label - Confirm") : null; }
 
 	/// <summary>The tab the top-up screen shows: the ProductID of its rows.</summary>
 	static int ChargeTab()
@@ -93,7 +72,7 @@ public class MenuTests
 	{
 		using (new MenuGame(withServer: true))
 		{
-			ToDailyReward("daily");
+			MenuGame.ToDailyReward("daily");
 			LoginRewordConfig day1 = GameDataMng.GameInfo.LoginRewardConfig[1];
 			Assert.Equal("x" + day1.Num, MenuGame.Label("Day1/number"));
 			int gold = User.Gold;
@@ -117,8 +96,8 @@ public class MenuTests
 			MenuGame.Click("ButtonConfirm");
 			gold = User.Gold;
 			MenuGame.Click("ButtonSignin");
-			Assert.True(MenuGame.Until(() => Box() != null));
-			Assert.Equal("今日已签到", Box());
+			Assert.True(MenuGame.Until(() => MenuGame.Box() != null));
+			Assert.Equal("今日已签到", MenuGame.Box());
 			Assert.Equal(gold, User.Gold);
 			MenuGame.Click("Button - Confirm");
 			Assert.True(MenuGame.Shown("panel_Homepage"));
@@ -161,7 +140,7 @@ public class MenuTests
 	{
 		using (new MenuGame(withServer: true))
 		{
-			OnlineHome("buyer");
+			MenuGame.OnlineHome("buyer");
 			RoleInfo hero = Role(2);
 			User.Diamond = hero.GetPriceDiamond() + 20;
 			Spin(50);
@@ -186,7 +165,7 @@ public class MenuTests
 	{
 		using (new MenuGame(withServer: true))
 		{
-			OnlineHome("ranked");
+			MenuGame.OnlineHome("ranked");
 			Assert.True(MenuGame.Until(() => User.GetRankList().Count > 0));
 			Engine.Frame();
 			// The server knows this one account: one row, its name, first place.
@@ -227,7 +206,7 @@ public class MenuTests
 	{
 		using (new MenuGame(withServer: true))
 		{
-			OnlineHome("trainer");
+			MenuGame.OnlineHome("trainer");
 			RoleInfo hero = Role(0);
 			int price = hero.UpgradePrice, gold = User.Gold;
 			MenuGame.Click("ButtonRoleInfor");
@@ -259,7 +238,7 @@ public class MenuTests
 	{
 		using (new MenuGame(withServer: true))
 		{
-			OnlineHome("gunner");
+			MenuGame.OnlineHome("gunner");
 			MenuGame.Click("ButtonShop");
 			// Inspect: an unsold weapon shows its stats and price from the tables.
 			WeaponData gatling = Database.instance.weaponDB.weaponData.First(w => w.id == 2);
@@ -330,7 +309,7 @@ public class MenuTests
 	{
 		using (new MenuGame(withServer: true))
 		{
-			OnlineHome("twice");
+			MenuGame.OnlineHome("twice");
 			Assert.Equal(1, User.SignInDays);
 			// Back to the reward screen the same day (the notice button, then its confirm): day 1 shows taken, only "all" is offered.
 			MenuGame.Click("ButtonNotice");
@@ -387,7 +366,7 @@ public class MenuTests
 			Assert.Equal("至少拥有一个满级角色才可以解锁", MenuGame.Label("roleIntrLabel"));
 			Assert.Equal(second.GetPriceGold().ToString(), MenuGame.Label("Button - RoleBuy/Labelcost"));
 			MenuGame.Click("Button - RoleBuy");
-			Assert.Equal("没满足解锁条件哦", Box());
+			Assert.Equal("没满足解锁条件哦", MenuGame.Box());
 			MenuGame.Click("Button - Confirm");
 			Assert.False(second.IsUnLock());
 
@@ -395,7 +374,7 @@ public class MenuTests
 			Role(0).Level = Role(0).GetMaxLevel();
 			User.Gold = second.GetPriceGold() - 1;
 			MenuGame.Click("Button - RoleBuy");
-			Assert.Equal("金币不足，是否去购买金币？", Box());
+			Assert.Equal("金币不足，是否去购买金币？", MenuGame.Box());
 			MenuGame.Click("Button - Confirm");
 			Assert.True(MenuGame.Shown("panel_Charge"));
 			Assert.Equal(1, ChargeTab());
@@ -416,7 +395,7 @@ public class MenuTests
 			Assert.False(MenuGame.Shown("roleIntrLabel"));
 			User.Diamond = third.GetPriceDiamond() - 1;
 			MenuGame.Click("Button - RoleBuy");
-			Assert.Equal("钻石不足，是否去购买钻石？", Box());
+			Assert.Equal("钻石不足，是否去购买钻石？", MenuGame.Box());
 			MenuGame.Click("Button - Confirm");
 			Assert.Equal(2, ChargeTab());
 			Assert.False(third.IsUnLock());
@@ -435,11 +414,11 @@ public class MenuTests
 			User.Diamond = hero.GetMaxCost() - 1;
 			MenuGame.Click("ButtonRoleInfor");
 			MenuGame.Click("panel_CharacterUpgrade/ButtonUpgrade");
-			Assert.Equal("金币不足，是否去购买金币？", Box());
+			Assert.Equal("金币不足，是否去购买金币？", MenuGame.Box());
 			MenuGame.Click("Button - Cancel");
 			Assert.True(MenuGame.Shown("panel_CharacterUpgrade"));
 			MenuGame.Click("panel_CharacterUpgrade/ButtonMAX");
-			Assert.Equal("钻石不足，是否去购买钻石？", Box());
+			Assert.Equal("钻石不足，是否去购买钻石？", MenuGame.Box());
 			MenuGame.Click("Button - Confirm");
 			Assert.Equal(2, ChargeTab());
 			Assert.Equal(1, hero.Level);
@@ -467,16 +446,16 @@ public class MenuTests
 
 			server.Answer = "{\"result\":\"Failed\",\"error\":100}";
 			MenuGame.Click("panel_CharacterUpgrade/ButtonUpgrade");
-			Assert.True(MenuGame.Until(() => Box() != null));
-			Assert.Equal("钻石不足，是否去购买钻石？", Box());
+			Assert.True(MenuGame.Until(() => MenuGame.Box() != null));
+			Assert.Equal("钻石不足，是否去购买钻石？", MenuGame.Box());
 			Assert.Equal("RoleUpgrade", server.Actions.Last());
 			MenuGame.Click("Button - Cancel");
 			Assert.Equal(1, hero.Level);
 
 			server.Answer = "{\"result\":\"Failed\",\"error\":101,\"level\":5,\"UpgradeItem\":2,\"UpgradePrice\":13}";
 			MenuGame.Click("panel_CharacterUpgrade/ButtonUpgrade");
-			Assert.True(MenuGame.Until(() => Box() != null));
-			Assert.Equal("您的角色信息有误", Box());
+			Assert.True(MenuGame.Until(() => MenuGame.Box() != null));
+			Assert.Equal("您的角色信息有误", MenuGame.Box());
 			MenuGame.Click("Button - Confirm");
 			Assert.Equal((5, 13), (hero.Level, hero.UpgradePrice));
 			Assert.Equal("LV5", MenuGame.Label("panel_CharacterUpgrade/Item/LabelCurrentLevel"));
@@ -484,8 +463,8 @@ public class MenuTests
 
 			server.Answer = "{\"result\":\"Failed\",\"error\":102}";
 			MenuGame.Click("panel_CharacterUpgrade/ButtonUpgrade");
-			Assert.True(MenuGame.Until(() => Box() != null));
-			Assert.Equal("请先解锁该角色", Box());
+			Assert.True(MenuGame.Until(() => MenuGame.Box() != null));
+			Assert.Equal("请先解锁该角色", MenuGame.Box());
 			Assert.False(hero.IsUnLock());
 			MenuGame.Click("Button - Confirm");
 			Assert.True(MenuGame.Shown("panel_Homepage"));
@@ -508,7 +487,7 @@ public class MenuTests
 			Assert.Equal(rifle.price.ToString(), MenuGame.Label("Button - Weapon/Label"));
 			Assert.Equal("money", MenuGame.Ui("Button - Weapon/Sprite").GetComponent<UISprite>().spriteName);
 			MenuGame.Click("Button - Weapon");
-			Assert.Equal("金币不足，是否去购买金币？", Box());
+			Assert.Equal("金币不足，是否去购买金币？", MenuGame.Box());
 			MenuGame.Click("Button - Cancel");
 			Assert.Null(User.GetWeapon(1));
 			// Enough gold: bought locally at the level the shop showed.
@@ -520,11 +499,11 @@ public class MenuTests
 			// The pistol's upgrade short of gold, its maximum short of diamonds.
 			ChooseWeapon(0);
 			MenuGame.Click("Button - Upgrade");
-			Assert.Equal("金币不足，是否去购买金币？", Box());
+			Assert.Equal("金币不足，是否去购买金币？", MenuGame.Box());
 			MenuGame.Click("Button - Cancel");
 			User.Diamond = User.GetWeapon(0).GetCostMax() - 1;
 			MenuGame.Click("Button - UpgradeMax");
-			Assert.Equal("钻石不足，是否去购买钻石？", Box());
+			Assert.Equal("钻石不足，是否去购买钻石？", MenuGame.Box());
 			MenuGame.Click("Button - Cancel");
 			Assert.Equal(1, User.GetWeapon(0).Level);
 			// A locked weapon (Weapon.locked) shows no buy button.
@@ -546,12 +525,12 @@ public class MenuTests
 			int drawn = User.LastDrawTime;
 			Assert.InRange(User.GetDrawCD(), 119, 120);
 			MenuGame.Click("Button - FreeLottery");
-			Assert.Equal("抽奖冷却时间未到", Box());
+			Assert.Equal("抽奖冷却时间未到", MenuGame.Box());
 			MenuGame.Click("Button - Confirm");
 			Assert.Equal(drawn, User.LastDrawTime);
 			User.LastDrawTime -= 121;   // two minutes on
 			MenuGame.Click("Button - FreeLottery");
-			Assert.Null(Box());
+			Assert.Null(MenuGame.Box());
 			Assert.InRange(User.GetDrawCD(), 119, 120);   // drawn again, the wait starts over
 			Assert.Empty(Debug.Exceptions);
 		}

@@ -14,18 +14,6 @@ using Xunit;
 public class ShopTests
 {
 
-	/// <summary>Online log-in past the notice and today's reward: the home screen.</summary>
-	static void OnlineHome(string account)
-	{
-		MenuGame.LogIn(account);
-		Assert.True(MenuGame.Until(() => MenuGame.Shown("panel_Notice")));
-		MenuGame.Click("ButtonConfirm");
-		MenuGame.Click("ButtonSignin");
-		Assert.True(MenuGame.Until(() => MenuGame.Shown("ui_rewardShow/Mask")));
-		MenuGame.Click("ui_rewardShow/Mask");
-		Assert.True(MenuGame.Shown("panel_Homepage"));
-	}
-
 	/// <summary>
 	/// Offline log-in to the home screen, and the home screen's ranks request settled (with no server its network error
 	/// builds the local list): an answer that came after the menu is gone would fill a list no longer there.
@@ -54,8 +42,6 @@ public class ShopTests
 		User.LastEnergyTime = Utility.GetCurrent();
 	}
 
-	static string Box() { return MenuGame.Shown("Panel - Confirm") ? MenuGame.Label("Label - Confirm") : null; }
-
 	/// <summary>A tap on an object, then one frame.</summary>
 	static void Tap(GameObject go)
 	{
@@ -78,7 +64,7 @@ public class ShopTests
 	static void BuyRow(int chargeId)
 	{
 		Tap(Child(ChargeRows().Single(r => r.Config.ID == chargeId).Row, "Button - Sell"));
-		Assert.NotNull(Box());
+		Assert.NotNull(MenuGame.Box());
 		MenuGame.Click("Button - Confirm");
 	}
 
@@ -162,7 +148,7 @@ public class ShopTests
 			// The hero screen's maximum, short of diamonds: the box, and its OK opens the diamonds tab.
 			MenuGame.Click("ButtonRoleInfor");
 			MenuGame.Click("ButtonMAX");
-			Assert.Equal("钻石不足，是否去购买钻石？", Box());
+			Assert.Equal("钻石不足，是否去购买钻石？", MenuGame.Box());
 			MenuGame.Click("Button - Confirm");
 			Assert.True(MenuGame.Shown("panel_Charge"));
 			Assert.Equal("changelabel1", TabSprite("Button - BuyDiamond"));
@@ -176,13 +162,13 @@ public class ShopTests
 	{
 		using (new MenuGame(withServer: true))
 		{
-			OnlineHome("buyer");
+			MenuGame.OnlineHome("buyer");
 			ChargeConfig energy = GameDataMng.GameInfo.ChargeConfig[7], gold = GameDataMng.GameInfo.ChargeConfig[1];
 			int energyBefore = User.Energy, goldBefore = User.Gold, diamonds = User.Diamond;
 
 			MenuGame.Click("Button - Energy");
 			Tap(Child(ChargeRows().Single(r => r.Config.ID == energy.ID).Row, "Button - Sell"));
-			Assert.Equal(string.Format("是否花费[99ff00]{0}[-]钻石购买[99ff00]{1}[-]体力？", energy.PriceNum, energy.ProductNum), Box());
+			Assert.Equal(string.Format("是否花费[99ff00]{0}[-]钻石购买[99ff00]{1}[-]体力？", energy.PriceNum, energy.ProductNum), MenuGame.Box());
 			MenuGame.Click("Button - Confirm");
 			Assert.True(MenuGame.Until(() => User.Energy == energyBefore + energy.ProductNum));
 			Assert.Equal(diamonds - energy.PriceNum, User.Diamond);
@@ -205,7 +191,7 @@ public class ShopTests
 		{
 			RequestLog log = new RequestLog();
 			game.Server.Log = log;
-			OnlineHome("payer");
+			MenuGame.OnlineHome("payer");
 			ChargeConfig product = GameDataMng.GameInfo.ChargeConfig[5];   // 30 RMB: the channel with an order id
 			int diamonds = User.Diamond;
 			AndroidJavaClass.PaymentAnswer = "OnSucceed";
@@ -213,7 +199,7 @@ public class ShopTests
 			{
 				MenuGame.Click("Button - Diamond");
 				Tap(Child(ChargeRows().Single(r => r.Config.ID == product.ID).Row, "Button - Sell"));
-				Assert.Equal(string.Format("是否花费[99ff00]{0}[-]RMB购买[99ff00]{1}[-]钻石？", product.PriceNum, product.ProductNum), Box());
+				Assert.Equal(string.Format("是否花费[99ff00]{0}[-]RMB购买[99ff00]{1}[-]钻石？", product.PriceNum, product.ProductNum), MenuGame.Box());
 				MenuGame.Click("Button - Confirm");
 				Assert.True(MenuGame.Until(() => log.Count("ConfirmOrder") == 1));
 				AndroidJavaClass.JavaCall pay = AndroidJavaClass.Calls.Single(c => c.Method == "uucunPay");
@@ -244,7 +230,7 @@ public class ShopTests
 	{
 		using (new MenuGame(withServer: true))
 		{
-			OnlineHome("missions");
+			MenuGame.OnlineHome("missions");
 			MissionInfo mission = Mission(1);
 			mission.Completion = mission.GetTarget();   // as after the battles it asks for
 			int gold = User.Gold;
@@ -368,7 +354,7 @@ public class ShopTests
 			AudioSource music = MainMenuManager.instance.GetComponent<AudioSource>();
 			music.clip = Resources.Load<AudioClip>("Audios/MainMenu");   // the scene's looping music
 			music.loop = true;
-			OnlineHome("settings");
+			MenuGame.OnlineHome("settings");
 			Assert.True(music.isPlaying);
 			MenuGame.Click("ButtonSetting");
 			Assert.True(User.ID > 0);
@@ -500,7 +486,7 @@ public class ShopTests
 		{
 			RequestLog log = new RequestLog();
 			game.Server.Log = log;
-			OnlineHome("unpaid");
+			MenuGame.OnlineHome("unpaid");
 			ChargeConfig product = GameDataMng.GameInfo.ChargeConfig[4];   // 6 RMB: the short channel
 			int diamonds = User.Diamond;
 			MenuGame.Click("Button - Diamond");
@@ -527,16 +513,16 @@ public class ShopTests
 		{
 			RequestLog log = new RequestLog();
 			game.Server.Log = log;
-			OnlineHome("poor");
+			MenuGame.OnlineHome("poor");
 			User.Diamond = 5;
 			int energy = User.Energy, gold = User.Gold;
 			MenuGame.Click("Button - Energy");
 			Tap(Child(ChargeRows()[0].Row, "Button - Sell"));
-			Assert.Equal("钻石不足", Box());
+			Assert.Equal("钻石不足", MenuGame.Box());
 			MenuGame.Click("Button - Confirm");
 			MenuGame.Click("Button - BuyGolden");
 			Tap(Child(ChargeRows()[0].Row, "Button - Sell"));
-			Assert.Equal("钻石不足", Box());
+			Assert.Equal("钻石不足", MenuGame.Box());
 			MenuGame.Click("Button - Confirm");
 			MenuGame.Until(() => false, 300);
 			Assert.Equal(0, log.Count("BuyEnergy") + log.Count("BuyGold"));
@@ -552,7 +538,7 @@ public class ShopTests
 	{
 		using (new MenuGame(withServer: true))
 		{
-			OnlineHome("twice");
+			MenuGame.OnlineHome("twice");
 			MissionInfo mission = Mission(1);
 			mission.Completion = mission.GetTarget();
 			// Taken today on another device: the server knows, this one does not.
@@ -563,8 +549,8 @@ public class ShopTests
 			MenuGame.Click("ButtonMission");
 			Transform row = MissionRow(1);
 			Tap(Child(row, "Button"));
-			Assert.True(MenuGame.Until(() => Box() != null));
-			Assert.Equal("奖励已经领取，请明天再来", Box());
+			Assert.True(MenuGame.Until(() => MenuGame.Box() != null));
+			Assert.Equal("奖励已经领取，请明天再来", MenuGame.Box());
 			Assert.Equal(gold, User.Gold);
 			Assert.True(Utility.IsToday(mission.LastTime));
 			Assert.False(Child(row, "Button").activeSelf);
@@ -612,7 +598,7 @@ public class ShopTests
 			OpenStage(1);
 			Assert.Equal("今日剩余 0 次", MenuGame.Label("Panel - StageMission/LabelTimes"));
 			MenuGame.Click("Panel - StageMission/ButtonAcquire");
-			Assert.Equal("今日挑战次数为0", Box());
+			Assert.Equal("今日挑战次数为0", MenuGame.Box());
 			Assert.Equal(energy, User.Energy);
 			Assert.False(MenuGame.Shown("Panel - Temp"));
 			MenuGame.Click("Button - Confirm");
@@ -642,7 +628,7 @@ public class ShopTests
 			OpenStage(5);
 			Assert.Equal("×5", MenuGame.Label("Panel - StageMission/LabelEnergy"));
 			MenuGame.Click("Panel - StageMission/ButtonAcquire");
-			Assert.Equal("体力不足", Box());
+			Assert.Equal("体力不足", MenuGame.Box());
 			Assert.Equal(4, User.Energy);
 			Assert.Equal(5, User.StageMissionTimes(5));
 			MenuGame.Click("Button - Confirm");
@@ -651,7 +637,7 @@ public class ShopTests
 			SetEnergy(0);
 			MenuGame.Click("ButtonEndless");
 			MenuGame.Click("ButtonStart");
-			Assert.Equal("体力不足", Box());
+			Assert.Equal("体力不足", MenuGame.Box());
 			Assert.False(MenuGame.Shown("Panel - Temp"));
 			MenuGame.Click("Button - Confirm");
 			MenuGame.Click("Panel_Prepare/ButtonReturn");
@@ -679,14 +665,14 @@ public class ShopTests
 			User.userItems[5] = 20;
 			OpenStage(1);
 			MenuGame.Click("ButtonBuyBoom");
-			Assert.Equal("道具数量已经达到最大值(20)", Box());
+			Assert.Equal("道具数量已经达到最大值(20)", MenuGame.Box());
 			Assert.Equal(20, User.GetItemNum(5));
 			Assert.Equal(gold, User.Gold);
 			MenuGame.Click("Button - Confirm");
 			User.Gold = 799;
 			User.userItems[5] = 19;
 			MenuGame.Click("ButtonBuyBoom");
-			Assert.Equal("金币不足", Box());
+			Assert.Equal("金币不足", MenuGame.Box());
 			Assert.Equal(19, User.GetItemNum(5));
 			MenuGame.Click("Button - Confirm");
 			MenuGame.Click("Panel - StageMission/ButtonCancel");
@@ -698,7 +684,7 @@ public class ShopTests
 			User.userItems[1] = charge.hold;
 			MenuGame.Click("ButtonEndless");
 			Tap(Child(ItemRow(1).GetComponent<UIItemItem>(), "ButtonItem"));
-			Assert.Equal("道具数量已经达到最大值(" + charge.hold + ")", Box());
+			Assert.Equal("道具数量已经达到最大值(" + charge.hold + ")", MenuGame.Box());
 			Assert.Equal(charge.hold, User.GetItemNum(1));
 			Assert.Equal(gold, User.Gold);
 			MenuGame.Click("Button - Confirm");
