@@ -86,6 +86,7 @@ public class GSMissionSuccess : MonoBehaviour
 
         GameObject Golden = GenericHelper.FindChildByName(mGameObject, "Golden", true);
         Golden.GetComponentInChildren<UILabel>().text = GameScore.totalGolden.ToString();
+        GameDataMng.UserInfo.AddGold(GameScore.totalGolden);
 
         // The order of the cards list is the order the three gift groups are drawn and animated.
         GameObject group1 = GenericHelper.FindChildByName(gameObject, "GiftGroup1", true); cards.Add(group1);

@@ -13,6 +13,7 @@ public class Star : Drop
     {
         // The buff is truncated to int before being added to the score.
         GameScore.score += (int)dropData.buff;
+        GameScore.stars++;
         GSModuleScore.instance.OnSetRewardNumberStar(dropData);
         Destroy(gameObject);
     }

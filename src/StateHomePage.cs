@@ -399,7 +399,7 @@ foreach (KeyValuePair<int, RankInfo> kv in list) {
 	}
 	
 	private void LogoutCallback(GameObject go) {
-		
+		GameDataMng.UserInfo.Save();
 		UIStateManager.share.Reset();
 		UIStateManager.share.ToStateAccount();
 	}

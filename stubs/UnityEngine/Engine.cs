@@ -139,7 +139,7 @@ namespace UnityEngine
             foreach (var c in go.components.ToArray())
             {
                 if (c.destroyed || !(c is MonoBehaviour)) continue;
-                var m = FindMethod(c.GetType(), method, arg != null ? 1 : -1);
+                var m = FindMethod(c.GetType(), method, arg != null ? 1 : -1, arg != null ? arg.GetType() : null);
                 if (m == null) continue;
                 found = true;
                 Call(c, m, arg);
@@ -187,13 +187,14 @@ namespace UnityEngine
         }
 
         // ================= reflection
-        static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
+        static readonly Dictionary<(Type, string, int, Type), MethodInfo> methodCache = new Dictionary<(Type, string, int, Type), MethodInfo>();
         const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        // argc: 0 or 1 = exactly that many parameters; -1 = either, the parameterless one first.
-        internal static MethodInfo FindMethod(Type type, string name, int argc)
+        // argc: 0 or 1 = exactly that many parameters; -1 = either, the parameterless one first. With argType, of the
+        // one-parameter overloads the one that takes it.
+        internal static MethodInfo FindMethod(Type type, string name, int argc, Type argType = null)
         {
-            var key = (type, name, argc);
+            var key = (type, name, argc, argType);
             MethodInfo found;
             if (methodCache.TryGetValue(key, out found)) return found;
             for (var t = type; t != null && t != typeof(object) && found == null; t = t.BaseType)
@@ -204,7 +205,7 @@ namespace UnityEngine
                     if (m.Name != name || m.IsGenericMethodDefinition) continue;
                     int n = m.GetParameters().Length;
                     if (n == 0 && zero == null) zero = m;
-                    if (n == 1 && one == null) one = m;
+                    if (n == 1 && (one == null || argType != null && !one.GetParameters()[0].ParameterType.IsAssignableFrom(argType))) one = m;
                 }
                 found = argc == 0 ? zero : argc == 1 ? one : (zero ?? one);
             }

@@ -91,12 +91,12 @@ public class BattleEndTests : IDisposable
 		Until(() => MenuGame.Label("PanelFinal/Label - Mileage") == GameScore.totalScore.ToString("D6"), 300);
 
 		UserInfo user = GameDataMng.UserInfo;
-		int before = user.Gold // reward ids 10, 13, 14 go into bag items 1, 4, 5
-			 + user.Diamond + user.Energy + user.GetItemNum(1) + user.GetItemNum(4) + user.GetItemNum(5);
+		int before = user.Gold // reward ids 14, 15, 17 go into bag items 5, 6, 8
+			 + user.Diamond + user.Energy + user.GetItemNum(5) + user.GetItemNum(6) + user.GetItemNum(8);
 		MenuGame.Click("GiftGroup2/Button");
 		Assert.True(MenuGame.Until(() => MenuGame.Shown("PanelFinal/Button - Restart")));
 		int won = int.Parse(MenuGame.Label("GiftGroup2/number"));
-		Assert.Equal(before + won, user.Gold + user.Diamond + user.Energy + user.GetItemNum(1) + user.GetItemNum(4) + user.GetItemNum(5));
+		Assert.Equal(before + won, user.Gold + user.Diamond + user.Energy + user.GetItemNum(5) + user.GetItemNum(6) + user.GetItemNum(8));
 		Assert.True(MenuGame.Shown("PanelFinal/Button - MainMenu"));
 		Assert.False(MenuGame.Shown("PanelFinal/Button - GetAll"));
 

@@ -158,7 +158,7 @@ public class BattleStageTests
 	}
 
 	[Fact]
-	public void ACampaignStageCountsItsGoalsEndsAtTheTerminalAndPaysTheFirstClearRewardStarsAndACard()
+	public void ACampaignStageCountsItsGoalsEndsAtTheTerminalAndPaysItsGoldTheFirstClearRewardStarsAndACard()
 	{
 		var server = new GameServer.Server { Log = null };
 		server.Start(0);
@@ -181,7 +181,9 @@ public class BattleStageTests
 			QuietUntil(() => MenuGame.Shown("Panel - Success"), 120, "success ");
 			Assert.Equal(new[] { 1, 10 }, MissionManager.Share.GetMissionNumber());
 			Assert.True(Answered(() => MenuGame.Shown("Panel - Success/SpriteFirstReward")), "the first-clear reward");
-			Assert.Equal(gold + 400, GameDataMng.UserInfo.Gold); // StageFinite 1: 1:400|2:5
+			int golden = int.Parse(MenuGame.Label("Panel - Success/Golden/Label")); // the run's gold, paid with the reward
+			Assert.True(golden > 0);
+			Assert.Equal(gold + golden + 400, GameDataMng.UserInfo.Gold); // StageFinite 1: 1:400|2:5
 			Assert.Equal(diamond + 5, GameDataMng.UserInfo.Diamond);
 			Assert.Equal("×400", MenuGame.Label("Panel - Success/SpriteFirstReward/FirstReGold"));
 			Assert.True(GameDataMng.UserInfo.IsStageFirstRewarded(1));

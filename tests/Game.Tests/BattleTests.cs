@@ -233,6 +233,31 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void TheDashOfferShowsAHeldDashForFourSecondsAndATapDashesAndUsesOne()
+	{
+		int dash = (int)SkillDB.SkillEnum.Skill_ChargeShort;
+		StartBattle(prepare: u => { u.AddItem(dash); u.AddItem(dash); });
+		ClearSpawns();
+		Until(() => MenuGame.Shown("ButtonChargeShort"), 60);
+		Assert.False(MenuGame.Shown("ButtonChargeLong"));
+		NGUIHost.Click(MenuGame.Ui("ButtonChargeShort"));
+		Engine.Frame();
+		Assert.Equal(1.5f, MapLoop.instance.speedMultiple); // Skill table: buff 1.5
+		Assert.Equal(1, GameDataMng.UserInfo.GetItemNum(dash));
+		Assert.False(MenuGame.Shown("ButtonChargeShort"));
+
+		StartBattle(prepare: u => u.AddItem(dash));
+		ClearSpawns();
+		Until(() => MenuGame.Shown("ButtonChargeShort"), 60);
+		Engine.Seconds(3.5f);
+		Assert.True(MenuGame.Shown("ButtonChargeShort"));
+		Engine.Seconds(0.6f);
+		Assert.Null(Engine.Find("FirstCharge"));
+		Assert.Equal(1f, MapLoop.instance.speedMultiple);
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
 	public void ShieldsTurnHitsAwayTheSuperShieldForItsTimeThePlasmaShieldOnce()
 	{
 		StartBattle();
@@ -336,15 +361,23 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void AStarIsCollectedOnlyWhenThePlayerRunsThroughIt()
+	public void AStarIsCollectedOnlyWhenThePlayerRunsThroughItAndCountsForTheStarMission()
 	{
 		StartBattle();
 		ClearSpawns();
-		int score = GameScore.score;
+		int score = GameScore.score, stars = GameDataMng.UserInfo.userMissions[3].Completion; // MissionConfig 3: Star
 		Drop aside = SpawnDrop("DP_Star", Ahead(5) + player.transform.right * 4f);
 		SpawnDrop("DP_Star", Ahead(5));
 		Engine.Seconds(1.5f);
 		Assert.Equal(score + 5, GameScore.score);
+		Assert.Equal(1, GameScore.stars);
 		Assert.True(aside != null);
+
+		ClearSpawns();
+		GameScore.hp = 1f;
+		player.SendMessage("OnDamage", 50f);
+		Until(() => MenuGame.Shown("PanelFinal"), 600);
+		Assert.Equal(stars + 1, GameDataMng.UserInfo.userMissions[3].Completion);
+		Assert.Empty(Debug.Exceptions);
 	}
 }

@@ -163,6 +163,7 @@ public class DataTests
 				int count = Utility.Draw(pool.ID, ref itemId);
 				int at = entries.IndexOf((itemId, count));
 				Assert.True(at >= 0, $"pool {pool.ID} gave {itemId} x{count}");
+				Assert.Contains(itemId, new[] { 1, 2, 3, 14, 15, 16, 17 }); // gold, diamonds, energy and the items the battle uses
 				counts[at]++;
 			}
 			for (int i = 0; i < entries.Count; i++)

@@ -87,7 +87,7 @@ public class MenuTests
 			Assert.Equal(1, (int)saved["SignInDays"]);
 			Assert.Equal(gold + day1.Num, (int)saved["Gold"]);
 
-			// Out through the home screen's exit (no save), in again: this device does not know of the claim, the server does.
+			// Out through the home screen's exit, the save deleted, in again: this device does not know of the claim, the server does.
 			MenuGame.Click("Button-Exit");
 			File.Delete(GameSaveLoadMng.getSavePath(Utility.GetAccountPath("daily")));
 			NGUIHost.Type(MenuGame.Ui("InputAccount"), "daily");

@@ -329,17 +329,20 @@ public class ShopTests
 			int energy = User.Energy, gold = User.Gold;
 			MenuGame.Click("ButtonEndless");
 			Assert.True(MenuGame.Shown("Panel_Prepare"));
-			SkillDB.SkillData charge = Database.instance.skillDB.getSkillData((SkillDB.SkillEnum)1);
-			GameObject row = ItemRow(1);
+			// Only what the battle uses: the bomb button, the shield at the start, the dash offer.
+			FieldInfo info = typeof(UIItemItem).GetField("info", BindingFlags.NonPublic | BindingFlags.Instance);
+			Assert.Equal(new[] { 5, 6, 7, 8 }, MenuGame.Ui("Panel_Prepare").GetComponentsInChildren<UIItemItem>().Select(r => (int)((SkillDB.SkillData)info.GetValue(r)).id));
+			SkillDB.SkillData charge = Database.instance.skillDB.getSkillData(SkillDB.SkillEnum.Skill_ChargeShort);
+			GameObject row = ItemRow(6);
 			Assert.Equal(charge.buyCoin.ToString(), Child(row.GetComponent<UIItemItem>(), "Number").GetComponent<UILabel>().text);
 			Tap(Child(row.GetComponent<UIItemItem>(), "ButtonItem"));
-			Assert.Equal(1, User.GetItemNum(1));
+			Assert.Equal(1, User.GetItemNum(6));
 			Assert.Equal(gold - (int)charge.buyCoin, User.Gold);
 			Assert.Equal("1", Child(row.GetComponent<UIItemItem>(), "PlayerNumber").GetComponent<UILabel>().text);
 
 			MenuGame.Click("ButtonStart");
 			Assert.Equal(energy - 1, User.Energy);
-			Assert.Equal(1, User.GetItemNum(1));   // items are used in the run, not at its start
+			Assert.Equal(1, User.GetItemNum(6));   // items are used in the run, not at its start
 			Assert.StartsWith("小提示：", MenuGame.Label("Panel - Temp/LabelTip"));
 			Assert.True(LoadsTheBattle());
 			Assert.Empty(Debug.Exceptions);
@@ -387,13 +390,13 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void LogOffSavesAndGoesToTheAccountScreenAndTheHomeExitGoesThereWithoutSaving()
+	public void LogOffAndTheHomeExitSaveAndGoToTheAccountScreen()
 	{
 		using (new MenuGame(withServer: false))
 		{
 			OfflineHome("leaver");
 			MenuGame.Click("ButtonEndless");
-			Tap(Child(ItemRow(1).GetComponent<UIItemItem>(), "ButtonItem"));   // bought, not saved yet
+			Tap(Child(ItemRow(6).GetComponent<UIItemItem>(), "ButtonItem"));   // bought, not saved yet
 			int gold = User.Gold;
 			MenuGame.Click("Panel_Prepare/ButtonReturn");
 			MenuGame.Click("ButtonSetting");
@@ -402,17 +405,18 @@ public class ShopTests
 			Assert.False(MenuGame.Shown("panel_MainMenu"));
 			LitJson.JsonData saved = LitJson.JsonMapper.ToObject(File.ReadAllText(GameSaveLoadMng.getSavePath(Utility.GetAccountPath("leaver"))));
 			Assert.Equal(gold, (int)saved["Gold"]);
-			Assert.Equal(1, (int)saved["userItems"]["1"]);
+			Assert.Equal(1, (int)saved["userItems"]["6"]);
 
 			OfflineHome("leaver");
 			Assert.Equal(gold, User.Gold);
 			MenuGame.Click("ButtonEndless");
-			Tap(Child(ItemRow(1).GetComponent<UIItemItem>(), "ButtonItem"));
+			Tap(Child(ItemRow(6).GetComponent<UIItemItem>(), "ButtonItem"));
 			MenuGame.Click("Panel_Prepare/ButtonReturn");
 			MenuGame.Click("Button-Exit");
 			Assert.True(MenuGame.Shown("panel_Account"));
 			saved = LitJson.JsonMapper.ToObject(File.ReadAllText(GameSaveLoadMng.getSavePath(Utility.GetAccountPath("leaver"))));
-			Assert.Equal(1, (int)saved["userItems"]["1"]);   // the second buy was not saved
+			Assert.Equal(2, (int)saved["userItems"]["6"]);
+			Assert.Equal(User.Gold, (int)saved["Gold"]);
 			Assert.True(MenuGame.Until(NoRequests));
 			Assert.Empty(Debug.Exceptions);
 		}
@@ -437,7 +441,8 @@ public class ShopTests
 			Assert.Equal(MenuGame.Ui("Panel_Prepare/Panel").transform, arrow.transform.parent);
 			Assert.True(MenuGame.Shown("GuideMask(Clone)"));
 
-			Tap(Child(ItemRow(1).GetComponent<UIItemItem>(), "ButtonItem"));
+			Assert.Equal(ItemRow(5).transform, MenuGame.Ui("Panel_Prepare/Panel/Grid").transform.Cast<Transform>().First(r => r.gameObject.activeSelf));   // the bomb
+			Tap(Child(ItemRow(5).GetComponent<UIItemItem>(), "ButtonItem"));
 			Assert.True(GuideManager.Share.IsClicked(GuideManager.GuideType.FirstBattleBuyItems));
 			arrow = MenuGame.Ui("GuideArrow(Clone)");
 			Assert.Equal("点击这里\n开始战斗", arrow.GetComponentInChildren<UILabel>().text);
@@ -680,16 +685,16 @@ public class ShopTests
 
 			// The endless run's consumables: the Skill table's hold, then gold short goes to the gold tab.
 			User.Gold = gold;
-			SkillDB.SkillData charge = Database.instance.skillDB.getSkillData((SkillDB.SkillEnum)1);
-			User.userItems[1] = charge.hold;
+			SkillDB.SkillData charge = Database.instance.skillDB.getSkillData(SkillDB.SkillEnum.Skill_ChargeShort);
+			User.userItems[6] = charge.hold;
 			MenuGame.Click("ButtonEndless");
-			Tap(Child(ItemRow(1).GetComponent<UIItemItem>(), "ButtonItem"));
+			Tap(Child(ItemRow(6).GetComponent<UIItemItem>(), "ButtonItem"));
 			Assert.Equal("道具数量已经达到最大值(" + charge.hold + ")", MenuGame.Box());
-			Assert.Equal(charge.hold, User.GetItemNum(1));
+			Assert.Equal(charge.hold, User.GetItemNum(6));
 			Assert.Equal(gold, User.Gold);
 			MenuGame.Click("Button - Confirm");
 			User.Gold = (int)charge.buyCoin - 1;
-			Tap(Child(ItemRow(1).GetComponent<UIItemItem>(), "ButtonItem"));
+			Tap(Child(ItemRow(6).GetComponent<UIItemItem>(), "ButtonItem"));
 			Assert.True(MenuGame.Shown("panel_Charge"));
 			Assert.Equal("changelabel1", TabSprite("Button - BuyGolden"));
 			Assert.Empty(Debug.Exceptions);
