@@ -8,13 +8,15 @@ namespace UnityEngine
         int m_Mask;
 
         // Unity's built-in layers plus the game's own (layer 10 is the one the aim ray and fired
-        // missiles use, GSModuleScore.cs:253 / MissilePlain.cs:107, i.e. the "Rayhit" layer).
+        // missiles use, GSModuleScore.cs:253 / MissilePlain.cs:107, i.e. the "Rayhit" layer; the player and the
+        // vehicles' boarding boxes have their own, which Physics' layer collision matrix pairs).
         static readonly string[] s_Names = new string[32];
         static LayerMask()
         {
             s_Names[0] = "Default"; s_Names[1] = "TransparentFX"; s_Names[2] = "Ignore Raycast";
             s_Names[4] = "Water"; s_Names[5] = "UI";
             s_Names[8] = "ModelUI"; s_Names[9] = "Wall"; s_Names[10] = "Rayhit"; s_Names[11] = "Ground";
+            s_Names[12] = "Player"; s_Names[13] = "Vehicle";
         }
 
         public int value { get => m_Mask; set => m_Mask = value; }

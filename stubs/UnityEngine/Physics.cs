@@ -154,8 +154,19 @@ namespace UnityEngine
         /// <summary>Forgets which pairs touched (for an engine reset).</summary>
         internal static void ResetTriggers() => s_Touching = new HashSet<(Collider, Collider)>(new PairComparer());
 
+        /// <summary>The project's layer collision matrix (its physics settings): the layer "Vehicle" (the vehicles'
+        /// boarding boxes) meets only "Player"; every other pair of layers meets.</summary>
+        static bool LayersMeet(int a, int b)
+        {
+            int vehicle = LayerMask.NameToLayer("Vehicle"), player = LayerMask.NameToLayer("Player");
+            if (a == vehicle) return b == player;
+            if (b == vehicle) return a == player;
+            return true;
+        }
+
         /// <summary>Once a frame: OnTriggerEnter(other) for each pair with a trigger that touches now and did not
-        /// touch last frame, to both objects and to the objects of their colliders' rigidbodies.</summary>
+        /// touch last frame, whose layers meet and one of which moves as a body (a Rigidbody or a CharacterController),
+        /// to both objects and to the objects of their colliders' rigidbodies.</summary>
         static partial void Simulate()
         {
             var items = new List<(Collider c, PhysShape s)>();
@@ -180,6 +191,8 @@ namespace UnityEngine
                     if (!PhysGeo.AabbOverlap(sa, sb.min, sb.max) || !PhysGeo.Overlap(sa, sb)) continue;
                     Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
                     if (ra != null && ReferenceEquals(ra, rb)) continue;
+                    if (ra == null && rb == null && !(a is CharacterController) && !(b is CharacterController)) continue;
+                    if (!LayersMeet(a.gameObject.layer, b.gameObject.layer)) continue;
                     now.Add((a, b));
                     if (!s_Touching.Contains((a, b))) entered.Add((a, b));
                 }

@@ -204,6 +204,18 @@ public class BattleStageTests
 	}
 
 	[Fact]
+	public void ABossStagePlayedWithoutFiringCarriesTheBossAlongAndEndsInFailureAtItsTimeLimit()
+	{
+		StartBattle(5); // Map_Town, Map_Desert, Map_Boss: no End segment to finish it
+		Until(() => { GameScore.hp = GameScore.maxHp; return MenuGame.Shown("Panel - Failure") || MenuGame.Shown("Panel - Success"); }, 12000, "the end ");
+		Assert.True(MenuGame.Shown("Panel - Failure"));
+		Assert.True(GameScore.GameTime >= 180f); // 击败Boss within 180 s
+		Assert.Contains(Object.FindObjectsOfType<BossBase>(), b => b.name != "BossCavalry(Clone)" && b.Hp > 0f);
+		Assert.False(GameDataMng.UserInfo.IsStageFirstRewarded(5));
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
 	public void ABossStageFailsWhenItsTimeIsUpAndARestartCostsItsEnergy()
 	{
 		StartBattle(5); // 击败Boss within 180 s
@@ -237,6 +249,23 @@ public class BattleStageTests
 	}
 
 	// ---- the rules ----
+
+	[Fact]
+	public void ABoardingBoxOpensNoOfferForAnEnemyOrAnEnemyBulletOnlyForThePlayer()
+	{
+		StartBattle(1);
+		ClearSpawns();
+		GameDataMng.UserInfo.freeMotorFlag = 1;
+		Drop motor = SpawnDrop("DP_Motor", 75);
+		QuietFrame();
+		Vector3 box = GenericHelper.FindChildByName(motor.gameObject, "VehicleBox", true).transform.position;
+		SpawnBarrier("BR_Soldier", box); // its body and attack boxes in the boarding box
+		Object.Instantiate(Resources.Load<GameObject>("Prefabs/Bullet/EnemyBullet"), box + Vector3.up, Quaternion.identity);
+		QuietFrames(5);
+		Assert.False(MenuGame.Shown("PanelVehicle"));
+		QuietUntil(() => MenuGame.Shown("PanelVehicle"), 600, "the player's offer ");
+		Assert.Empty(Debug.Exceptions);
+	}
 
 	[Fact]
 	public void AfterTheFreeRideAMotorbikeCostsTwentyDiamondsHeldBackTillTheServerAndUnboughtItGoesAfterFiveSeconds()

@@ -6,7 +6,7 @@ using static BattleGame;
 
 /// <summary>
 /// The bosses of issue 9 job 7 in the battle scene "ShootLevel_2_1" on boss stage 5: the tank, the helicopter and the
-/// cavalry enter, fire their ports' bullets at the player, take damage on the boss bar (the cavalry on its own hp bar), die
+/// cavalry (from a Town segment) enter, fire their ports' bullets at the player, take damage on the boss bar (the cavalry on its own hp bar), die
 /// and drop their drops; then the rules: the boss segment brings a boss, the frenzy at AngryTime, the ports' intervals.
 /// </summary>
 public class BossTests
@@ -133,19 +133,23 @@ public class BossTests
 	}
 
 	[Fact]
-	public void TheCavalryRidesInWithoutTheBossBarShootsThePlayerFallsOnItsOwnHpBarAndDropsOneDropUncounted()
+	public void TheCavalryRidesInFromATownSegmentWithoutTheBossBarShootsThePlayerFallsOnItsOwnHpBarAndDropsOneDropUncounted()
 	{
+		Random.seed = 3; // a run whose first Town segment draws the cavalry (MapEvent Town 6: BR_Car:2|BR_BossCavalry:1)
 		StartBattle(5);
-		BossBase boss = SpawnBoss("BR_BossCavalry", 14);
+		BossBase boss = null;
+		QuietUntil(() => (boss = Object.FindObjectOfType<BossBase>()) != null, 600, "the cavalry ");
+		Assert.Equal("BossCavalry(Clone)", boss.name);
+		Assert.Equal("Map_Town(Clone)", boss.transform.parent.parent.name);
 		Health health = boss.GetComponent<Health>();
-		QuietFrames(2);
+		var field = typeof(Barrier).GetField("d_hpSlider", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		UISlider bar = null;
+		QuietUntil(() => (bar = (UISlider)field.GetValue(boss)) != null && bar.foregroundWidget.enabled, 1500, "rides in ");
+		Entered(boss);
+		QuietFrame();
 		Assert.False(MenuGame.Shown("HintBoss"));
 		Assert.False(MenuGame.Shown("SliderBoss"));
 		Assert.False(GameRuntimeData.currentEncounterBoss);
-		Entered(boss);
-		QuietFrame();
-		UISlider bar = MenuGame.Ui("EnemyHpBars").GetComponentInChildren<UISlider>();
-		Assert.True(bar.foregroundWidget.enabled);
 		Assert.Equal(1f, bar.value);
 
 		float hp = GameScore.hp;
@@ -170,17 +174,17 @@ public class BossTests
 	// ---- the rules ----
 
 	[Fact]
-	public void TheBossSegmentOfABossStageBringsOneOfTheThreeBossesWithTheEnemyRowItsConfigIdNames()
+	public void TheBossSegmentOfABossStageBringsTheTankOrTheHelicopterWithTheEnemyRowItsConfigIdNames()
 	{
-		StartBattle(5); // Map_Town, Map_Desert, Map_Boss, Map_End
+		StartBattle(5); // Map_Town, Map_Desert, Map_Boss
 		BossBase boss = null;
-		QuietUntil(() => (boss = Object.FindObjectOfType<BossBase>()) != null && boss.bossInfo != null, 1500, "the boss ");
-		Assert.Equal("Map_Boss(Clone)", boss.transform.parent.parent.name);
+		QuietUntil(() => (boss = Object.FindObjectsOfType<BossBase>().FirstOrDefault(b => b.transform.parent.parent.name == "Map_Boss(Clone)")) != null && boss.bossInfo != null, 1500, "the boss ");
+		Assert.Contains(boss.name, new[] { "BossTank(Clone)", "BossHelicopter(Clone)" });
 		Assert.Equal(boss.barrierData.config_id, boss.bossInfo.ID);
 		Assert.Equal(boss.bossInfo.model + "(Clone)", boss.name); // Enemy.model names the boss prefab
 		Health health = boss.GetComponent<Health>();
 		QuietUntil(() => health.invincible, 1500, "the encounter "); // within its displayDistance: it enters
-		Assert.Equal(boss.name != "BossCavalry(Clone)", MenuGame.Shown("SliderBoss"));
+		Assert.True(MenuGame.Shown("SliderBoss"));
 		Assert.Empty(Debug.Exceptions);
 	}
 
