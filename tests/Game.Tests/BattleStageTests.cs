@@ -207,7 +207,13 @@ public class BattleStageTests
 	public void ABossStagePlayedWithoutFiringCarriesTheBossAlongAndEndsInFailureAtItsTimeLimit()
 	{
 		StartBattle(5); // Map_Town, Map_Desert, Map_Boss: no End segment to finish it
-		Until(() => { GameScore.hp = GameScore.maxHp; return MenuGame.Shown("Panel - Failure") || MenuGame.Shown("Panel - Success"); }, 12000, "the end ");
+		// Nor riding or dashing: the end of a ride or a dash clears the screen, bosses too.
+		Until(() =>
+		{
+			GameScore.hp = GameScore.maxHp;
+			foreach (Drop d in Object.FindObjectsOfType<Drop>()) if (d is Vehicle || d.dropData.name == "DP_SK_Charge") Object.Destroy(d.gameObject);
+			return MenuGame.Shown("Panel - Failure") || MenuGame.Shown("Panel - Success");
+		}, 12000, "the end ");
 		Assert.True(MenuGame.Shown("Panel - Failure"));
 		Assert.True(GameScore.GameTime >= 180f); // 击败Boss within 180 s
 		Assert.Contains(Object.FindObjectsOfType<BossBase>(), b => b.name != "BossCavalry(Clone)" && b.Hp > 0f);
