@@ -156,11 +156,11 @@ namespace UnityEngine
 
         /// <summary>The project's layer collision matrix (its physics settings): the layer "Vehicle" (the vehicles'
         /// boarding boxes) meets only "Player"; every other pair of layers meets.</summary>
+        static readonly int s_Vehicle = LayerMask.NameToLayer("Vehicle"), s_Player = LayerMask.NameToLayer("Player");
         static bool LayersMeet(int a, int b)
         {
-            int vehicle = LayerMask.NameToLayer("Vehicle"), player = LayerMask.NameToLayer("Player");
-            if (a == vehicle) return b == player;
-            if (b == vehicle) return a == player;
+            if (a == s_Vehicle) return b == s_Player;
+            if (b == s_Vehicle) return a == s_Player;
             return true;
         }
 
