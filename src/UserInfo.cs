@@ -691,6 +691,8 @@ public class UserInfo
 	{
 		// A missing or unreadable save falls back to a new default profile.
 		UserInfo userInfo = GameSaveLoadMng.loadStringFromFile<UserInfo>(Utility.GetAccountPath(account), false) ?? new UserInfo(account);
+		// The save holds Diamond as shown (less the delay) and the delay itself: the raw count gets the delay back.
+		userInfo.AddDiamond(userInfo.DiamondDelay);
 		return userInfo;
 	}
 

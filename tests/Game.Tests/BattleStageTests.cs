@@ -274,6 +274,35 @@ public class BattleStageTests
 	}
 
 	[Fact]
+	public void AVehicleIsMountedOnlyByItsGrantNotByADashThroughItsBoardingBoxNorDuringAnUntappedOffer()
+	{
+		StartBattle(1);
+		ClearSpawns();
+		GameDataMng.UserInfo.freeMotorFlag = 0; // a boarding now would give the free ride at once
+		Drop passed = SpawnDrop("DP_Motor", 70);
+		BattleGame.SpawnDrop("DP_SK_Charge", Ahead(2));
+		QuietUntil(() => player.d_isCharging, 60, "dashing ");
+		for (int i = 0; i < 360; i++)
+		{
+			QuietFrame();
+			Assert.False(MenuGame.Shown("PanelVehicle") || Riding || player.GetComponentInChildren<VehicleGun>() != null, "frame " + i);
+		}
+		Assert.True(passed.transform.position.z < player.transform.position.z); // run past it
+		Assert.Equal(0, GameDataMng.UserInfo.freeMotorFlag);
+
+		QuietUntil(() => !player.d_isCharging, 300, "the dash's end ");
+		GameDataMng.UserInfo.freeMotorFlag = 1;
+		Drop offered = SpawnDrop("DP_Motor", 65);
+		QuietUntil(() => MenuGame.Shown("PanelVehicle"), 600, "the offer ");
+		for (int i = 0; i < 60; i++) { offered.transform.position = player.transform.position; QuietFrame(); }
+		Assert.Null(player.GetComponentInChildren<VehicleGun>());
+		QuietSeconds(5f);
+		Assert.True(offered == null);
+		Assert.False(Riding);
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
 	public void AfterTheFreeRideAMotorbikeCostsTwentyDiamondsHeldBackTillTheServerAndUnboughtItGoesAfterFiveSeconds()
 	{
 		StartBattle(1);

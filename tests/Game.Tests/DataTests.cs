@@ -64,7 +64,7 @@ public class DataTests
 		foreach (MissionInfo m in u.userMissions.Values) yield return $"mission {m.ID} {m.Completion} {m.LastTime}";
 		foreach (StageMissionInfo s in u.StageMission.Values) yield return $"stage {s.stageId} {s.locked} {s.star} {s.Times} {s.Flag}";
 		foreach (LoginInfo l in u.loginInfos.Values) yield return $"login {l.Day} {l.Flag}";
-		yield return $"user {u.Account} {u.RoleSelected} {u.Energy} {u.LastEnergyTime} {u.SignInDays} {u.LastLoginTime}";
+		yield return $"user {u.Account} {u.RoleSelected} {u.Energy} {u.LastEnergyTime} {u.SignInDays} {u.LastLoginTime} {u.Diamond} {u.DiamondDelay}";
 	}
 
 	[Fact]
@@ -84,6 +84,7 @@ public class DataTests
 		user.StageMissionTimes(1);
 		user.SignIn(1);
 		user.UseEnergy(2);
+		user.DiamondDelay = 30; // a ride bought in battle, held back till the server settles it: 20 shown
 		user.Save();
 
 		UserInfo loaded = UserInfo.Load("tester");
