@@ -67,15 +67,7 @@ namespace UnityEngine
         {
             int hash = path.LastIndexOf('#'), n;
             if (hash < 0 || !int.TryParse(path.Substring(hash + 1), out n)) return FindObject(path, false);
-            var parts = path.Substring(0, hash).Trim('/').Split('/');
-            var found = new List<GameObject>();
-            foreach (var go in objects)
-                if (!go.destroyed && go.activeInHierarchy && go.name == parts[parts.Length - 1])
-                {
-                    var t = go.transform; int i = parts.Length - 1;
-                    while (i > 0 && t.m_parent != null && t.m_parent.go.name == parts[i - 1]) { t = t.m_parent; i--; }
-                    if (i == 0) found.Add(go);
-                }
+            var found = FindAll(path.Substring(0, hash)).Where(go => go.activeInHierarchy).ToList();
             return n >= 1 && n <= found.Count ? found[n - 1] : null;
         }
 
@@ -387,6 +379,13 @@ namespace UnityEngine
         // ================= lookup
         internal static GameObject FindObject(string path, bool activeOnly)
         {
+            var found = FindAll(path);
+            foreach (var go in found) if (go.activeInHierarchy) return go;
+            return activeOnly || found.Count == 0 ? null : found[0];
+        }
+        // Every live object at that path: a name, or a path from a root (else from any object).
+        static List<GameObject> FindAll(string path)
+        {
             var found = new List<GameObject>();
             var parts = path.Trim('/').Split('/');
             if (parts.Length == 1)
@@ -399,8 +398,7 @@ namespace UnityEngine
                 if (found.Count == 0)
                     foreach (var go in objects) if (!go.destroyed && go.transform.m_parent != null) Match(go.transform, parts, 0, found);
             }
-            foreach (var go in found) if (go.activeInHierarchy) return go;
-            return activeOnly || found.Count == 0 ? null : found[0];
+            return found;
         }
         static void Match(Transform t, string[] parts, int i, List<GameObject> found)
         {
