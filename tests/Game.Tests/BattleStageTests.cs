@@ -280,7 +280,7 @@ public class BattleStageTests
 		ClearSpawns();
 		GameDataMng.UserInfo.freeMotorFlag = 0; // a boarding now would give the free ride at once
 		Drop passed = SpawnDrop("DP_Motor", 70);
-		BattleGame.SpawnDrop("DP_SK_Charge", Ahead(2));
+		SpawnDrop("DP_SK_Charge", 2);
 		QuietUntil(() => player.d_isCharging, 60, "dashing ");
 		for (int i = 0; i < 360; i++)
 		{
