@@ -209,12 +209,16 @@ public class Database
 			{
 				DataConfig dataconfig = dataconfigs[i];
 				int WeaponId = int.Parse(dataconfig.data[0]);
-				// A negative id in column 0 advances nothing, so i never moves and the loop does
-				// not end.
+				// A negative id in column 0 here is a level row with no weapon row before it: it
+				// is skipped.
 				if (WeaponId >= 0)
 				{			
 					WeaponUpgradeConfig rdconfig = new WeaponUpgradeConfig(dataconfigs, ref i);
 					GameDataMng.GameInfo.WeaponUpgradeConfigs.Add(rdconfig.WeaponID, rdconfig);
+				}
+				else
+				{
+					i++;
 				}
 			}
 		}
@@ -414,6 +418,10 @@ public class Database
 				{
 					RoleUpgradeConfig rdconfig = new RoleUpgradeConfig(dataconfigs, ref i);
 					GameDataMng.GameInfo.RoleUpgradeConfigs.Add(rdconfig.RoleID, rdconfig);
+				}
+				else
+				{
+					i++;
 				}
 			}
 		}
