@@ -186,10 +186,10 @@ public class GenericHelper
                 if (templine.StartsWith("\""))
                 {
                     var end = -1;
-                    // The scan starts at index 2, so a cell of just two quotes is not closed
-                    // there; end holds the last quote found mid-cell so an escaped pair is
-                    // skipped.
-                    for (var i = 2; i < templine.Length; i++)
+                    var length = templine.Length;
+                    // The scan starts right after the opening quote, so "" is an empty cell; end
+                    // holds the last quote found mid-cell so an escaped pair is skipped.
+                    for (var i = 1; i < templine.Length; i++)
                     {
                         if (templine[i] == '"' && i - end > 1)
                         {
@@ -202,9 +202,9 @@ public class GenericHelper
                                 cell = cell.Replace("\"\"", "\"");
                                 
                                 tempCells.Add(cell);
-                                // Removes the closing quote but leaves the comma, so the next pass
-                                // reads a cell starting with a comma.
-                                templine = templine.Remove(0, i + 1);
+                                // Removes the closing quote and the comma after it, so the next
+                                // pass reads the next cell.
+                                templine = templine.Remove(0, Math.Min(i + 2, templine.Length));
                                 break;
                             }
                             else
@@ -212,6 +212,13 @@ public class GenericHelper
                                 end = i;
                             }
                         }
+                    }
+                    // No closing quote before a comma or the line end: the rest of the line is
+                    // the last cell.
+                    if (templine.Length == length)
+                    {
+                        tempCells.Add(templine.Substring(1).Replace("\"\"", "\""));
+                        break;
                     }
                 }
                 else
