@@ -54,7 +54,7 @@ public class GameSaveLoadMng	{
 			try
 			{
 				T d = Utility.JsonToObject<T>(JsonMapper.ToObject(encrypt ? GameEncrypt.decrypt(result) : result));
-				File.Move(tempPath, savePath);
+				File.Copy(tempPath, savePath, true);
 				return d;
 				
 			}
