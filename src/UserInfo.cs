@@ -34,6 +34,9 @@ public class UserInfo
 
 	public int LastDrawTime = 0;
 
+	// The password's hash (Account/Loading); empty for an account made without one.
+	public string PasswordHash = string.Empty;
+
 	public int MainWeapon = 0;
 
 	public int SubWeapon = 0;
@@ -251,8 +254,9 @@ public class UserInfo
 	public void UseDiamond(int diamond)
 	{
 		this.diamond -= diamond;
-		// Checks the delayed view, so a balance covered only by the delay also clears the delay.
-		if (Diamond < 0)
+		// Checks the delayed view before its floor at 0: spending more than is shown empties the
+		// balance and clears the delay.
+		if (this.diamond - diamondDelay < 0)
 		{
 			this.diamond = 0;
 			diamondDelay = 0;

@@ -1,6 +1,8 @@
 using UnityEngine;
 using LitJson;
 using System.IO;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace Assets.Scripts.Account
 {
@@ -133,14 +135,20 @@ class Loading : MonoBehaviour
 
 	void LoginCallback(string account, string pass)
 	{
-		string path = GameSaveLoadMng.getSavePath(account);
+		string path = GameSaveLoadMng.getSavePath(Utility.GetAccountPath(account));
 		if(!File.Exists(path))
 		{
 			Debug.LogError("账号不存在");
 			return;
 		}
 
-		GameDataMng.UserInfo = UserInfo.Load(account);
+		UserInfo userInfo = UserInfo.Load(account);
+		if(userInfo.PasswordHash != HashPassword(account, pass))
+		{
+			Debug.LogError("用户名密码不一致");
+			return;
+		}
+		GameDataMng.UserInfo = userInfo;
 
 		LoginGame(account, pass);
 	}
@@ -168,7 +176,7 @@ class Loading : MonoBehaviour
 	
 	void SignInCallback(string account, string pass)
 	{
-		string path = GameSaveLoadMng.getSavePath(account);
+		string path = GameSaveLoadMng.getSavePath(Utility.GetAccountPath(account));
 		if(File.Exists(path))
 		{
 			Debug.LogError("账号已存在");
@@ -176,7 +184,15 @@ class Loading : MonoBehaviour
 		}
 
 		GameDataMng.UserInfo = new UserInfo(account);
+		GameDataMng.UserInfo.PasswordHash = HashPassword(account, pass);
 		LoginGame(account, pass);
+	}
+
+	// The account keeps only a PBKDF2 hash of its password, salted with the account name.
+	static string HashPassword(string account, string pass)
+	{
+		byte[] salt = Encoding.UTF8.GetBytes("account:" + account);
+		return System.Convert.ToBase64String(new Rfc2898DeriveBytes(pass, salt, 10000).GetBytes(32));
 	}
 	
 	void SignInCallback(LitJson.JsonData msg)
