@@ -172,9 +172,15 @@ public class StateLoading : SceneState
 				} else {
 					int ret = Utility.GetWebError(msg);
 		            Debug.Log("error = " + ret);
-		            // Server error 103 means today's sign-in has already been done.
+		            // Server error 103 means today's sign-in has already been done; any other error
+		            // says the sign-in failed. Both boxes go on to the main menu.
 		            if (ret == 103) {
 						UIMessageBox.Create(gameObject, new MessageBoxData { body = "今日已签到", Single = true },  
+							delegate(int n) { 
+							ToSceneNotice();
+						});
+					} else {
+						UIMessageBox.Create(gameObject, new MessageBoxData { body = "签到失败", Single = true },  
 							delegate(int n) { 
 							ToSceneNotice();
 						});
