@@ -27,8 +27,8 @@ public class FileIndex
 
     public bool Deserialize(BinaryReader br)
     {
-        // 12 bytes is the smallest size accepted before any read.
-        if (br.BaseStream.Length < 12)
+        // 8 bytes (magic, version, count: an empty index) is the smallest size accepted before any read.
+        if (br.BaseStream.Length < 8)
             return false;
         try
         {

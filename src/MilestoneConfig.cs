@@ -54,8 +54,8 @@ public class MilestoneConfig
                     {
                         isWeight = false;
                         rewardNumber.Add(int.Parse(str));
-                        builder = null;
                     }
+                    builder = null;
                 }
             }
             else
