@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -58,6 +59,47 @@ public class DataTests
 		Assert.NotEmpty(gi.StageFiniteConfigs);
 	}
 
+	[Fact]
+	public void AnUpgradeTableStartingWithALevelRowSkipsItAndLoadsTheRest()
+	{
+		GameInfo gi = GameDataMng.GameInfo;
+		int weapons = gi.WeaponUpgradeConfigs.Count, roles = gi.RoleUpgradeConfigs.Count;
+		foreach (string table in new[] { "WeaponUpgrade", "RoleUpgrade" })
+		{
+			List<DataConfig> rows = Rows(table);
+			rows.Insert(0, rows.First(r => int.Parse(r.data[0]) < 0));
+			using (Stream file = File.Create(Database.cachePath + table + ".bytes"))
+				ProtoBuf.Serializer.Serialize(file, rows);
+		}
+		// Aside, so that a load that never ends fails here.
+		Assert.True(Task.Run(() => { Database.instance.initWeaponUpgradeConfig(); Database.instance.initRoleUpdateConfig(); }).Wait(10000));
+		Assert.Equal(weapons, gi.WeaponUpgradeConfigs.Count);
+		Assert.Equal(roles, gi.RoleUpgradeConfigs.Count);
+	}
+
+	[Fact]
+	public void ACsvLineSplitsQuotedCellsEmptyOrUnclosedLikePlainOnes()
+	{
+		string folder = Engine.ResourcesFolder;
+		Engine.ResourcesFolder = MenuGame.NewFolder();
+		try
+		{
+			Directory.CreateDirectory(Path.Combine(Engine.ResourcesFolder, "documents"));
+			File.WriteAllText(Path.Combine(Engine.ResourcesFolder, "documents", "cells.txt"),
+				"\"王,李\",张,\"说\"\"好\"\"\"\n\"\",赵\n孙,\"钱,周\n");
+			List<List<string>> lines = null;
+			// Aside, so that a line that never ends fails here.
+			Assert.True(Task.Run(() => lines = GenericHelper.ReadCSV("documents/cells")).Wait(10000));
+			Assert.Equal(new[] { "王,李", "张", "说\"好\"" }, lines[0]);
+			Assert.Equal(new[] { "", "赵" }, lines[1]);
+			Assert.Equal(new[] { "孙", "钱,周" }, lines[2]);
+		}
+		finally
+		{
+			Engine.ResourcesFolder = folder;
+		}
+	}
+
 	static IEnumerable<string> Snapshot(UserInfo u)
 	{
 		foreach (RoleInfo r in u.userRoles.Values) yield return $"role {r.ID} {r.Level} {r.IsLock} {r.UpgradeItem} {r.UpgradePrice}";
@@ -90,6 +132,33 @@ public class DataTests
 		UserInfo loaded = UserInfo.Load("tester");
 		Assert.Equal(Snapshot(user), Snapshot(loaded));
 		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void ASaveCutShortBeforeItReplacedTheOldFileLoadsTheNewerData()
+	{
+		UserInfo user = new UserInfo("tester");
+		user.Gold = 1;
+		user.Save();
+		// The next save wrote its temp file and stopped before the old save was replaced.
+		user.Gold = 2;
+		string temp = GameSaveLoadMng.getTempPath(Utility.GetAccountPath("tester"));
+		File.WriteAllText(temp, user.ToString());
+
+		Assert.Equal(2, UserInfo.Load("tester").Gold);
+		Assert.False(File.Exists(temp));
+		Assert.Equal(2, UserInfo.Load("tester").Gold);   // now from the save itself
+	}
+
+	[Fact]
+	public void SpendingMoreDiamondsThanShownEmptiesThemAndTheHeldBackOnes()
+	{
+		UserInfo user = new UserInfo("tester");   // 50
+		user.DiamondDelay = 30;                   // 20 shown
+		user.UseDiamond(25);
+		Assert.Equal((0, 0), (user.Diamond, user.DiamondDelay));
+		user.AddDiamond(10);
+		Assert.Equal(10, user.Diamond);
 	}
 
 	[Fact]

@@ -106,6 +106,27 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void ADailyRewardTheServerRefusesForAnotherReasonSaysSoAndGoesOnToTheHomeScreen()
+	{
+		using (new MenuGame(withServer: false))
+		using (Answering server = new Answering())
+		{
+			ServerURL.instance.Url = "http://127.0.0.1:" + server.Port + "/";
+			MenuGame.ToDailyReward("refused");
+			int gold = User.Gold;
+			server.Answer = "{\"result\":\"Failed\",\"error\":101}";
+			MenuGame.Click("ButtonSignin");
+			Assert.True(MenuGame.Until(() => MenuGame.Box() != null));
+			Assert.Equal("签到失败", MenuGame.Box());
+			Assert.Equal("Register", server.Actions.Last());
+			MenuGame.Click("Button - Confirm");
+			Assert.True(MenuGame.Shown("panel_Homepage"));
+			Assert.Equal((gold, 0), (User.Gold, User.SignInDays));
+			Assert.Empty(Debug.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void DraggingTheCarouselSelectsAHeroAndShowsItsNameLevelAndButton()
 	{
 		using (new MenuGame(withServer: false))
