@@ -106,7 +106,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void ADailyRewardTheServerRefusesForAnotherReasonSaysSoAndGoesOnToTheHomeScreen()
+	public void ADailyRewardTheServerRefusesForAnotherReasonOrDoesNotAnswerSaysSoAndGoesOnToTheHomeScreen()
 	{
 		using (new MenuGame(withServer: false))
 		using (Answering server = new Answering())
@@ -119,6 +119,17 @@ public class MenuTests
 			Assert.True(MenuGame.Until(() => MenuGame.Box() != null));
 			Assert.Equal("签到失败", MenuGame.Box());
 			Assert.Equal("Register", server.Actions.Last());
+			MenuGame.Click("Button - Confirm");
+			Assert.True(MenuGame.Shown("panel_Homepage"));
+			Assert.Equal((gold, 0), (User.Gold, User.SignInDays));
+
+			// Back to the reward (the notice button, then its confirm), the server gone: no answer fails it the same way.
+			MenuGame.Click("ButtonNotice");
+			MenuGame.Click("ButtonConfirm");
+			server.Dispose();
+			MenuGame.Click("ButtonSignin");
+			Assert.True(MenuGame.Until(() => MenuGame.Box() != null));
+			Assert.Equal("签到失败", MenuGame.Box());
 			MenuGame.Click("Button - Confirm");
 			Assert.True(MenuGame.Shown("panel_Homepage"));
 			Assert.Equal((gold, 0), (User.Gold, User.SignInDays));
