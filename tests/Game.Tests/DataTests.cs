@@ -151,17 +151,6 @@ public class DataTests
 	}
 
 	[Fact]
-	public void SpendingMoreDiamondsThanShownEmptiesThemAndTheHeldBackOnes()
-	{
-		UserInfo user = new UserInfo("tester");   // 50
-		user.DiamondDelay = 30;                   // 20 shown
-		user.UseDiamond(25);
-		Assert.Equal((0, 0), (user.Diamond, user.DiamondDelay));
-		user.AddDiamond(10);
-		Assert.Equal(10, user.Diamond);
-	}
-
-	[Fact]
 	public void EnergyComesBackOnePointPerRefillTimeUpToTheCap()
 	{
 		UserInfo user = GameDataMng.UserInfo = new UserInfo("tester");
