@@ -62,19 +62,20 @@ public class SpinWithTouch : MonoBehaviour
             GameRuntimeData.currentSelectPeople = GameDataMng.UserInfo.RoleSelected;
             return;
         }
+        // Steps from the hero shown to idx: one step turns one way, two steps turn 3 - 2 = 1 step
+        // the other way. These steps pass isTurn false, so d_characterId keeps the value set here.
+        int steps = (idx - d_characterId + heroesNumber) % heroesNumber;
         d_characterId = idx;
-        // Index 0 or 1 turns that many steps one way; index 2 turns 3 - 2 = 1 step the other way.
-        // These steps pass isTurn false, so d_characterId keeps the value set above.
-        if (d_characterId <= 1)
+        if (steps <= 1)
         {
-            for (int i = 0; i < d_characterId; i++)
+            for (int i = 0; i < steps; i++)
             {
                 TurnCamera(true, false);
             }
         }
         else
         {
-            for (int i = 0; i < heroesNumber - d_characterId; i++)
+            for (int i = 0; i < heroesNumber - steps; i++)
             {
                 TurnCamera(false, false);
             }
@@ -241,7 +242,7 @@ public class SpinWithTouch : MonoBehaviour
             m_lockLevelButton.SetActive(false);
             m_prepareLeft.SetActive(false);
             m_prepareRight.SetActive(false);
-            m_buttonPrepare.SetActive(false);
+            m_buttonPrepare.SetActive(true);
         }
         GameDataMng.UserInfo.SelectRole(GameRuntimeData.currentSelectPeople);
     }

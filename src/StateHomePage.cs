@@ -142,7 +142,7 @@ foreach (KeyValuePair<int, RankInfo> kv in list) {
 			GenericHelper.FindChildByName (m_enterPrepare, "Sprite", true).SetActive(false);
 			m_goldPicture.SetActive(true);
 			m_buyRole.SetActive(false);
-			m_enterPrepare.SetActive(false);
+			m_enterPrepare.SetActive(true);
 			m_prepareLeft.SetActive(false);
 			m_prepareRight.SetActive(false);
 		}
@@ -474,8 +474,8 @@ foreach (KeyValuePair<int, RankInfo> kv in list) {
 		if (playOne.IsLock == 1) {
 			if (playOne.GetPriceDiamond() > 0) {
 				if (GameDataMng.UserInfo.Diamond >= playOne.GetPriceDiamond()) {
-					// The lock icon and label change before the server replies, and are not
-					// restored if the purchase fails.
+					// The lock icon and label change before the server replies, and are restored
+					// if the purchase fails.
 					GameObject player = GenericHelper.FindChildByName(transform.parent.gameObject, "Player_" + (current + 1) , true);
 					GenericHelper.FindChildByName(player, "locked", true).SetActive(false);
 					
@@ -490,6 +490,8 @@ foreach (KeyValuePair<int, RankInfo> kv in list) {
 					    } else {
 						    int ret = Utility.GetWebError(msg);
 					        Debug.Log("error = " + ret);
+					        GenericHelper.FindChildByName(player, "locked", true).SetActive(true);
+					        InitCharacterLock();
 					        // Server error 100 is treated as not enough diamonds.
 					        if (ret == 100) {
 								Utility.NotEnoughDiamond(gameObject);
