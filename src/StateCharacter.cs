@@ -13,6 +13,7 @@ public class StateCharacter : SceneState
 
 	private GameObject characterList;
 	private GameObject characterListItem;
+	private GameObject characterItem;
 
 	public GameObject root;
 
@@ -40,13 +41,14 @@ public class StateCharacter : SceneState
 		base.gameObject.SetActive(false);
 	}	
     /// <summary>
-    /// Guard so button handlers and list items are set up only once; a second entry would otherwise
-    /// add another list item.
+    /// Guard so button handlers and the list item are set up only once; a later entry refills the
+    /// item for the role selected now.
     /// </summary>
     private void Init()
     {
         if (m_start)
         {
+            InitCharacterList();
             return ;
         }
         m_start = true;
@@ -73,11 +75,11 @@ public class StateCharacter : SceneState
 		characterList = GenericHelper.FindChildByName(root, shopListName, true);
 		characterListItem = GenericHelper.FindChildByName(characterList, shopListItemName, true);
 
-		// Runs exactly once: a single item for the selected role.
+		// Runs exactly once: a single item for the selected role, cloned on the first entry only.
 		for(int items = 0; items < 1; items++){
 			// Clones the template, which is expected to be inactive, so the copy is switched on
 			// explicitly.
-			GameObject item = NGUITools.AddChild(characterList, characterListItem);
+			GameObject item = characterItem != null ? characterItem : (characterItem = NGUITools.AddChild(characterList, characterListItem));
 			item.SetActive(true);
 
 			PlayerData playerData = GameDataMng.UserInfo.GetRoleSelected();

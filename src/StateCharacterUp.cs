@@ -593,7 +593,9 @@ public class StateCharacterUp : SceneState
 
         ClearWeapon();
 
-        // weaponData is not null-checked here, unlike in ShowCharater.
+        // With no selected weapon the hands stay empty, as ShowCharater keeps the default animation.
+        if (weaponData == null)
+            return;
         GameObject prefab = Resources.Load<GameObject>(weaponData.prefabUI);
         ShowOneWeapon(prefab, ref weaponRight, "main_hand");
 

@@ -81,9 +81,14 @@ public class UICharacterItem : MonoBehaviour
 	private void ShowWeapon()
 	{
 		WeaponData weaponData = GameRuntimeData.GetPlayerWeaponSelected();
-		// Same weapon as before skips rebuilding, so a colour change from Show is not applied to
-		// weapons already held.
-		if(lastWpID == weaponData.id) return;
+		// No selected weapon leaves the hands as they are, as ShowCharater leaves the animation.
+		if(weaponData == null) return;
+		// Same weapon as before skips rebuilding; the weapons already held only take the new colour.
+		if(lastWpID == weaponData.id) {
+			if(weaponRight) weaponRight.GetComponentInChildren<MeshRenderer>().material.color = color;
+			if(weaponLeft) weaponLeft.GetComponentInChildren<MeshRenderer>().material.color = color;
+			return;
+		}
 		lastWpID = weaponData.id;
 
 		ClearWeapon();
