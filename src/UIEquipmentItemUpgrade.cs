@@ -161,6 +161,8 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 
 	void ShowWeapon()
 	{
+		// Re-read, so a redraw after a server reply shows the weapon on screen as the player has it.
+		weapon = GameDataMng.UserInfo.GetWeapon(weaponId);
 		// A null weapon means the player does not own it: a preview instance is built so the
 		// stats, price and tier can still be drawn.
 		if (weapon == null) {
@@ -310,10 +312,12 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 					if (GameDataMng.UserInfo.Diamond >= itemCost) {
 						
 						// Sends the current level, so the server can compare it with its own
-						// record of the weapon.
+						// record of the weapon. The reply applies to this weapon, even if another
+						// one is shown by then.
+						WeaponInfo upgraded = weapon;
 						WebRequestHelper.WeaponUpgrade(weapon.ID,weapon.Level, itemCost, (msg) => {
 							if (Utility.WebSucceed(msg)) {
-								weapon.AddOneLevel();
+								upgraded.AddOneLevel();
 								ShowAddLevel();
 							} else {
 								int status = Utility.GetWebError(msg);
@@ -326,7 +330,7 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 								}
 								else if (status == 101) {
 									int level = (int) msg["Level"];
-									weapon.Level = level;
+									upgraded.Level = level;
 									UIMessageBox.Create(gameObject, new MessageBoxData(){body = "您的武器信息有误"}, (n) =>
 										{
 											ShowWeapon();
@@ -336,8 +340,8 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 									// 102 = the server does not consider the weapon owned; it is
 									// dropped locally and weapon is set to null, so the redraw
 									// shows it as unowned.
-									GameDataMng.UserInfo.RemoveWeapon(weapon);
-									weapon = null;
+									GameDataMng.UserInfo.RemoveWeapon(upgraded);
+									if (weapon == upgraded) weapon = null;
 									UIMessageBox.Create(gameObject, new MessageBoxData(){body = "请先解锁该武器"}, (n) =>
 										{
 											ShowWeapon();
@@ -410,8 +414,8 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 			}
 			GameDataMng.UserInfo.UseGold(weapon.GetBuyPrice(actionType));
 			GameDataMng.UserInfo.AddWeapon(weapon);
-			// ShowAddLevel redraws from this.weapon, which already holds the preview instance, so
-			// the panel switches to the owned view without another lookup.
+			// ShowAddLevel redraws from UserInfo, which now holds the preview instance, so the
+			// panel switches to the owned view.
 			ShowAddLevel();
 			UIStateManager.share.freshWeapon();
 		}
@@ -421,9 +425,10 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 				createInforTalkLabel("钻石不足，是否去购买钻石？",2);
 				return;
 			}
+			WeaponInfo bought = weapon;
 			WebRequestHelper.WeaponBuy(weapon.ID, weapon.GetBuyPrice(actionType), (msg) => {
 				if(Utility.WebSucceed(msg)){
-					GameDataMng.UserInfo.AddWeapon(weapon);
+					GameDataMng.UserInfo.AddWeapon(bought);
 					ShowAddLevel();
 					UIStateManager.share.freshWeapon();
 				}else{
@@ -454,9 +459,10 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 	{
 		if (GameDataMng.UserInfo.Diamond >= weapon.GetCostMax()){
 
+			WeaponInfo upgraded = weapon;
 			WebRequestHelper.WeaponUpgradeToMax(weapon.ID, weapon.GetCostMax(), (msg)=> {
 				if(Utility.WebSucceed(msg)){
-					weapon.ToMaxLevel();
+					upgraded.ToMaxLevel();
 					ShowAddLevel();
 				}else{
 					int status = Utility.GetWebError(msg);
@@ -465,8 +471,8 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 						Utility.NotEnoughDiamond(gameObject);
 					}
 					else if (status == 102) {
-						GameDataMng.UserInfo.RemoveWeapon(weapon);
-						weapon = null;
+						GameDataMng.UserInfo.RemoveWeapon(upgraded);
+						if (weapon == upgraded) weapon = null;
 						UIMessageBox.Create(gameObject, new MessageBoxData(){body = "请先解锁该武器", Single = true}, (n) =>
 							{
 								ShowWeapon();
