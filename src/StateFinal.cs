@@ -207,6 +207,8 @@ public class StateFinal : SceneState
 		}
 		else
 		{
+			// Disabled while the paid draw is sent, so a repeated tap cannot pay for a second one.
+			btnRestart.isEnabled = false;
 			BagReward tempreward = new BagReward();		
 			foreach (GameObject g in cards)
 			{			

@@ -128,9 +128,8 @@ public class StatePrepare : SceneState
         GameObject obj = GenericHelper.FindChildByName(mStateParent.gameObject, "3dCamera");
         obj.GetComponent<Camera>().depth = -1;
 
-        // The integer Random.Range excludes its upper bound, so with six tips the index is 0 to 4
-        // and the last tip is never picked.
-        tipId = Random.Range(0, mTipName.Length - 1);
+        // The integer Random.Range excludes its upper bound, so with six tips the index is 0 to 5.
+        tipId = Random.Range(0, mTipName.Length);
 
         GameRuntimeData.SetMission("Fight", 1);
 

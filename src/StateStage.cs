@@ -80,7 +80,7 @@ public class StateStage : SceneState
 			if(playStageInfo.locked == 1)
 			{
 				// Only the first nine stages have a next stage; the effect glows when stage i+2 is
-				// still locked, marking the frontier.
+				// still locked, marking the frontier, and always on the tenth, the last one.
 				if(i < 9)
 				{
 					StageMissionInfo nextInfo = GameDataMng.UserInfo.GetStageMissionInfo(i + 2);
@@ -92,8 +92,10 @@ public class StateStage : SceneState
 					{
 						effect.SetActive(false);
 					}
-					reward.GetComponent<UISprite>().spriteName = "rewardSuccess";
 				}
+				else
+					effect.SetActive(true);
+				reward.GetComponent<UISprite>().spriteName = "rewardSuccess";
 				if(unopened != null)
 				{
 					unopened.SetActive(false);
@@ -235,11 +237,11 @@ public class StateStage : SceneState
 		
 		if(GameDataMng.UserInfo.Energy > 0)
 		{
-			// Boss stages take 5 energy plus the normal single point, so they need at least 5 up
-			// front and spend 6 in total.
+			// Boss stages take 5 energy plus the normal single point, so they need 6 up front and
+			// spend 6 in total.
 			if(UIStageMission.isBossStage)
 			{
-				if(GameDataMng.UserInfo.Energy < 5)
+				if(GameDataMng.UserInfo.Energy < 6)
 				{
 					MessageBoxData data = new MessageBoxData();
 					data.body = "体力不足";
