@@ -56,8 +56,9 @@ public class UIMainCommon : MonoBehaviour
 	{
 		if (enable) {
 			// Already visible: restarting the Transition components replays their effect for the
-			// new values.
+			// new values. Start may not have run yet on an object that is active from its creation.
 			if (gameObject.activeSelf) {
+				Start();
 				transExp.OnEnable();
 				transGold.OnEnable();
 				transDia.OnEnable();

@@ -225,8 +225,8 @@ public class UIMainMenu : MonoBehaviour {
             if(playOne.IsLock == 0)
                 GenericHelper.FindChildByName(heroPositon, "locked", true).SetActive(true);
 
-            // Models are reused across enables, but a weapon is added again on every run, and
-            // weapon and leftWeapon keep only the last one made.
+            // Models are reused across enables; the weapons of the last run are removed from the
+            // hands before the selected one is added, and weapon and leftWeapon keep the last made.
             if (d_characterModel[i] == null)
                 d_characterModel[i] = NGUITools.AddChild(heroPositon, prefab);
 
@@ -243,16 +243,19 @@ public class UIMainMenu : MonoBehaviour {
                 GameObject leftHand = GenericHelper.FindChildByName(d_characterModel[i], "off_hand", true);
                 leftHand = GenericHelper.FindChildByName(leftHand, "weaponScale", true);
                 if (rightHand != null) {
+                    foreach (Transform old in rightHand.transform) Destroy(old.gameObject);
                     weapon = NGUITools.AddChild(rightHand, weaponPrefab);
                 }
                 if (leftHand != null) {
+                    foreach (Transform old in leftHand.transform) Destroy(old.gameObject);
                     if (isBoth) {
+                        leftHand.SetActive(true);
                         leftWeapon = NGUITools.AddChild(leftHand, weaponPrefab);
                     }
                     else {
-                        // A one-handed weapon removes the off-hand weaponScale node itself, so
-                        // later runs find no left hand on this model.
-                        Destroy(leftHand);
+                        // A one-handed weapon hides the off-hand weaponScale node, so a later
+                        // dual weapon can show it again.
+                        leftHand.SetActive(false);
                     }
                 }
             }

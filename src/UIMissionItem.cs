@@ -147,9 +147,10 @@ class UIMissionItem : MonoBehaviour
                 }
             }
 
-            // The row is shown as finished after every reply, whether the claim succeeded or
-            // failed.
-            ShowFull();
+            // The row is shown as finished once the reward is taken today (claimed now or before);
+            // after any other failure it keeps its reward button for a retry.
+            if (Utility.IsToday(missionInfo.LastTime))
+                ShowFull();
         });
 
         request.mErrorCallback = () =>

@@ -55,6 +55,10 @@ public class UIVoiceMusicSetting : MonoBehaviour {
             SetMusic();
             GameDataMng.UserSetting.SetAudio(1);
             GameDataMng.UserSetting.Save();
+            if (Arsenal.instance != null)
+            {
+                Arsenal.instance.SetAudioVolume(GameDataMng.UserSetting.AudioVolume);
+            }
         }
 
       
