@@ -136,6 +136,51 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void TheCarouselTurnsToTheSelectedHeroWhenTheHomeScreenIsEnteredAgain()
+	{
+		using (new MenuGame(withServer: false))
+		{
+			MenuGame.LogInOffline("turner");
+			Spin(-50);   // the second hero, the carousel turned one step
+			Assert.Equal(1, User.RoleSelected);
+			MenuGame.Click("Button-Exit");
+			MenuGame.LogInOffline("returner");   // a new account: its first hero
+			Engine.Seconds(0.6f);
+			Assert.Equal(0, User.RoleSelected);
+			Assert.Equal(0f, Mathf.DeltaAngle(MenuGame.Ui("panel_MainMenu/Pivot").transform.eulerAngles.y, 0f), 1);
+			Spin(-50);
+			Assert.Equal(1, User.RoleSelected);
+			Assert.Equal(0f, Mathf.DeltaAngle(MenuGame.Ui("panel_MainMenu/Pivot").transform.eulerAngles.y, 120f), 1);
+			Assert.Empty(Debug.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void ALockedHeroIsBoughtForGoldWithTheHomeScreensPriceButton()
+	{
+		using (new MenuGame(withServer: false))
+		{
+			MenuGame.LogInOffline("shopper");
+			RoleInfo hero = Role(1);   // sold for gold (Player)
+			Spin(-50);
+			Assert.True(MenuGame.Shown("ButtonPrepare/SkillPicture"));
+			// Entered again (back from the shop) with the locked hero selected.
+			MenuGame.Click("ButtonShop");
+			MenuGame.Click("panel_Shop/Button - Return");
+			Assert.True(MenuGame.Shown("ButtonPrepare/SkillPicture"));
+			Assert.Equal(hero.GetPriceGold().ToString(), MenuGame.Label("SkillPicture/LabelSkillName"));
+			User.Gold = hero.GetPriceGold();
+			MenuGame.Click("ButtonPrepare");
+			Assert.True(hero.IsUnLock());
+			Assert.Equal(0, User.Gold);
+			Assert.False(MenuGame.Shown("ButtonPrepare"));
+			Assert.Equal("升级", MenuGame.Label("ButtonLock/Label"));
+			Assert.False(MenuGame.Shown("Player_2/locked"));
+			Assert.Empty(Debug.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void AHeroIsUnlockedForDiamondsThroughTheServerOnTheHeroScreen()
 	{
 		using (new MenuGame(withServer: true))
@@ -275,6 +320,36 @@ public class MenuTests
 			Assert.Equal(2, (int)saved["MainWeapon"]);
 			Assert.Equal(pistol.GetMaxLevel(), (int)saved["userWeapons"]["0"]["Level"]);
 			Assert.True(saved["userWeapons"].ContainsKey("2"));
+			Assert.Empty(Debug.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void AWeaponBoughtOrUpgradedForDiamondsIsTheOneTheServerAnswersForAfterAnotherIsChosen()
+	{
+		using (new MenuGame(withServer: false))
+		using (Answering server = new Answering())
+		{
+			MenuGame.LogInOffline("switcher");
+			ServerURL.instance.Url = "http://127.0.0.1:" + server.Port + "/";
+			MenuGame.Click("ButtonShop");
+			WeaponInfo pistol = User.GetWeapon(0);
+			User.Diamond = 10000;
+			ChooseWeapon(2);   // the gatling, sold for diamonds
+			server.Open.Reset();
+			MenuGame.Click("Button - Weapon");
+			ChooseWeapon(0);   // before the answer
+			server.Open.Set();
+			Assert.True(MenuGame.Until(() => User.GetWeapon(2) != null));
+			Assert.True(MenuGame.Shown("Button - Upgrade"));   // the pistol still shown, owned
+
+			server.Open.Reset();
+			MenuGame.Click("Button - UpgradeMax");   // the pistol to its maximum
+			ChooseWeapon(2);
+			server.Open.Set();
+			Assert.True(MenuGame.Until(() => pistol.IsMaxLevel()));
+			Assert.False(User.GetWeapon(2).IsMaxLevel());
+			Assert.True(MenuGame.Shown("Button - UpgradeMax"));   // the gatling shown at its own level
 			Assert.Empty(Debug.Exceptions);
 		}
 	}
@@ -537,11 +612,13 @@ public class MenuTests
 	}
 
 	/// <summary>A server that answers every action with the test's answer and notes the actions asked.</summary>
-	sealed class Answering : IDisposable
+	internal sealed class Answering : IDisposable
 	{
 		readonly HttpListener listener = new HttpListener();
 		public readonly List<string> Actions = new List<string>();
 		public volatile string Answer = "{\"result\":\"Succeed\"}";
+		/// <summary>Reset: answers wait until it is set again.</summary>
+		public readonly System.Threading.ManualResetEventSlim Open = new System.Threading.ManualResetEventSlim(true);
 		public readonly int Port;
 
 		public Answering()
@@ -563,6 +640,7 @@ public class MenuTests
 				try { ctx = await listener.GetContextAsync(); }
 				catch (Exception) { return; }
 				lock (Actions) Actions.Add(ctx.Request.Url.AbsolutePath.Trim('/'));
+				Open.Wait(10000);
 				byte[] bytes = Encoding.UTF8.GetBytes(Answer);
 				ctx.Response.ContentType = "application/json; charset=utf-8";
 				ctx.Response.ContentLength64 = bytes.Length;
@@ -573,6 +651,7 @@ public class MenuTests
 
 		public void Dispose()
 		{
+			Open.Set();
 			try { listener.Stop(); listener.Close(); } catch (ObjectDisposedException) { }
 		}
 	}
