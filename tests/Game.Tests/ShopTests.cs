@@ -564,6 +564,33 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void AMissionClaimTheServerRefusesKeepsItsButtonForARetry()
+	{
+		using (new MenuGame(withServer: false))
+		using (MenuTests.Answering server = new MenuTests.Answering())
+		{
+			OfflineHome("refused");
+			MissionInfo mission = Mission(1);
+			mission.Completion = mission.GetTarget();
+			ServerURL.instance.Url = "http://127.0.0.1:" + server.Port + "/";
+			server.Answer = "{\"result\":\"Failed\",\"error\":101,\"LastTime\":0}";   // not taken, refused
+			int gold = User.Gold;
+			MenuGame.Click("ButtonMission");
+			Transform row = MissionRow(1);
+			Tap(Child(row, "Button"));
+			Assert.True(MenuGame.Until(() => { lock (server.Actions) return server.Actions.Count == 1; }));
+			Assert.True(MenuGame.Until(NoRequests));
+			Assert.Equal(gold, User.Gold);
+			Assert.True(Child(row, "Button").activeSelf);
+			server.Answer = "{\"result\":\"Succeed\",\"LastTime\":" + Utility.GetCurrent() + "}";
+			Tap(Child(row, "Button"));
+			Assert.True(MenuGame.Until(() => User.Gold == gold + mission.GetRewardNum()));
+			Assert.False(Child(row, "Button").activeSelf);
+			Assert.Empty(Debug.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void MilestonesAreClaimedOnceAndInOrder()
 	{
 		using (new MenuGame(withServer: false))
@@ -636,6 +663,12 @@ public class ShopTests
 			Assert.Equal("体力不足", MenuGame.Box());
 			Assert.Equal(4, User.Energy);
 			Assert.Equal(5, User.StageMissionTimes(5));
+			MenuGame.Click("Button - Confirm");
+			SetEnergy(5);   // one short of the six it takes
+			MenuGame.Click("Map1/Group4/Reward4");
+			MenuGame.Click("Panel - StageMission/ButtonAcquire");
+			Assert.Equal("体力不足", MenuGame.Box());
+			Assert.Equal(5, User.Energy);
 			MenuGame.Click("Button - Confirm");
 			MenuGame.Click("panel_Stage/ButtonReturn");
 
