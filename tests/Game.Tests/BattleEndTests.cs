@@ -187,4 +187,23 @@ public class BattleEndTests : IDisposable
 		Until(() => Application.loadedLevelName == "MainMenu", 600);
 		Assert.Empty(Debug.Exceptions);
 	}
+
+	[Fact]
+	public void OpeningAllCardsTappedTwiceBeforeTheAnswerIsDrawnAndPaidOnce()
+	{
+		StartBattle();
+		Online(true);
+		System.IO.StringWriter log = new System.IO.StringWriter();
+		server.Log = System.IO.TextWriter.Synchronized(log);
+		GSPanelMain.instance.OnFinal();
+		Engine.Frame();
+		Func<int> draws = () => log.ToString().Split('\n').Count(l => l.StartsWith("GameServer: Draw "));
+		MenuGame.Click("PanelFinal/Button - GetAll");
+		NGUIHost.Click(MenuGame.Ui("PanelFinal/Button - GetAll"));   // again, before the answer
+		Engine.Frame();
+		Assert.True(MenuGame.Until(() => MenuGame.Shown("PanelFinal/Button - MainMenu")));
+		MenuGame.Until(() => draws() > 1, 1000);
+		Assert.Equal(1, draws());
+		Assert.Empty(Debug.Exceptions);
+	}
 }
