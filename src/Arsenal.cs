@@ -160,17 +160,18 @@ public class Arsenal : MonoBehaviour
         string name = weaponName.Substring(weaponName.IndexOf("_") + 1);
         for (int i = 0; i < d_weapons.Length; i++)
         {
-            // Case-insensitive prefix match, and the first slot that matches wins. If none match,
-            // both indices keep their values.
-            if (d_weapons[i].gameObject.name.StartsWith(name, System.StringComparison.OrdinalIgnoreCase))
+            // Case-insensitive prefix match over the filled slots, and the first slot that matches
+            // wins. If none match, both indices keep their values.
+            if (d_weapons[i] != null && d_weapons[i].gameObject.name.StartsWith(name, System.StringComparison.OrdinalIgnoreCase))
             {
                 d_preWeapon = d_curWeapon;
                 d_curWeapon = i;
                 break;
             }
         }
-        d_weapons[d_curWeapon].gameObject.SetActive(true);
+        // Hidden before the current one is shown, so naming the weapon in hand keeps it shown.
         d_weapons[d_preWeapon].gameObject.SetActive(false);
+        d_weapons[d_curWeapon].gameObject.SetActive(true);
         if (switchDelegate != null)
             switchDelegate();
     }

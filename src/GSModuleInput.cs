@@ -66,14 +66,14 @@ public class GSModuleInput : MonoBehaviour
     /// <summary>
     /// Scales the stick sensitivity by the user's rate, e.g. rate 1 gives a range of 0.15 and rateX
     /// = 0.08/0.15 ≈ 0.53; the Y rates and decay are read from the UI inputs, so they must hold
-    /// numbers or float.Parse throws.
+    /// numbers with a dot as the decimal mark (whatever the device's locale) or float.Parse throws.
     /// </summary>
     public void SetRate(float rate)
     {
         mRockerRangeMax = 0.15f / rate;
-        rateYup = float.Parse(m_yUp.value);
-        rateYdown = float.Parse(m_yDown.value);
-        this.rate = float.Parse(m_decay.value);
+        rateYup = float.Parse(m_yUp.value, System.Globalization.CultureInfo.InvariantCulture);
+        rateYdown = float.Parse(m_yDown.value, System.Globalization.CultureInfo.InvariantCulture);
+        this.rate = float.Parse(m_decay.value, System.Globalization.CultureInfo.InvariantCulture);
         rateX = 0.08f / mRockerRangeMax;
         rateYup /= mRockerRangeMax;
         rateYdown /= mRockerRangeMax;

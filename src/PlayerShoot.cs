@@ -1562,7 +1562,8 @@ public class PlayerShoot : MonoBehaviour
 		GSModuleInput.SetDelegate("StopFire", OnStopFire);
         GSModuleInput.DisplayButtonProjectile(d_equipedWeapon.weaponData.GetBaseData().hasComponent != 0);
 
-		GSModuleInput.SlotDelegate(Arsenal.instance.ExtraWeapon.weaponData.GetBaseData().picture);
+		// As at the start: the weapon in hand stands in for an empty extra slot.
+		GSModuleInput.SlotDelegate((null != Arsenal.instance.ExtraWeapon ? Arsenal.instance.ExtraWeapon : Arsenal.instance.equipedWeapon).weaponData.GetBaseData().picture);
 
 		_animation.OnSwitchWeapon (d_equipedWeapon.weaponData.GetBaseData().typeId);
 	}

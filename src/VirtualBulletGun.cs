@@ -62,7 +62,14 @@ public class VirtualBulletGun : Weapon
 
 	void Update()
 	{
-		// The off-hand copy does nothing in Update; the main hand calls its OnFire.
+		// With flashStopInstantly the flash stays on from OnStartFire to OnStopFire instead of
+		// timing out. Checked first, so a flash also times out after the trigger is released.
+		if(!flashStopInstantly && Time.time > d_lastFireTime + flashTime)
+		{
+			muzzleFlash.SetActive(false);
+		}
+
+		// The off-hand copy does nothing else in Update; the main hand calls its OnFire.
 		if(isOffHand) return;
 
 		if(GSModuleScore.instance == null) return;
@@ -109,13 +116,6 @@ public class VirtualBulletGun : Weapon
 			if(offHandWeapon != null) offHandWeapon.GetComponent<VirtualBulletGun>().muzzleFlash.SetActive(false);
 
 			return;
-		}
-		
-		// With flashStopInstantly the flash stays on from OnStartFire to OnStopFire instead of
-		// timing out.
-		if(!flashStopInstantly && Time.time > d_lastFireTime + flashTime)
-		{
-			muzzleFlash.SetActive(false);
 		}
 		
 		if(GameDataMng.BattleInfo.VolumeLeft > 0

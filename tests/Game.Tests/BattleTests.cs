@@ -358,6 +358,46 @@ public class BattleTests
 		Assert.True(GameDataMng.BattleInfo.VolumeLeft < full);
 		Engine.Seconds(Database.instance.weaponDB.weaponData[0].duration + 0.2f);
 		Assert.Equal(full, GameDataMng.BattleInfo.VolumeLeft);
+		// the pistol's flashes (both hands) time out with the trigger up
+		Assert.Equal(2, player.GetComponentsInChildren<VirtualBulletGun>().Length);
+		Assert.All(player.GetComponentsInChildren<VirtualBulletGun>(), g => Assert.False(g.muzzleFlash.activeSelf));
+	}
+
+	[Fact]
+	public void NamingTheGunInHandKeepsItShownAndAnUnknownNameChangesNothing()
+	{
+		StartBattle();
+		Weapon gun = Arsenal.instance.equipedWeapon;
+		Arsenal.instance.GetWeapon("DP_" + gun.name);
+		Assert.True(gun.gameObject.activeSelf);
+		Arsenal.instance.GetWeapon("DP_Unknown"); // slot 1 is empty
+		Assert.True(gun.gameObject.activeSelf);
+		Assert.Same(gun, Arsenal.instance.equipedWeapon);
+	}
+
+	[Fact]
+	public void TheStickAimsAlikeWhateverTheDevicesDecimalMark()
+	{
+		System.Globalization.CultureInfo shipped = System.Globalization.CultureInfo.CurrentCulture;
+		Vector3[] moved = new Vector3[2];
+		try
+		{
+			for (int run = 0; run < 2; run++)
+			{
+				System.Globalization.CultureInfo.CurrentCulture = run == 0 ? System.Globalization.CultureInfo.InvariantCulture : new System.Globalization.CultureInfo("de-DE");
+				StartBattle();
+				ClearSpawns();
+				Input.SetTouch(0, TouchPhase.Began, new Vector2(200, 150));
+				Engine.Frame();
+				for (int i = 1; i <= 5; i++) { Input.SetTouch(0, TouchPhase.Moved, new Vector2(200, 150 + 10 * i)); Engine.Frame(); }
+				moved[run] = GSModuleScore.instance.frontSightParent.transform.localPosition;
+				Input.SetTouch(0, TouchPhase.Ended, new Vector2(200, 200));
+				Engine.Frame();
+			}
+		}
+		finally { System.Globalization.CultureInfo.CurrentCulture = shipped; }
+		Assert.Equal(moved[0].y, moved[1].y, 3);
+		Assert.Empty(Debug.Exceptions);
 	}
 
 	[Fact]
