@@ -135,6 +135,7 @@ public class Motor : Vehicle
 
         }
         _animation.OnEnd();
+        _motorAudio.Stop();
     }
 
     public override void OnAnimateHit()
@@ -152,6 +153,7 @@ public class Motor : Vehicle
 
         }
         _animation.OnDie();
+        _motorAudio.Stop();
     }
 
     public void LoadFS()

@@ -284,7 +284,8 @@ public class PlayerShoot : MonoBehaviour
 
         _animation.OnDecelerate();
 
-        d_invulnerable = false;
+        // A super shield picked up during the charge keeps the player unhurt until it ends.
+        d_invulnerable = d_hasShield;
         d_isCharging = false;
 
         GSModuleScore.instance.enableAim = true;
@@ -295,7 +296,7 @@ public class PlayerShoot : MonoBehaviour
         m_shieldEffect.SetActive(false);
         m_skinRenderer.material = materialCommon;
 
-        d_invulnerable = false;
+        d_invulnerable = d_isCharging;
         d_hasShield = false;
     }
 
@@ -1399,7 +1400,9 @@ public class PlayerShoot : MonoBehaviour
 
         d_invulnerable = true;
         d_isCharging = true;
-        status = PlayerStatus.Running;
+        // A boarding, a ride's start or end and dying go on in their own states.
+        if (status < PlayerStatus.Vehicle)
+            status = PlayerStatus.Running;
 
         // A repeated charge restarts its timer, so only the latest duration counts.
         CancelInvoke("HideCharging");

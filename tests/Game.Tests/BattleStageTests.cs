@@ -53,6 +53,8 @@ public class BattleStageTests
 		// its gun (the motorbike's VehicleGun, the wing's WingLaserGun) fires at an enemy on its aim
 		Weapon gun = motor ? (Weapon)player.GetComponentInChildren<VehicleGun>() : player.GetComponentInChildren<WingLaserGun>();
 		Assert.NotNull(gun);
+		AudioSource engine = motor ? player.GetComponentInChildren<Motor>().GetComponents<AudioSource>().Single(a => a.clip != null && a.clip.name == "Motorcycle_Run") : null;
+		Assert.True(!motor || engine.isPlaying); // the motorbike's engine, from its start
 		QuietSeconds(0.5f);
 		ClearSpawns();
 		Barrier soldier = SpawnBarrier("BR_Soldier", Ahead(30));
@@ -71,8 +73,26 @@ public class BattleStageTests
 		Assert.Equal(armour - 9f - data.dehp, GameScore.vehicleArmor, 0);
 		GameScore.vehicleArmor = 1f;
 		QuietUntil(() => !MenuGame.Shown("SliderVehicleHp") && MapLoop.instance.speedMultiple == 1f, 120, "off ");
+		Assert.True(!motor || !engine.isPlaying); // silent from the ride's end
 		QuietUntil(() => gun == null && player.status == PlayerShoot.PlayerStatus.Running, 300, "back on foot ");
 		Assert.Same(Arsenal.instance.equipedWeapon, player.GetComponentsInChildren<Weapon>().First(w => !w.isOffHand));
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void ADashTakenWhileBoardingLetsTheRideStartWithItsGun()
+	{
+		StartBattle(1);
+		ClearSpawns();
+		GameDataMng.UserInfo.freeMotorFlag = 0;
+		SpawnDrop("DP_Motor", 70);
+		QuietUntil(() => player.status == PlayerShoot.PlayerStatus.Vehicle || player.status == PlayerShoot.PlayerStatus.VehicleStart, 600, "boarding ");
+		player.SendMessage("OnSkill", SkillDB.SkillEnum.Skill_Charge);
+		Assert.True(player.d_isCharging);
+		QuietUntil(() => Riding && player.status == PlayerShoot.PlayerStatus.Running, 600, "riding ");
+		Assert.NotNull(player.GetComponentInChildren<VehicleGun>());
+		Assert.Same(player.GetComponentInChildren<Motor>().transform.parent, player.transform);
+		Assert.Contains(GSModuleScore.instance.frontSightParent.GetComponentsInChildren<FrontSight>(), f => f.name.StartsWith("FrontSight300")); // the bike's gun is loaded
 		Assert.Empty(Debug.Exceptions);
 	}
 

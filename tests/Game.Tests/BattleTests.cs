@@ -266,6 +266,18 @@ public class BattleTests
 		Until(() => MenuGame.Shown("ButtonGuard"), 60);
 		player.SendMessage("OnDamage", 50f);
 		Assert.Equal(100f, GameScore.hp);
+		SpawnDrop("DP_SK_Charge", Ahead(5)); // a dash of 5 s, ending while the shield holds
+		Until(() => MapLoop.instance.speedMultiple == 2f, 60);
+		for (int i = 0; i < 12 && MapLoop.instance.speedMultiple != 1f; i++) { ClearSpawns(); Engine.Seconds(0.5f); }
+		Assert.Equal(1f, MapLoop.instance.speedMultiple);
+		Assert.True(MenuGame.Shown("ButtonGuard"));
+		Assert.True(player.Invulnerable);
+		SpawnDrop("DP_SK_Charge", Ahead(5)); // and a shield ending during a dash
+		Until(() => MapLoop.instance.speedMultiple == 2f, 60);
+		for (int i = 0; i < 12 && MenuGame.Shown("ButtonGuard"); i++) { ClearSpawns(); Engine.Seconds(0.5f); }
+		Assert.False(MenuGame.Shown("ButtonGuard"));
+		Assert.True(player.d_isCharging);
+		Assert.True(player.Invulnerable);
 		for (int i = 0; i < 16; i++) { ClearSpawns(); Engine.Seconds(0.5f); } // Skill table: duration 8 s
 		Assert.False(MenuGame.Shown("ButtonGuard"));
 		Assert.False(player.Invulnerable);
