@@ -20,7 +20,8 @@ public class GSMissionSuccess : MonoBehaviour
     List<GameObject> cards = new List<GameObject>();
     /// <summary>
     /// Set by the first card pick or the first confirm press; afterwards confirm restarts and
-    /// further card picks are ignored, so only one draw request is sent per screen.
+    /// further card picks are ignored, so only one draw request is sent per screen, unless the
+    /// server answers that the diamonds are too few.
     /// </summary>
     bool m_rewarded;
     /// <summary>
@@ -100,8 +101,8 @@ public class GSMissionSuccess : MonoBehaviour
 		// The star view and the saved star must agree; SetStar overwrites the saved value with 1
 		// when the grade is outside 1..3, so it must run after the SetStageStar call here, not
 		// before.
-		SetStar(MissionManager.Share.GetStar());
 		GameDataMng.UserInfo.SetStageStar(GameDataMng.UserInfo.StageIdSelected, MissionManager.Share.GetStar());
+		SetStar(MissionManager.Share.GetStar());
     }
 	
     void AddFistReward()
@@ -316,10 +317,11 @@ public class GSMissionSuccess : MonoBehaviour
             {
                 int ret = Utility.GetWebError(msg);
                 Debug.Log("error = " + ret);
-                // Error 100 is shown as "not enough diamonds"; m_rewarded stays true, so the
-                // player cannot retry a pick on this screen.
+                // Error 100 is shown as "not enough diamonds" and clears m_rewarded, so the
+                // player can pick one card as the message asks.
                 if (ret == 100) 
                 {
+                    m_rewarded = false;
                     UIMessageBox.Create(this.gameObject,new MessageBoxData(){ body="您的钻石不足，请选择一个宝箱抽奖", Single = true},null);
                 }
             }

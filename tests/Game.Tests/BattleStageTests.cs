@@ -210,6 +210,11 @@ public class BattleStageTests
 			Assert.True(MenuGame.Shown("Panel - Success/TwoStars")); // 10 kills: two stars
 			Assert.Equal(2, GameDataMng.UserInfo.GetStageMissionInfo(1).star);
 
+			// too few diamonds to open all three: the server says so and one card may still be picked
+			GameDataMng.UserInfo.UseDiamond(GameDataMng.UserInfo.Diamond);
+			NGUIHost.Click(MenuGame.Ui("Panel - Success/ButtonConfirm"));
+			Assert.True(Answered(() => MenuGame.Box() == "您的钻石不足，请选择一个宝箱抽奖"), "the shortage box");
+			MenuGame.Click("Panel - Confirm/Button - Confirm");
 			NGUIHost.Click(MenuGame.Ui("Panel - Success/GiftGroup2/Button"));
 			Assert.True(Answered(() => MenuGame.Shown("Panel - Success/GiftGroup2/effect")), "the card");
 			Assert.False(MenuGame.Shown("Panel - Success/GiftGroup1/effect"));
