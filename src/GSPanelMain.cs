@@ -296,7 +296,7 @@ public class GSPanelMain : MonoBehaviour
         // the button state.
         if (GameDataMng.UserInfo.Diamond < GameDataMng.BattleInfo.GetRevivePrice())
         {
-            m_mainmenuInDead.GetComponent<UIButton>().enabled = false;
+            m_mainmenuInDead.GetComponent<UIButton>().isEnabled = false;
         }
         else
         {
@@ -642,7 +642,7 @@ public class GSPanelMain : MonoBehaviour
                 {
                     foreach (KeyValuePair<GameObject, GameObject> hint in DestroyHintRemoveList)
                     {
-                        if (null != hint.Key)
+                        if (null != (object)hint.Key)
                         {
                             DestroyHintList.Remove(hint.Key);
                         }
@@ -789,7 +789,7 @@ public class GSPanelMain : MonoBehaviour
         // The value read when the page is wired is kept as the restore value; apply sets the
         // chosen value and then restores this one after 3 seconds.
         float defaultSpeed = getValue;
-        float rate = 0f;
+        float rate = getValue;
         UIEventListener.Get(btnMinus).onClick = (go) =>
         {
             string str = labelRate.GetComponent<UILabel>().text;
@@ -811,8 +811,7 @@ public class GSPanelMain : MonoBehaviour
         };
         UIEventListener.Get(btnDo).onClick = (go) =>
         {
-            // rate is set only by the plus and minus buttons, so pressing apply before either one
-            // sends 0.
+            // rate starts at the value shown and is changed by the plus and minus buttons.
             testFunction(rate);
             StartCoroutine(WaitForSecondRevert(defaultSpeed));
         };
@@ -825,9 +824,11 @@ public class GSPanelMain : MonoBehaviour
 
     IEnumerator WaitForSecondRevert(float defaultValue)
     {
+        // The page's setter is kept, so a drag to another page meanwhile reverts this page's stat.
+        TestFunction revert = testFunction;
         // WaitForSeconds uses scaled time, so the restore is held back while the game is paused.
         yield return new WaitForSeconds(3f);
-        testFunction(defaultValue);
+        revert(defaultValue);
     }
     private bool isFirstTest;
 

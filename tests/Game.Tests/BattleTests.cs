@@ -65,6 +65,12 @@ public class BattleTests
 		var hints = (System.Collections.Generic.Dictionary<GameObject, GameObject>)typeof(GSPanelMain)
 			.GetField("DestroyHintList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GSPanelMain.instance);
 		Until(() => hints.ContainsKey(cask.gameObject), 30);
+		// a hint added after the prop is gone drops its entry
+		Object.Destroy(cask.gameObject);
+		Engine.Frame();
+		Barrier next = SpawnBarrier("BR_GasolineCask", Ahead(25));
+		Until(() => hints.ContainsKey(next.gameObject), 30);
+		Assert.Single(hints);
 		Assert.Empty(Debug.Exceptions);
 	}
 
