@@ -64,14 +64,18 @@ public class GSModuleCountDown : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Any earlier callback is replaced, so starting again during a countdown only notifies the
-	/// latest caller.
+	/// Any earlier callback is replaced and a running countdown starts again from 3, so starting
+	/// again during a countdown only notifies the latest caller, once.
 	/// </summary>
 	public void StartCountDown(CDDelegate del)
 	{
 		d_del = del;
 		m_block.SetActive(true);
 		
+		m_label2.enabled = false;
+		m_tween2.enabled = false;
+		m_label1.enabled = false;
+		m_tween1.enabled = false;
 		m_label3.enabled = true;
 		m_tween3.enabled = true;
 		

@@ -25,6 +25,7 @@ public class GSPanelMission : MonoBehaviour {
 	}
 
 	void OnEnable(){
+		instance = this;
 		// Reset before Init because Init calls SetMissionNumber, which checks this flag.
 		unFinish = true;
 		Init();
@@ -32,7 +33,7 @@ public class GSPanelMission : MonoBehaviour {
 		animation.PlayQueued("missionMailGet",QueueMode.CompleteOthers);
 	}
 	
-	void Disable(){
+	void OnDisable(){
 		GameDataMng.BattleInfo.ClearMission();
 		instance = null;
 	}
@@ -74,8 +75,8 @@ public class GSPanelMission : MonoBehaviour {
 		}else
 		{
 			// Random.Range with int arguments excludes the upper bound, so this draws from 0 to
-			// Count-2.
-			randId = Random.Range(0,missionConfig.Count-1);
+			// Count-1.
+			randId = Random.Range(0,missionConfig.Count);
 		}
 
 		// The mission must be registered before CurrentMission is read on the next two lines.

@@ -681,7 +681,7 @@ public class PlayerShoot : MonoBehaviour
 			_controller.Move (MoveHorizontal + _transform.up * d_verticalSpeed *  Time.deltaTime);
 
             RaycastHit hit;
-            Physics.Raycast(base.transform.position, base.transform.right, out hit, 5, UnityEngine.LayerMask.NameToLayer("Wall"));
+            Physics.Raycast(base.transform.position, base.transform.right, out hit, 5, 1 << UnityEngine.LayerMask.NameToLayer("Wall"));
             Debug.DrawRay(base.transform.position, base.transform.TransformDirection(Vector3.right) * 5, Color.red);
             if (hit.transform != null)
             {

@@ -40,6 +40,8 @@ public class SpeedLine : MonoBehaviour
         lineFirst.position = Vector3.back * lineLength / 2.0f;
         lineSecond.position = Vector3.forward * lineLength / 2.0f;
 
+        // The field is set first so the setter sees a change and hides both lines.
+        d_showLine = true;
         showLine = false;
     }
 
