@@ -458,7 +458,7 @@ public class PlayerShoot : MonoBehaviour
             if (_animation.IsFlyingStarting(d_vehicle.dropData.flag) == false)
             {
                 SpeedLine.instance.showLine = true;
-                d_invulnerable = false;
+                d_invulnerable = d_hasShield || d_isCharging;
 
                 if (d_vehicle is Wing)
                 {
@@ -488,7 +488,7 @@ public class PlayerShoot : MonoBehaviour
 
                 Arsenal.instance.EquipWeapon();
                 d_equipedWeapon = Arsenal.instance.equipedWeapon;
-                d_invulnerable = false;
+                d_invulnerable = d_hasShield || d_isCharging;
                 ChargeEnd();
 
                 GSModuleScore.instance.enableAim = true;
@@ -512,7 +512,7 @@ public class PlayerShoot : MonoBehaviour
                     d_equipedWeapon = Arsenal.instance.equipedWeapon;
                 }
 
-                d_invulnerable = false;
+                d_invulnerable = d_hasShield || d_isCharging;
                 GSModuleScore.instance.enableAim = true;
 
                 _animation.OnRun(d_equipedWeapon.weaponData.GetBaseData().typeId);

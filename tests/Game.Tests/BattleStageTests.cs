@@ -71,11 +71,13 @@ public class BattleStageTests
 		Assert.Equal(armour - 9f, GameScore.vehicleArmor, 1);
 		QuietSeconds(1f);
 		Assert.Equal(armour - 9f - data.dehp, GameScore.vehicleArmor, 0);
+		player.SendMessage("OnSkill", SkillDB.SkillEnum.Skill_SuperShield); // outlasting the ride
 		GameScore.vehicleArmor = 1f;
 		QuietUntil(() => !MenuGame.Shown("SliderVehicleHp") && MapLoop.instance.speedMultiple == 1f, 120, "off ");
 		Assert.True(!motor || !engine.isPlaying); // silent from the ride's end
 		QuietUntil(() => gun == null && player.status == PlayerShoot.PlayerStatus.Running, 300, "back on foot ");
 		Assert.Same(Arsenal.instance.equipedWeapon, player.GetComponentsInChildren<Weapon>().First(w => !w.isOffHand));
+		Assert.True(MenuGame.Shown("ButtonGuard") && player.Invulnerable);
 		Assert.Empty(Debug.Exceptions);
 	}
 
