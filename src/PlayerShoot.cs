@@ -284,7 +284,8 @@ public class PlayerShoot : MonoBehaviour
 
         _animation.OnDecelerate();
 
-        d_invulnerable = false;
+        // A super shield picked up during the charge keeps the player unhurt until it ends.
+        d_invulnerable = d_hasShield;
         d_isCharging = false;
 
         GSModuleScore.instance.enableAim = true;
@@ -295,7 +296,7 @@ public class PlayerShoot : MonoBehaviour
         m_shieldEffect.SetActive(false);
         m_skinRenderer.material = materialCommon;
 
-        d_invulnerable = false;
+        d_invulnerable = d_isCharging;
         d_hasShield = false;
     }
 
@@ -457,7 +458,7 @@ public class PlayerShoot : MonoBehaviour
             if (_animation.IsFlyingStarting(d_vehicle.dropData.flag) == false)
             {
                 SpeedLine.instance.showLine = true;
-                d_invulnerable = false;
+                d_invulnerable = d_hasShield || d_isCharging;
 
                 if (d_vehicle is Wing)
                 {
@@ -487,7 +488,7 @@ public class PlayerShoot : MonoBehaviour
 
                 Arsenal.instance.EquipWeapon();
                 d_equipedWeapon = Arsenal.instance.equipedWeapon;
-                d_invulnerable = false;
+                d_invulnerable = d_hasShield || d_isCharging;
                 ChargeEnd();
 
                 GSModuleScore.instance.enableAim = true;
@@ -511,7 +512,7 @@ public class PlayerShoot : MonoBehaviour
                     d_equipedWeapon = Arsenal.instance.equipedWeapon;
                 }
 
-                d_invulnerable = false;
+                d_invulnerable = d_hasShield || d_isCharging;
                 GSModuleScore.instance.enableAim = true;
 
                 _animation.OnRun(d_equipedWeapon.weaponData.GetBaseData().typeId);
@@ -680,7 +681,7 @@ public class PlayerShoot : MonoBehaviour
 			_controller.Move (MoveHorizontal + _transform.up * d_verticalSpeed *  Time.deltaTime);
 
             RaycastHit hit;
-            Physics.Raycast(base.transform.position, base.transform.right, out hit, 5, UnityEngine.LayerMask.NameToLayer("Wall"));
+            Physics.Raycast(base.transform.position, base.transform.right, out hit, 5, 1 << UnityEngine.LayerMask.NameToLayer("Wall"));
             Debug.DrawRay(base.transform.position, base.transform.TransformDirection(Vector3.right) * 5, Color.red);
             if (hit.transform != null)
             {
@@ -1399,7 +1400,9 @@ public class PlayerShoot : MonoBehaviour
 
         d_invulnerable = true;
         d_isCharging = true;
-        status = PlayerStatus.Running;
+        // A boarding, a ride's start or end and dying go on in their own states.
+        if (status < PlayerStatus.Vehicle)
+            status = PlayerStatus.Running;
 
         // A repeated charge restarts its timer, so only the latest duration counts.
         CancelInvoke("HideCharging");
@@ -1562,7 +1565,8 @@ public class PlayerShoot : MonoBehaviour
 		GSModuleInput.SetDelegate("StopFire", OnStopFire);
         GSModuleInput.DisplayButtonProjectile(d_equipedWeapon.weaponData.GetBaseData().hasComponent != 0);
 
-		GSModuleInput.SlotDelegate(Arsenal.instance.ExtraWeapon.weaponData.GetBaseData().picture);
+		// As at the start: the weapon in hand stands in for an empty extra slot.
+		GSModuleInput.SlotDelegate((null != Arsenal.instance.ExtraWeapon ? Arsenal.instance.ExtraWeapon : Arsenal.instance.equipedWeapon).weaponData.GetBaseData().picture);
 
 		_animation.OnSwitchWeapon (d_equipedWeapon.weaponData.GetBaseData().typeId);
 	}

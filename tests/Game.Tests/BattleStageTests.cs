@@ -53,6 +53,8 @@ public class BattleStageTests
 		// its gun (the motorbike's VehicleGun, the wing's WingLaserGun) fires at an enemy on its aim
 		Weapon gun = motor ? (Weapon)player.GetComponentInChildren<VehicleGun>() : player.GetComponentInChildren<WingLaserGun>();
 		Assert.NotNull(gun);
+		AudioSource engine = motor ? player.GetComponentInChildren<Motor>().GetComponents<AudioSource>().Single(a => a.clip != null && a.clip.name == "Motorcycle_Run") : null;
+		Assert.True(!motor || engine.isPlaying); // the motorbike's engine, from its start
 		QuietSeconds(0.5f);
 		ClearSpawns();
 		Barrier soldier = SpawnBarrier("BR_Soldier", Ahead(30));
@@ -69,10 +71,30 @@ public class BattleStageTests
 		Assert.Equal(armour - 9f, GameScore.vehicleArmor, 1);
 		QuietSeconds(1f);
 		Assert.Equal(armour - 9f - data.dehp, GameScore.vehicleArmor, 0);
+		player.SendMessage("OnSkill", SkillDB.SkillEnum.Skill_SuperShield); // outlasting the ride
 		GameScore.vehicleArmor = 1f;
 		QuietUntil(() => !MenuGame.Shown("SliderVehicleHp") && MapLoop.instance.speedMultiple == 1f, 120, "off ");
+		Assert.True(!motor || !engine.isPlaying); // silent from the ride's end
 		QuietUntil(() => gun == null && player.status == PlayerShoot.PlayerStatus.Running, 300, "back on foot ");
 		Assert.Same(Arsenal.instance.equipedWeapon, player.GetComponentsInChildren<Weapon>().First(w => !w.isOffHand));
+		Assert.True(MenuGame.Shown("ButtonGuard") && player.Invulnerable);
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	[Fact]
+	public void ADashTakenWhileBoardingLetsTheRideStartWithItsGun()
+	{
+		StartBattle(1);
+		ClearSpawns();
+		GameDataMng.UserInfo.freeMotorFlag = 0;
+		SpawnDrop("DP_Motor", 70);
+		QuietUntil(() => player.status == PlayerShoot.PlayerStatus.Vehicle || player.status == PlayerShoot.PlayerStatus.VehicleStart, 600, "boarding ");
+		player.SendMessage("OnSkill", SkillDB.SkillEnum.Skill_Charge);
+		Assert.True(player.d_isCharging);
+		QuietUntil(() => Riding && player.status == PlayerShoot.PlayerStatus.Running, 600, "riding ");
+		Assert.NotNull(player.GetComponentInChildren<VehicleGun>());
+		Assert.Same(player.GetComponentInChildren<Motor>().transform.parent, player.transform);
+		Assert.Contains(GSModuleScore.instance.frontSightParent.GetComponentsInChildren<FrontSight>(), f => f.name.StartsWith("FrontSight300")); // the bike's gun is loaded
 		Assert.Empty(Debug.Exceptions);
 	}
 
@@ -190,6 +212,11 @@ public class BattleStageTests
 			Assert.True(MenuGame.Shown("Panel - Success/TwoStars")); // 10 kills: two stars
 			Assert.Equal(2, GameDataMng.UserInfo.GetStageMissionInfo(1).star);
 
+			// too few diamonds to open all three: the server says so and one card may still be picked
+			GameDataMng.UserInfo.UseDiamond(GameDataMng.UserInfo.Diamond);
+			NGUIHost.Click(MenuGame.Ui("Panel - Success/ButtonConfirm"));
+			Assert.True(Answered(() => MenuGame.Box() == "您的钻石不足，请选择一个宝箱抽奖"), "the shortage box");
+			MenuGame.Click("Panel - Confirm/Button - Confirm");
 			NGUIHost.Click(MenuGame.Ui("Panel - Success/GiftGroup2/Button"));
 			Assert.True(Answered(() => MenuGame.Shown("Panel - Success/GiftGroup2/effect")), "the card");
 			Assert.False(MenuGame.Shown("Panel - Success/GiftGroup1/effect"));

@@ -65,6 +65,12 @@ public class BattleTests
 		var hints = (System.Collections.Generic.Dictionary<GameObject, GameObject>)typeof(GSPanelMain)
 			.GetField("DestroyHintList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GSPanelMain.instance);
 		Until(() => hints.ContainsKey(cask.gameObject), 30);
+		// a hint added after the prop is gone drops its entry
+		Object.Destroy(cask.gameObject);
+		Engine.Frame();
+		Barrier next = SpawnBarrier("BR_GasolineCask", Ahead(25));
+		Until(() => hints.ContainsKey(next.gameObject), 30);
+		Assert.Single(hints);
 		Assert.Empty(Debug.Exceptions);
 	}
 
@@ -266,6 +272,18 @@ public class BattleTests
 		Until(() => MenuGame.Shown("ButtonGuard"), 60);
 		player.SendMessage("OnDamage", 50f);
 		Assert.Equal(100f, GameScore.hp);
+		SpawnDrop("DP_SK_Charge", Ahead(5)); // a dash of 5 s, ending while the shield holds
+		Until(() => MapLoop.instance.speedMultiple == 2f, 60);
+		for (int i = 0; i < 12 && MapLoop.instance.speedMultiple != 1f; i++) { ClearSpawns(); Engine.Seconds(0.5f); }
+		Assert.Equal(1f, MapLoop.instance.speedMultiple);
+		Assert.True(MenuGame.Shown("ButtonGuard"));
+		Assert.True(player.Invulnerable);
+		SpawnDrop("DP_SK_Charge", Ahead(5)); // and a shield ending during a dash
+		Until(() => MapLoop.instance.speedMultiple == 2f, 60);
+		for (int i = 0; i < 12 && MenuGame.Shown("ButtonGuard"); i++) { ClearSpawns(); Engine.Seconds(0.5f); }
+		Assert.False(MenuGame.Shown("ButtonGuard"));
+		Assert.True(player.d_isCharging);
+		Assert.True(player.Invulnerable);
 		for (int i = 0; i < 16; i++) { ClearSpawns(); Engine.Seconds(0.5f); } // Skill table: duration 8 s
 		Assert.False(MenuGame.Shown("ButtonGuard"));
 		Assert.False(player.Invulnerable);
@@ -358,6 +376,46 @@ public class BattleTests
 		Assert.True(GameDataMng.BattleInfo.VolumeLeft < full);
 		Engine.Seconds(Database.instance.weaponDB.weaponData[0].duration + 0.2f);
 		Assert.Equal(full, GameDataMng.BattleInfo.VolumeLeft);
+		// the pistol's flashes (both hands) time out with the trigger up
+		Assert.Equal(2, player.GetComponentsInChildren<VirtualBulletGun>().Length);
+		Assert.All(player.GetComponentsInChildren<VirtualBulletGun>(), g => Assert.False(g.muzzleFlash.activeSelf));
+	}
+
+	[Fact]
+	public void NamingTheGunInHandKeepsItShownAndAnUnknownNameChangesNothing()
+	{
+		StartBattle();
+		Weapon gun = Arsenal.instance.equipedWeapon;
+		Arsenal.instance.GetWeapon("DP_" + gun.name);
+		Assert.True(gun.gameObject.activeSelf);
+		Arsenal.instance.GetWeapon("DP_Unknown"); // slot 1 is empty
+		Assert.True(gun.gameObject.activeSelf);
+		Assert.Same(gun, Arsenal.instance.equipedWeapon);
+	}
+
+	[Fact]
+	public void TheStickAimsAlikeWhateverTheDevicesDecimalMark()
+	{
+		System.Globalization.CultureInfo shipped = System.Globalization.CultureInfo.CurrentCulture;
+		Vector3[] moved = new Vector3[2];
+		try
+		{
+			for (int run = 0; run < 2; run++)
+			{
+				System.Globalization.CultureInfo.CurrentCulture = run == 0 ? System.Globalization.CultureInfo.InvariantCulture : new System.Globalization.CultureInfo("de-DE");
+				StartBattle();
+				ClearSpawns();
+				Input.SetTouch(0, TouchPhase.Began, new Vector2(200, 150));
+				Engine.Frame();
+				for (int i = 1; i <= 5; i++) { Input.SetTouch(0, TouchPhase.Moved, new Vector2(200, 150 + 10 * i)); Engine.Frame(); }
+				moved[run] = GSModuleScore.instance.frontSightParent.transform.localPosition;
+				Input.SetTouch(0, TouchPhase.Ended, new Vector2(200, 200));
+				Engine.Frame();
+			}
+		}
+		finally { System.Globalization.CultureInfo.CurrentCulture = shipped; }
+		Assert.Equal(moved[0].y, moved[1].y, 3);
+		Assert.Empty(Debug.Exceptions);
 	}
 
 	[Fact]
