@@ -366,9 +366,8 @@ public class BossBase : Barrier
             barrierAnimation.OnRun();
 
             Vector3 pos = transform.position;
-            // This uses the raw Speed, not its absolute value; a negative Speed would never bring
-            // lastZ up to 0.
-            lastZ += entryTrack.Speed * timeDelta;
+            // speedZ holds the absolute Speed, so a negative Speed also brings lastZ up to 0.
+            lastZ += speedZ * timeDelta;
             pos.z += lastZ;
 
             PunchZ(pos.z);
@@ -490,6 +489,7 @@ public class BossBase : Barrier
             lastZ += tempDeltaZ;
         }
 
+        pos.z += lastZ;
         transform.position = pos;
     }
 

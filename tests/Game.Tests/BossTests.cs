@@ -99,6 +99,7 @@ public class BossTests
 	[Fact]
 	public void TheHelicopterFliesInLobsShellsOntoTheLanesOneOfWhichHitsTheBossBarFallsAndItsWreckLeavesItsGemShower()
 	{
+		Random.seed = 1; // the lanes are drawn at random: a run where a shell takes the player's lane within the loop
 		StartBattle(5);
 		BossBase boss = SpawnBoss("BR_BossHelicopter", 15);
 		Health health = boss.GetComponent<Health>();
@@ -168,6 +169,62 @@ public class BossTests
 		Assert.Equal(at, drop.transform.position);
 		Assert.Equal(new[] { 0, 0 }, MissionManager.Share.GetMissionNumber()); // neither 击败Boss nor 消灭15个敌人
 		Assert.False(MenuGame.Shown("Panel - Success"));
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	/// <summary>The helicopter's shells (port 3 on Slot1..3, Bullet 2) show their ground marker where they will land
+	/// from the moment they are fired, spread over all five lanes; its sweeping gun (port 5) turns with its shots.</summary>
+	[Fact]
+	public void TheHelicoptersShellMarkersShowTheLandingSpotOnAnyOfTheFiveLanesAndItsSweepingGunTurnsWithItsShots()
+	{
+		Random.seed = 2; // the lanes are drawn at random: a run whose volley takes a lane right of the centre
+		StartBattle(5);
+		BossBase boss = SpawnBoss("BR_BossHelicopter", 15);
+		float t0 = Entered(boss);
+		Transform gun = GenericHelper.FindChildByName(boss.gameObject, "Gun", true).transform;
+		float[] lanes = { -3.7f, -1.75f, 0f, 1.75f, 3.7f };
+		var marked = new HashSet<float>();
+		var seen = new HashSet<MonoBehaviour>();
+		int sweeps = 0;
+		while (Time.time - t0 < 11.5f)
+		{
+			QuietFrame();
+			foreach (Transform marker in Object.FindObjectsOfType<Transform>().Where(t => t.name == "Target(Clone)"))
+			{
+				Assert.True(Mathf.Abs(player.transform.position.z + 2.5f - marker.position.z) < 0.1f, marker.position + " player " + player.transform.position + " t " + (Time.time - t0)); // 3.5 ahead, 1 nearer while alive
+				float lane = lanes.First(x => Mathf.Abs(marker.position.x - MapLoop.instance.vpPosition.x - x) < 0.2f);
+				marked.Add(lane);
+			}
+			foreach (MonoBehaviour shot in Bullets("BulletStraight").Where(seen.Add))
+				if (((Vector3)shot.GetType().GetField("orgRotate").GetValue(shot)).y != 0)
+				{
+					sweeps++;
+					Assert.True(Quaternion.Angle(gun.rotation, shot.transform.rotation) < 0.5f, "the gun points where it shot");
+				}
+		}
+		Assert.True(sweeps > 5);
+		Assert.Contains(marked, x => x > 1f);
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	/// <summary>An entry track read with a negative speed (TrackConfig 1 at -5) brings the tank in all the same; once in,
+	/// its Z track (TrackConfig 3: ±3 at 1/s) sways it back and forth ahead of the player.</summary>
+	[Fact]
+	public void ATankWhoseEntryTrackHasANegativeSpeedStillDrivesInThenSwaysOnItsZTrack()
+	{
+		StartBattle(5);
+		GameDataMng.GameInfo.TrackConfig[1].Speed = -5;
+		BossBase boss = SpawnBoss("BR_BossTank", 20);
+		Entered(boss);
+		float least = float.MaxValue, most = float.MinValue;
+		for (int i = 0; i < 360; i++)
+		{
+			QuietFrame();
+			float ahead = boss.transform.position.z - player.transform.position.z - boss.barrierData.displayDistance;
+			least = Mathf.Min(least, ahead);
+			most = Mathf.Max(most, ahead);
+		}
+		Assert.InRange(most - least, 2.5f, 6f);
 		Assert.Empty(Debug.Exceptions);
 	}
 

@@ -46,6 +46,7 @@ namespace Assets.Scripts.Battle.Bullet
                 boom_Alarm = Spawner.Spawn(shootObj, transform.position, Quaternion.identity) as GameObject;
                 // Runs before Play so the first particles appear at the landing spot, not at the
                 // port.
+                ResetTarget();
                 ResetAlarm();
                 boom_Alarm.GetComponent<ParticleSystem>().Play();
             }
@@ -54,6 +55,10 @@ namespace Assets.Scripts.Battle.Bullet
         {
             if (boom_Alarm != null)
             {
+                // Until the shell flies, CalculateParams does not aim it, so the target is worked
+                // out here for the marker.
+                if (!isOnFire)
+                    ResetTarget();
                 ResetAlarm();
             }
             if (!isOnFire)
@@ -100,7 +105,9 @@ namespace Assets.Scripts.Battle.Bullet
             targetPos.y += 0.1f;
             targetPos.z += z_offset;
 
-            uiRoot.transform.LookAt(targetPos);
+            // Before StartFire there is no uiRoot to turn yet.
+            if (uiRoot != null)
+                uiRoot.transform.LookAt(targetPos);
         }
         void CreateModel()
         {

@@ -65,7 +65,7 @@ namespace Assets.Scripts.Battle.Port
                     // Pool of unused lane indices, refilled each volley so vertical ports do not
                     // share a lane until the pool runs out.
                     viTempList.Clear();
-                    for (int i = 0; i < ports.Count; i++)
+                    for (int i = 0; i < xs.Length; i++)
                     {
                         viTempList.Add(i);
                     }

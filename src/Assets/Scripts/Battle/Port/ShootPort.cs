@@ -151,20 +151,20 @@ namespace Assets.Scripts.Battle.Port
                 if (nextAngle > maxAngle)
                 {
                     speedAngle = -Mathf.Abs(portInfo.angleSpeed);
-                    // Rotate adds to the current rotation, and the bullet uses startRotation plus
-                    // lastAngle, so the port's own turn does not change bullet direction.
-                    transform.Rotate(0, maxAngle, 0);
+                    // The port turns to startRotation plus the sweep angle, the direction the
+                    // bullet takes; the port's own turn does not change bullet direction.
+                    transform.rotation = startRotation * Quaternion.Euler(0, maxAngle, 0);
                     lastAngle = maxAngle;
                 }
                 else if (nextAngle < -maxAngle)
                 {
                     speedAngle = Mathf.Abs(portInfo.angleSpeed);
-                    transform.Rotate(0, -maxAngle, 0);
+                    transform.rotation = startRotation * Quaternion.Euler(0, -maxAngle, 0);
                     lastAngle = -maxAngle;
                 }
                 else
                 {
-                    transform.Rotate(0, nextAngle, 0);
+                    transform.rotation = startRotation * Quaternion.Euler(0, nextAngle, 0);
                     lastAngle = nextAngle;
                 }
                 bullet.orgRotate = new Vector3(0, lastAngle, 0);
