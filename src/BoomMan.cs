@@ -62,6 +62,7 @@ public class BoomMan : ExplodeEnemy
         {
             DisplayHpBar(false);
             d_state = BarrierState.Disposed;
+            return;
         }
         // No movement while the intro animation plays, so the enemy stands still until it
         // finishes.
@@ -90,10 +91,11 @@ public class BoomMan : ExplodeEnemy
 
         Vector3 direction = ShootManager.instance.playerTransform.position - _transform.position;
         float size = direction.magnitude;
-        // Horizontal step is the unit direction to the player scaled by the current speed; the
-        // path's own height change is kept in move.y.
-        float offsetX = direction.x / size * d_forwardSpeed;
-        float offsetZ = direction.z / size * d_forwardSpeed;
+        // Horizontal step is the unit direction to the player scaled by the current speed (either
+        // sign of path speed closes in), taken in world space; the path's own height change is
+        // kept in move.y.
+        float offsetX = direction.x / size * Mathf.Abs(d_forwardSpeed);
+        float offsetZ = direction.z / size * Mathf.Abs(d_forwardSpeed);
 
         Vector3 targetPos = ShootManager.instance.transform.position;
         // Z is forced non-negative before LookAt, so the facing target differs from the player's
@@ -102,7 +104,7 @@ public class BoomMan : ExplodeEnemy
 
         _transform.LookAt(targetPos);
 
-        _transform.Translate(offsetX * Time.deltaTime, move.y, offsetZ * Time.deltaTime);
+        _transform.Translate(offsetX * Time.deltaTime, move.y, offsetZ * Time.deltaTime, Space.World);
         if (toward_barrier.magnitude < barrierData.attackAnimate)
         {
             // The enemy is destroyed in the same frame it explodes, so no further state runs.

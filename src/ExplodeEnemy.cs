@@ -85,16 +85,17 @@ public class ExplodeEnemy : Barrier
 
         Vector3 direction = ShootManager.instance.playerTransform.position - _transform.position;
         float size = direction.magnitude;
-        float offsetX = direction.x / size * d_forwardSpeed;
-        float offsetZ = direction.z / size * d_forwardSpeed;
+        float offsetX = direction.x / size * Mathf.Abs(d_forwardSpeed);
+        float offsetZ = direction.z / size * Mathf.Abs(d_forwardSpeed);
 
         Vector3 targetPos = ShootManager.instance.transform.position;
         targetPos = new Vector3(targetPos.x, targetPos.y, Mathf.Abs(targetPos.z));
 
         _transform.LookAt(targetPos);
 
-        // The x and z step is scaled by deltaTime, but move.y is already a per-frame path delta.
-        _transform.Translate(offsetX * Time.deltaTime, move.y, offsetZ * Time.deltaTime);
+        // The x and z step (toward the player, in world space) is scaled by deltaTime, but move.y
+        // is already a per-frame path delta.
+        _transform.Translate(offsetX * Time.deltaTime, move.y, offsetZ * Time.deltaTime, Space.World);
         if (toward_barrier.magnitude < barrierData.attackAnimate)
         {
             Explode();

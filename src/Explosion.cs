@@ -26,7 +26,7 @@ public class Explosion : MonoBehaviour
 
     void DetachEmitters()
     {
-        for (int i = 0; i < myTransform.childCount; i++)
+        for (int i = myTransform.childCount - 1; i >= 0; i--)
         {
             Transform child = myTransform.GetChild(i);
             ParticleEmitter childEmitter = child.GetComponent<ParticleEmitter>();

@@ -58,9 +58,8 @@ public class ForwardEnemy : Barrier
         p_runnedLength = bezierLength;
         Quaternion quat;
         MapLoop.instance.GetMapPosition(bezierScript, p_runnedLength, out p_lastVP, out quat);
-        // Mathf.Atan returns radians but AngleAxis expects degrees, so this start tilt is tiny,
-        // unlike MoveX, which converts with 57.3.
-        float angle = Mathf.Atan(speed / barrierData.speed);
+        // Mathf.Atan returns radians and AngleAxis expects degrees, so 57.3 converts, as in MoveX.
+        float angle = Mathf.Atan(speed / barrierData.speed)*57.3f;
         quat *= Quaternion.AngleAxis(angle, _transform.up);
         _transform.rotation = quat;
         if (barrierData.speed < 0)
@@ -142,9 +141,8 @@ public class ForwardEnemy : Barrier
         }
         Vector3 normal = MapLoop.instance.GetNormal(bezierScript, p_runnedLength);
         Vector3 offset = (transform.position - center);
-        // Takes the lateral position from the x component alone, so it is undefined when the
-        // normal's x is 0.
-        float dotX = offset.x / normal.x;
+        // The lateral position is the offset's length along the (unit) normal.
+        float dotX = Vector3.Dot(offset, normal);
         var range = speed * Time.deltaTime;
         float resRange = dotX + range;
         Vector3 tarPosition;

@@ -96,13 +96,13 @@ public class JumpEnemy : ForwardEnemy
 		float vectorLength = targetVector.magnitude;
 		// Horizontal motion heads straight at the player at the current speed; height still
 		// follows the path through offset.y.
-		float newSpeedX = targetVector.x / vectorLength * d_forwardSpeed;
-		float newSpeedZ = targetVector.z / vectorLength * d_forwardSpeed;
+		float newSpeedX = targetVector.x / vectorLength * Mathf.Abs(d_forwardSpeed);
+		float newSpeedZ = targetVector.z / vectorLength * Mathf.Abs(d_forwardSpeed);
 
         Vector3 pos = ShootManager.instance.transform.position;
         pos = new Vector3(pos.x, pos.y, Mathf.Abs(pos.z));
 
-        _transform.Translate(newSpeedX * Time.deltaTime, offset.y, newSpeedZ * Time.deltaTime);
+        _transform.Translate(newSpeedX * Time.deltaTime, offset.y, newSpeedZ * Time.deltaTime, Space.World);
 		if(toward_barrier.magnitude < this.barrierData.attackAnimate && null != barrierAnimation && !barrierAnimation.IsAttacking())
 		{
             if(null != attackEffect)

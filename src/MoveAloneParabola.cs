@@ -76,8 +76,9 @@ class MoveAloneParabola : MonoBehaviour
 
 
         // Here 57.3 converts radians to degrees; tilt is applied as the change from the previous
-        // frame.
-        curRotate.x = Mathf.Atan(transformY / dir) * 57.3f;
+        // frame. A frame without time (paused) keeps the last tilt.
+        if (dir != 0)
+            curRotate.x = Mathf.Atan(transformY / dir) * 57.3f;
         transform.Rotate(curRotate.x - lastRotate.x, 0, 0);
       
         // Completion compares against startPos.z + endPos.z, which treats endPos as an offset

@@ -360,6 +360,65 @@ public class BattleTests
 		Assert.Equal(full, GameDataMng.BattleInfo.VolumeLeft);
 	}
 
+	/// <summary>A bomb soldier (ExplodeEnemy) beside the track heads straight at the player and blows up within its
+	/// attack range.</summary>
+	[Fact]
+	public void ABombSoldierRunsStraightAtThePlayerAndBlowsUpWithinItsAttackRange()
+	{
+		StartBattle();
+		ClearSpawns();
+		Barrier soldier = SpawnBarrier("BR_BombSoldier", Ahead(30) + player.transform.right * 5f);
+		soldier.bezierScript = MapLoop.instance.GetCurrentMapScript();
+		soldier.bezierLength = MapLoop.instance.curMapLength + 30;
+		QuietFrames(30);
+		for (int i = 0; i < 20; i++)
+		{
+			Vector3 from = soldier.transform.position, to = player.transform.position - from;
+			QuietFrame();
+			Vector3 step = soldier.transform.position - from;
+			Assert.True(Vector3.Angle(new Vector3(step.x, 0, step.z), new Vector3(to.x, 0, to.z)) < 1f, step + " toward " + to);
+		}
+		QuietUntil(() => soldier == null, 120, "the soldier blows up ");
+		Assert.NotEmpty(Object.FindObjectsOfType<SpawnerExplode>());
+		Assert.Empty(Debug.Exceptions);
+	}
+
+	/// <summary>An explosion effect that runs out lets go of each of its particle emitters so they fade out, and
+	/// removes itself.</summary>
+	[Fact]
+	public void AnExpiringExplosionLetsEachOfItsEmittersFadeOut()
+	{
+		GameObject boom = new GameObject("Boom");
+		boom.AddComponent<Explosion>().m_liveTime = 0.1f;
+		var emitters = new GameObject[2];
+		for (int i = 0; i < emitters.Length; i++)
+		{
+			emitters[i] = new GameObject("Emitter" + i);
+			emitters[i].AddComponent<ParticleEmitter>().emit = true;
+			emitters[i].AddComponent<ParticleAnimator>();
+			emitters[i].transform.parent = boom.transform;
+		}
+		Engine.Seconds(0.2f);
+		Assert.True(boom == null);
+		Assert.All(emitters, e => Assert.True(e != null && e.transform.parent == null && !e.GetComponent<ParticleEmitter>().emit && e.GetComponent<ParticleAnimator>().autodestruct));
+	}
+
+	/// <summary>A parabola mover keeps its tilt while the game is paused (time scale 0).</summary>
+	[Fact]
+	public void AParabolaMoverKeepsItsTiltWhilePaused()
+	{
+		GameObject shell = new GameObject("Shell");
+		Component move = shell.AddComponent(typeof(Barrier).Assembly.GetType("MoveAloneParabola")); // an internal class
+		move.GetType().GetProperty("TotalTime").SetValue(move, 2f);
+		move.GetType().GetProperty("EndPos").SetValue(move, new Vector3(0, 4, 20));
+		Engine.Frames(10);
+		Quaternion tilt = shell.transform.rotation;
+		Time.timeScale = 0f;
+		Engine.Frames(3);
+		Time.timeScale = 1f;
+		Assert.Equal(tilt, shell.transform.rotation);
+	}
+
 	[Fact]
 	public void AStarIsCollectedOnlyWhenThePlayerRunsThroughItAndCountsForTheStarMission()
 	{
