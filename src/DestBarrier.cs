@@ -21,10 +21,11 @@ public class DestBarrier : Barrier
 	protected override void CustomInactive(Vector3 toward_barrier)
     {
         // Within display distance while running, a non-boss prop goes straight to Dead if a boss
-        // encounter is active.
+        // encounter is active, unseen and paying no score.
         if (toward_barrier.magnitude < barrierData.displayDistance && ShootManager.instance.gameStatus == ShootStatus.Running && !isBoss && GameRuntimeData.currentEncounterBoss)
         {
-            DisplayBody(true, true);
+            DisplayBody(false, false);
+            m_hasShowed = true;
             d_state = BarrierState.Dead;
         }
         else if (toward_barrier.magnitude < barrierData.displayDistance && ShootManager.instance.gameStatus == ShootStatus.Running && !isBoss && !GameRuntimeData.currentEncounterBoss)

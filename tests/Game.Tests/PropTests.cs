@@ -145,6 +145,22 @@ public class PropTests
 		Assert.Empty(Debug.Exceptions);
 	}
 
+	/// <summary>During a boss fight a prop that comes into its display distance skips straight to Dead, unseen.</summary>
+	[Fact]
+	public void ABreakablePropReachedDuringABossFightStaysUnseenAndPaysNothing()
+	{
+		StartBattle();
+		GameRuntimeData.currentEncounterBoss = true;
+		int score = GameScore.score, numbers = RewardNumbers;
+		Barrier crate = SpawnBarrier("BR_Crate", Ahead(20));
+		QuietFrames(3);
+		Assert.False(Shown(crate.gameObject, "ModelNew"));
+		Assert.False(Shown(crate.gameObject, "ModelBroken"));
+		Assert.Equal(score, GameScore.score);
+		Assert.Equal(numbers, RewardNumbers);
+		Assert.Empty(Debug.Exceptions);
+	}
+
 	/// <summary>A breakable prop pays 1 or 2 points (Random.Range(1, 3)), once, however often it is hit and although
 	/// its Dead state runs every frame.</summary>
 	[Fact]
