@@ -162,7 +162,7 @@ public class MapManager : MonoBehaviour {
 			}
 			// Reads m_mapScript after Destroy was requested; Unity destroys objects at the end of
 			// the frame, so the reference still resolves here.
-			if(mp.m_mapScript.m_mapPerfab!= null)
+			if(mp.m_mapScript != null && mp.m_mapScript.m_mapPerfab!= null)
 			{
 				Destroy(mp.m_mapScript.m_mapPerfab);
             }

@@ -328,9 +328,8 @@ public class MapScript : UnityEngine.MonoBehaviour
             {
                 string event_name = map_event.GetEventName(event_index);
                 BarrierData barrier_data = barrierDB.getBarrierData(event_name);
-                // A missing barrier config is only logged; the next line then dereferences the
-                // null data and throws.
-                if (barrier_data == null) UnityEngine.Debug.Log("没有找到：" + event_name);
+                // A missing barrier config is logged and its spawn point skipped.
+                if (barrier_data == null) { UnityEngine.Debug.Log("没有找到：" + event_name); continue; }
 
                 UnityEngine.GameObject barrier_go = UnityEngine.Resources.Load<UnityEngine.GameObject>(barrier_data.prefab);
                 UnityEngine.GameObject barrierGO = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(barrier_go, child.position, child.rotation);
@@ -353,6 +352,7 @@ public class MapScript : UnityEngine.MonoBehaviour
             else
             {
                 DropData drop_data = dropDB.getDropData(map_event.GetEventName(event_index));
+                if (drop_data == null) continue;
                 UnityEngine.GameObject drop_go = UnityEngine.Resources.Load<UnityEngine.GameObject>(drop_data.prefab);
                 UnityEngine.GameObject dropGO = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(drop_go, child.position, child.rotation);
                 dropGO.transform.parent = child;
