@@ -419,6 +419,28 @@ public class BattleTests
 		Assert.Equal(tilt, shell.transform.rotation);
 	}
 
+	/// <summary>The editor's preview of a segment's spawn layout (MapScript.ConcreteEntry, which reads the cached tables)
+	/// skips each spawn whose barrier or drop the tables lack and places the others.</summary>
+	[Fact]
+	public void TheMapPreviewSkipsSpawnsWhoseBarrierOrDropTheTablesLackAndPlacesTheOthers()
+	{
+		Random.seed = 1; // the preview draws each spawn point's event at random
+		StartBattle();
+		ClearSpawns();
+		QuietFrame();
+		foreach (string table in new[] { "Barrier", "Drop" })
+		{
+			string file = Database.cachePath + table + ".bytes";
+			var rows = GenericHelper.ReadGc(file).Where((row, i) => i % 2 == 0).ToList();
+			using (Stream s = File.Create(file)) ProtoBuf.Serializer.Serialize(s, rows);
+		}
+		MapScript map = MapLoop.instance.GetCurrentMapScript();
+		map.ConcreteEntry();
+		Assert.NotEmpty(map.GetComponentsInChildren<Barrier>(true));
+		Assert.All(map.GetComponentsInChildren<Barrier>(true), b => Assert.NotNull(b.barrierData));
+		Assert.All(map.GetComponentsInChildren<Drop>(true), d => Assert.NotNull(d.dropData));
+	}
+
 	[Fact]
 	public void AStarIsCollectedOnlyWhenThePlayerRunsThroughItAndCountsForTheStarMission()
 	{
