@@ -159,6 +159,12 @@ public class StateLoading : SceneState
 		// todayInfo must already be set by ToDailyReward. The button is hidden first to stop a
 		// second tap.
 		if (GameDataMng.GameInfo.LoginRewardConfig.TryGetValue(todayInfo.Day, out reward) && reward != null) {
+			System.Action signinFailed = delegate() {
+				UIMessageBox.Create(gameObject, new MessageBoxData { body = "签到失败", Single = true },
+					delegate(int n) {
+					ToSceneNotice();
+				});
+			};
 			WebRequest request = WebRequestHelper.Register(delegate (LitJson.JsonData msg) {
 				if (Utility.WebSucceed(msg)) {
 					GameDataMng.UserInfo.SignIn(todayInfo.Day);
@@ -180,20 +186,12 @@ public class StateLoading : SceneState
 							ToSceneNotice();
 						});
 					} else {
-						UIMessageBox.Create(gameObject, new MessageBoxData { body = "签到失败", Single = true },
-							delegate(int n) {
-							ToSceneNotice();
-						});
+						signinFailed();
 					}
 				}
 			});
 			// No answer (no network) fails the sign-in the same way.
-			request.mErrorCallback = delegate() {
-				UIMessageBox.Create(gameObject, new MessageBoxData { body = "签到失败", Single = true },
-					delegate(int n) {
-					ToSceneNotice();
-				});
-			};
+			request.mErrorCallback = signinFailed;
 		} else {
 			UIMessageBox.Create(gameObject, new MessageBoxData { body = "签到信息有误", Single = true },  
 							delegate(int n) { 
