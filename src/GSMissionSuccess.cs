@@ -98,11 +98,10 @@ public class GSMissionSuccess : MonoBehaviour
         SetState(group2);
         SetState(group3);
 
-		// The star view and the saved star must agree; SetStar overwrites the saved value with 1
-		// when the grade is outside 1..3, so it must run after the SetStageStar call here, not
-		// before.
-		GameDataMng.UserInfo.SetStageStar(GameDataMng.UserInfo.StageIdSelected, MissionManager.Share.GetStar());
+		// SetStar shows this run's grade; GetStar's 0 is shown as one star and saved as one.
+		// SetStageStar keeps the best star of all runs, so the order of the two calls does not matter.
 		SetStar(MissionManager.Share.GetStar());
+		GameDataMng.UserInfo.SetStageStar(GameDataMng.UserInfo.StageIdSelected, MissionManager.Share.GetStar());
     }
 	
     void AddFistReward()
@@ -186,7 +185,7 @@ public class GSMissionSuccess : MonoBehaviour
                 twoStar.SetActive(false);
                 threeStar.SetActive(true);
                 break;
-            // Unexpected grades are shown as one star and also stored as one star.
+            // Unexpected grades are shown as one star and saved as one unless a better star is saved.
             default:
                 oneStar.SetActive(true);
                 twoStar.SetActive(false);
