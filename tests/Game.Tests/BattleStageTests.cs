@@ -5,7 +5,7 @@ using Xunit;
 using static BattleGame;
 
 /// <summary>
-/// The battle scene "ShootLevel_2_1" for the jobs of issue 9 (3-8): vehicles, the hostage, the mail mission, a campaign
+/// The battle scene "ShootLevel_2_1" with vehicles, the hostage, the mail mission, a campaign
 /// stage with its goals, success and failure, the bosses and the props; then the rules they rest on.
 /// </summary>
 public class BattleStageTests

@@ -5,7 +5,7 @@ using Xunit;
 using static BattleGame;
 
 /// <summary>
-/// The bosses of issue 9 job 7 in the battle scene "ShootLevel_2_1" on boss stage 5: the tank, the helicopter and the
+/// The bosses in the battle scene "ShootLevel_2_1" on boss stage 5: the tank, the helicopter and the
 /// cavalry (from a Town segment) enter, fire their ports' bullets at the player, take damage on the boss bar (the cavalry on its own hp bar), die
 /// and drop their drops; then the rules: the boss segment brings a boss, the frenzy at AngryTime, the ports' intervals.
 /// </summary>

@@ -151,7 +151,7 @@ public class MenuTests
 			Assert.Equal("Lv" + next.GetMaxLevel(), MenuGame.Label("ButtonRoleInfor/LabelLevel"));
 			Assert.False(MenuGame.Shown("ButtonRoleInfor/ButtonLock"));
 			Assert.False(MenuGame.Shown("ButtonStage"));
-			// The price is written on the home screen's prepare button (the one the first commit keeps hidden).
+			// The price is written on the home screen's prepare button (a button the home screen keeps hidden).
 			Assert.Equal(next.GetPriceGold().ToString(), MenuGame.Label("SkillPicture/LabelSkillName"));
 			Assert.Equal("money", MenuGame.Ui("SkillPicture/Sprite").GetComponent<UISprite>().spriteName);
 			Spin(50);    // back to the owned hero: its level and the upgrade button

@@ -4,7 +4,7 @@ using Xunit;
 using static BattleGame;
 
 /// <summary>
-/// The battle scene "ShootLevel_2_1" for issue 9 job 8, props and cars to destroy for points: the gas cask
+/// The battle scene "ShootLevel_2_1" with its props and cars to destroy for points: the gas cask
 /// (DestructibleBarrier) that explodes with area damage, the breakable prop (DestBarrier), the taxi (TaxiCar); then the
 /// rules they rest on.
 /// </summary>

@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The menu's issue-7 jobs: top-up (energy, gold, diamonds for money), daily missions, milestones, campaign stages,
+/// The menu's top-up (energy, gold, diamonds for money), daily missions, milestones, campaign stages,
 /// the start of a battle or an endless run, settings and log-off, the menu's tutorial steps; then the rules they rest on.
 /// </summary>
 public class ShopTests
