@@ -57,62 +57,62 @@ public class GenericHelper
     public static Transform FindChildByName(Transform tf, string childName, bool includeInactive = true)
     {
         // Unity's overloaded equality also treats destroyed objects as null.
-        if (((UnityEngine.Object)((Component)tf) == (UnityEngine.Object)null))
+        if (tf == null)
         {
-            return (Transform)null;
+            return null;
         }
         Transform[] componentsInChildren = tf.GetComponentsInChildren<Transform>(includeInactive);
         for (int index = 0; index < componentsInChildren.Length; ++index)
         {
-            if (((UnityEngine.Object)componentsInChildren[index]).name.CompareTo(childName) == 0)
+            if (componentsInChildren[index].name.CompareTo(childName) == 0)
             {
                 return componentsInChildren[index];
             }
         }
-        return (Transform)null;
+        return null;
     }
 
     public static GameObject FindChildByPartName(GameObject go, string childPartName, bool includeInactive = true)
     {
-        if (((UnityEngine.Object)go == (UnityEngine.Object)null))
+        if (go == null)
         {
-            return (GameObject)null;
+            return null;
         }
         Transform[] componentsInChildren = go.transform.GetComponentsInChildren<Transform>(includeInactive);
         for (int index = 0; index < componentsInChildren.Length; ++index)
         {
             // The first object whose name contains the text wins, in GetComponentsInChildren
             // order, root included.
-            if (((UnityEngine.Object)componentsInChildren[index]).name.Contains(childPartName))
+            if (componentsInChildren[index].name.Contains(childPartName))
             {
-                return ((Component)componentsInChildren[index]).gameObject;
+                return componentsInChildren[index].gameObject;
             }
         }
-        return (GameObject)null;
+        return null;
     }
     public static GameObject FindChildByPartName(GameObject go, string childPartName, string removalPartName, bool includeInactive = true)
     {
-        if (((UnityEngine.Object)go == (UnityEngine.Object)null))
+        if (go == null)
         {
-            return (GameObject)null;
+            return null;
         }
         Transform[] componentsInChildren = go.transform.GetComponentsInChildren<Transform>(includeInactive);
         for (int index = 0; index < componentsInChildren.Length; ++index)
         {
             // A name must contain childPartName and must not contain removalPartName.
-            if (((UnityEngine.Object)componentsInChildren[index]).name.Contains(childPartName) && !((UnityEngine.Object)componentsInChildren[index]).name.Contains(removalPartName))
+            if (componentsInChildren[index].name.Contains(childPartName) && !componentsInChildren[index].name.Contains(removalPartName))
             {
-                return ((Component)componentsInChildren[index]).gameObject;
+                return componentsInChildren[index].gameObject;
             }
         }
-        return (GameObject)null;
+        return null;
     }
     public static Transform[] FindChildByPartName(Transform tf, string childPartName, bool includeInactive = true)
     {
-        if (((UnityEngine.Object)tf == (UnityEngine.Object)null))
+        if (tf == null)
         {
             // Null only for a null root; no match gives an empty array.
-            return (Transform[])null;
+            return null;
         }
         Transform[] componentsInChildren = tf.GetComponentsInChildren<Transform>(includeInactive);
         List<Transform> transformList = new List<Transform>();
@@ -129,11 +129,11 @@ public class GenericHelper
     {
         // Null when the child is missing or has no component of type T.
         UnityEngine.GameObject gameObject = GenericHelper.FindChildByName(parent, name, includeInactive);
-        if (((UnityEngine.Object)gameObject != (UnityEngine.Object)null))
+        if (gameObject != null)
         {
             return gameObject.GetComponent<T>();
         }
-        return (T)null;
+        return null;
     }
 
     /// <summary>
@@ -249,18 +249,15 @@ public class GenericHelper
     /// <summary>
     /// 从替换文件中读取配置数据
     /// </summary>
-    /// <param name="filename"></param>
+    /// <param name="filePath"></param>
     /// <returns></returns>
-    public static List<DataConfig> ReadGc(string filename) {
-        string filePath = filename;
-
+    public static List<DataConfig> ReadGc(string filePath) {
         // The path is used as given, with no Resources lookup; a missing file logs an error and
         // returns null.
         if(File.Exists(filePath)) {
             using(Stream stream = File.OpenRead(filePath)) {
                 // The stream is closed by the using block once deserialising ends.
-                var ret = ProtoBuf.Serializer.Deserialize<List<DataConfig>>(stream);
-                return ret;
+                return ProtoBuf.Serializer.Deserialize<List<DataConfig>>(stream);
             }
         }
         else {
