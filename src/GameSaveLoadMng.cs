@@ -49,8 +49,7 @@ public class GameSaveLoadMng	{
 		string savePath = getSavePath(fileName);
 		if(File.Exists(tempPath))
 		{
-            string result = string.Empty;
-			result = File.ReadAllText(tempPath);
+            string result = File.ReadAllText(tempPath);
 			try
 			{
 				T d = Utility.JsonToObject<T>(JsonMapper.ToObject(encrypt ? GameEncrypt.decrypt(result) : result));
@@ -70,8 +69,7 @@ public class GameSaveLoadMng	{
 		
 		if(File.Exists(savePath))
 		{	
-            string result = string.Empty;
-			result = File.ReadAllText(savePath);
+            string result = File.ReadAllText(savePath);
 			try
 			{
 				return Utility.JsonToObject<T>(JsonMapper.ToObject(encrypt ? GameEncrypt.decrypt(result) : result));
@@ -90,9 +88,7 @@ public class GameSaveLoadMng	{
 		fileName = getSavePath(fileName);
 		if(File.Exists(fileName))
 		{
-            string result = string.Empty;
-			result = File.ReadAllText(fileName); 
-			return result;
+			return File.ReadAllText(fileName);
 		}
 		return null;
 	}
@@ -110,9 +106,7 @@ public class GameSaveLoadMng	{
 		fileName = getSavePath(fileName);
 		if(File.Exists(fileName))
 		{
-            byte[] data;
-			data = File.ReadAllBytes(fileName);
-			return data;
+			return File.ReadAllBytes(fileName);
 		}
 		return null;
 	}
