@@ -135,22 +135,17 @@ public class GameRuntimeData
     //玩家拥有的武器
     static public List<WeaponData> GetPlayerWeapons()
     {
-        List<WeaponData> temp = new List<WeaponData>();
-        return temp;
+        return new List<WeaponData>();
     }
 
     static public List<WeaponData> GetPlayerMainWeapons()
     {
-        List<WeaponData> temp = new List<WeaponData>();
-
-        return temp;
+        return new List<WeaponData>();
     }
 
     static public List<WeaponData> GetPlayerSubWeapons()
     {
-        List<WeaponData> temp = new List<WeaponData>();
-
-        return temp;
+        return new List<WeaponData>();
     }
 
     static public WeaponData GetWeapon(int weaponId)
