@@ -126,7 +126,7 @@ public class SkillDB
     /// </summary>
     public SkillData getSkillData(SkillEnum id)
     {
-        return id != 0 ? skillData[id] : null;
+        return id != SkillEnum.Skill_Invalid ? skillData[id] : null;
     }
 
     public override string ToString()

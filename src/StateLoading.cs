@@ -180,7 +180,7 @@ public class StateLoading : SceneState
 		            Debug.Log("error = " + ret);
 		            // Server error 103 means today's sign-in has already been done; any other error
 		            // says the sign-in failed. Both boxes go on to the main menu.
-		            if (ret == 103) {
+		            if (ret == (int)WebError.SignedIn) {
 						UIMessageBox.Create(gameObject, new MessageBoxData { body = "今日已签到", Single = true },  
 							delegate(int n) { 
 							ToSceneNotice();
