@@ -8,7 +8,7 @@ using System.Linq;
 /// </summary>
 public class LoginHistory
 {
-    private const string oldFileName = "History";
+    private const string fileName = "History";
     private static LoginHistory instance;
     public List<string> accounts = new List<string>();
 
@@ -18,7 +18,7 @@ public class LoginHistory
         {
             // Falls back to an empty history when nothing is saved, then reconciles the list with
             // the account files on disk.
-            instance = GameSaveLoadMng.loadStringFromFile<LoginHistory>(oldFileName, false) ?? new LoginHistory();
+            instance = GameSaveLoadMng.loadStringFromFile<LoginHistory>(fileName, false) ?? new LoginHistory();
             instance.LoadAccounts();
         }
         return instance;
@@ -91,7 +91,7 @@ public class LoginHistory
 
     private void save()
     {
-        GameSaveLoadMng.saveStringToFile(this.ToString(), oldFileName);
+        GameSaveLoadMng.saveStringToFile(this.ToString(), fileName);
     }
 
     public override string ToString()

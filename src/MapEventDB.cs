@@ -37,8 +37,8 @@ public class MapEventDB
     {
         if (nameDic.ContainsKey(map_type))
         {
-            int weight = UnityEngine.Random.Range(0, nameDic[map_type].Count);
-            int id = nameDic[map_type][weight];
+            int index = UnityEngine.Random.Range(0, nameDic[map_type].Count);
+            int id = nameDic[map_type][index];
             return eventData[id];
             
         }

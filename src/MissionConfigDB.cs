@@ -17,9 +17,9 @@ public class MissionConfigDB
 
         foreach (DataConfig gc in list_gc)
         {
-            MissionConfig weapon = new MissionConfig(gc);
-            MissionConfigData.Add(weapon.id, weapon);
-            MissionConfigName.Add(weapon.name, weapon.id);
+            MissionConfig config = new MissionConfig(gc);
+            MissionConfigData.Add(config.id, config);
+            MissionConfigName.Add(config.name, config.id);
         }
     }
 

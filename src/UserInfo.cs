@@ -407,8 +407,8 @@ public class UserInfo
 	public void AddItem(string name)
 	{
 		// Name lookup goes through the skill table; the enum value is used as the item id.
-		SkillDB.SkillEnum iD = Database.instance.skillDB.getSkillID(name);
-		AddItem((int)iD);
+		SkillDB.SkillEnum id = Database.instance.skillDB.getSkillID(name);
+		AddItem((int)id);
 	}
 
 	public bool UseItem(int id)

@@ -155,8 +155,8 @@ class Loading : MonoBehaviour
 	
 	void LoginCallback(LitJson.JsonData msg)
 	{
-		string json = (string)msg["result"];
-		if(json == "Succeed")
+		string result = (string)msg["result"];
+		if(result == "Succeed")
 		{
 			LoginGame(msg);
 		}
@@ -197,8 +197,8 @@ class Loading : MonoBehaviour
 	
 	void SignInCallback(LitJson.JsonData msg)
 	{
-		string json = (string)msg["result"];
-		if(json == "Succeed")
+		string result = (string)msg["result"];
+		if(result == "Succeed")
 		{
 			LoginGame(msg);
 		}
