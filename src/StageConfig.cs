@@ -121,29 +121,29 @@ public class StageConfig
 	public override string ToString()
 	{
 		// Starts as null, which string concatenation treats as empty.
-		string index = null;
-		index += mapLocation + " ,";
-		index += limitedTime + " ,";
+		string result = null;
+		result += mapLocation + " ,";
+		result += limitedTime + " ,";
 		foreach (KeyValuePair<int, int> pair in firstReward)
 		{
-			index += pair.Key + " : " + pair.Value + " ,";
+			result += pair.Key + " : " + pair.Value + " ,";
 		}
 		foreach (KeyValuePair<int, int> pair in starOneReward)
 		{
-			index += pair.Key + " : " + pair.Value + " ,";
+			result += pair.Key + " : " + pair.Value + " ,";
 		}
 		foreach (KeyValuePair<int, int> pair in starTwoReward)
 		{
-			index += pair.Key + " : " + pair.Value + " ,";
+			result += pair.Key + " : " + pair.Value + " ,";
 		}
 		foreach (KeyValuePair<int, int> pair in starThreeReward)
 		{
-			index += pair.Key + " : " + pair.Value + " ,";
+			result += pair.Key + " : " + pair.Value + " ,";
 		}
 		foreach (KeyValuePair<int, string> pair in mapSolution)
 		{
-			index += pair.Key + " : " + pair.Value + " ,";
+			result += pair.Key + " : " + pair.Value + " ,";
 		}
-		return index;
+		return result;
 	}
 }

@@ -38,19 +38,19 @@ public class StageMissionConfig {
     }
 
     public override string ToString() {
-        string index = string.Empty;
-        index += flag + ", ";
-        index += description + ", ";
-        index += conditionType + ", ";
-        index += conditionShow + ", ";
-        index += conditionDefault + ", ";
-        index += time + ", ";
-        index += starOne + ", ";
-        index += starTwo + ", ";
-        index += starThree + ", ";
-        index += isRequirement + ", ";
-        index += isGreater + "";
-        return index;
+        string result = string.Empty;
+        result += flag + ", ";
+        result += description + ", ";
+        result += conditionType + ", ";
+        result += conditionShow + ", ";
+        result += conditionDefault + ", ";
+        result += time + ", ";
+        result += starOne + ", ";
+        result += starTwo + ", ";
+        result += starThree + ", ";
+        result += isRequirement + ", ";
+        result += isGreater + "";
+        return result;
     }
 }
 

@@ -23,11 +23,11 @@ public class SystemData
 
     public override string ToString()
     {
-        string index = string.Empty;
-        index += id + ", ";
-        index += hitInvulTime + ", ";
-        index += resInvulTime + ", ";
-        index += star2score + ";";
-        return index;
+        string result = string.Empty;
+        result += id + ", ";
+        result += hitInvulTime + ", ";
+        result += resInvulTime + ", ";
+        result += star2score + ";";
+        return result;
     }
 }
