@@ -547,13 +547,13 @@ public class UserInfo
 	{
 		switch (id)
 		{
-		case 1:
+		case (int)ItemConfig.ItemID.Money:
 			AddGold(cnt);
 			break;
-		case 2:
+		case (int)ItemConfig.ItemID.Diamond:
 			AddDiamond(cnt);
 			break;
-		case 3:
+		case (int)ItemConfig.ItemID.PowerAdd:
 			AddEnergy(cnt);
 			break;
 		default:
