@@ -407,8 +407,8 @@ public class UserInfo
 	public void AddItem(string name)
 	{
 		// Name lookup goes through the skill table; the enum value is used as the item id.
-		SkillDB.SkillEnum iD = Database.instance.skillDB.getSkillID(name);
-		AddItem((int)iD);
+		SkillDB.SkillEnum id = Database.instance.skillDB.getSkillID(name);
+		AddItem((int)id);
 	}
 
 	public bool UseItem(int id)
@@ -547,13 +547,13 @@ public class UserInfo
 	{
 		switch (id)
 		{
-		case 1:
+		case (int)ItemConfig.ItemID.Money:
 			AddGold(cnt);
 			break;
-		case 2:
+		case (int)ItemConfig.ItemID.Diamond:
 			AddDiamond(cnt);
 			break;
-		case 3:
+		case (int)ItemConfig.ItemID.PowerAdd:
 			AddEnergy(cnt);
 			break;
 		default:
