@@ -58,7 +58,7 @@ public class StateLoading : SceneState
 	
 	private void LoadingProgress()
 	{
-		ToLoadingPanel();
+		ToAccount();
 		isLogoShow = false;
 		d_loadingTime = 0f;
 		UIStateManager.share.ToStateAccount();
@@ -71,7 +71,7 @@ public class StateLoading : SceneState
 		FillLoginReward();
 		btn_full = GenericHelper.FindChildByName(signinScene, "ButtonAll", true);
 		UIEventListener.Get(btn_full).onClick = delegate(GameObject go) {
-			ToSceneNotice();
+			ToMainMenu();
 		};
 		
 		
@@ -149,7 +149,7 @@ public class StateLoading : SceneState
 		}
 	}
 	
-	private void ToLoadingPanel() {
+	private void ToAccount() {
 		UIStateManager.share.ToStateAccount();
 	}
 	
@@ -162,7 +162,7 @@ public class StateLoading : SceneState
 			System.Action signinFailed = delegate() {
 				UIMessageBox.Create(gameObject, new MessageBoxData { body = "签到失败", Single = true },
 					delegate(int n) {
-					ToSceneNotice();
+					ToMainMenu();
 				});
 			};
 			WebRequest request = WebRequestHelper.Register(delegate (LitJson.JsonData msg) {
@@ -171,7 +171,7 @@ public class StateLoading : SceneState
 					GameDataMng.UserInfo.AddItem(reward.ItemID, reward.Num);
 					getFlag.SetActive(true);
 					RewardShow rs = RewardShow.Create(signinScene);
-					rs.Init(ToSceneNotice);
+					rs.Init(ToMainMenu);
 					rs.AddItem(reward.ItemID, reward.Num);
 		            rs.ShowReward();
 		            
@@ -183,7 +183,7 @@ public class StateLoading : SceneState
 		            if (ret == (int)WebError.SignedIn) {
 						UIMessageBox.Create(gameObject, new MessageBoxData { body = "今日已签到", Single = true },  
 							delegate(int n) { 
-							ToSceneNotice();
+							ToMainMenu();
 						});
 					} else {
 						signinFailed();
@@ -195,12 +195,12 @@ public class StateLoading : SceneState
 		} else {
 			UIMessageBox.Create(gameObject, new MessageBoxData { body = "签到信息有误", Single = true },  
 							delegate(int n) { 
-							ToSceneNotice();
+							ToMainMenu();
 						});
 		}
 	}
 	
-	private void ToSceneNotice() {
+	private void ToMainMenu() {
 		UIStateManager.share.ToStateMainMenu();
 	}
 }
