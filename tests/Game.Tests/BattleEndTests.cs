@@ -5,7 +5,7 @@ using Xunit;
 using static BattleGame;
 
 /// <summary>The end of an endless run in "ShootLevel_2_1": the revive offer, the results with their reward cards,
-/// and the developer tuning panel; with the stand-in server where the job goes to it.</summary>
+/// and the developer tuning panel; with the stand-in server where the game goes to it.</summary>
 public class BattleEndTests : IDisposable
 {
 	readonly GameServer.Server server = new GameServer.Server { Log = null };
@@ -45,7 +45,7 @@ public class BattleEndTests : IDisposable
 		Until(() => ShootManager.instance.gameStatus == ShootStatus.Dead, 120);
 	}
 
-	// ---- the jobs ----
+	// ---- what the player does ----
 
 	[Fact]
 	public void ARevivePaysItsDiamondsThroughTheServerRetriedAfterANetworkErrorAndTheRunGoesOn()

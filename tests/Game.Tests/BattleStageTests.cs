@@ -26,7 +26,7 @@ public class BattleStageTests
 		return d;
 	}
 
-	// ---- the jobs, through the battle scene ----
+	// ---- what the player does, through the battle scene ----
 
 	static bool Riding { get { return MenuGame.Shown("SliderVehicleHp") && MapLoop.instance.speedMultiple > 1f; } }
 

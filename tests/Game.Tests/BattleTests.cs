@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static BattleGame;
 
-/// <summary>The battle scene "ShootLevel_2_1", reached the way StatePrepare starts an endless run, and the rules its jobs rest on.</summary>
+/// <summary>The battle scene "ShootLevel_2_1", reached the way StatePrepare starts an endless run, and the rules its play rests on.</summary>
 public class BattleTests
 {
 	static PlayerShoot player { get { return PlayerShoot.instance; } }
@@ -23,7 +23,7 @@ public class BattleTests
 		Engine.Frame();
 	}
 
-	// ---- the jobs, through the battle scene ----
+	// ---- what the player does, through the battle scene ----
 
 	[Fact]
 	public void AnEnemyHitLowersHpAndDeathShowsTheDeadPanelThenTheResults()

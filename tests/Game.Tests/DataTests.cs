@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The start's data path (MainManager.getInstance), the account save and the rules the jobs rest on.</summary>
+/// <summary>The start's data path (MainManager.getInstance), the account save and the rules the game rests on.</summary>
 public class DataTests
 {
 	// EnergyHelper's rule: one point back every 360 s below the cap of 10.

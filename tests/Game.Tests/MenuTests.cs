@@ -65,7 +65,7 @@ public class MenuTests
 		}
 	}
 
-	// ---- the jobs, through the menu scene ----
+	// ---- what the player does, through the menu scene ----
 
 	[Fact]
 	public void TheDailyRewardIsClaimedAfterLogInAndASecondClaimTheSameDayIsRefused()

@@ -40,7 +40,7 @@ public class PropTests
 
 	static int RewardNumbers { get { return MenuGame.Ui("ModuleScore/Score").transform.Cast<Transform>().Count(t => t.gameObject.activeSelf); } }
 
-	// ---- the jobs, through the battle scene ----
+	// ---- what the player does, through the battle scene ----
 
 	[Fact]
 	public void ShootingAGasCaskExplodesItHurtingTheEnemiesNearItAndCountsTheStageGoal()

@@ -123,7 +123,7 @@ public class ShopTests
 
 	static string SavedFile() { return GameSaveLoadMng.getSavePath(Utility.GetAccountPath(User.Account)); }
 
-	// ---- the jobs, through the menu scene ----
+	// ---- what the player does, through the menu scene ----
 
 	[Fact]
 	public void TheTopUpScreenOpensOnTheTabOfTheTopBarButtonAndOfTheShortageBox()
