@@ -79,14 +79,14 @@ namespace UnityEngine
             set { m_lr = m_parent == null ? value : TM.Inverse(m_parent.rotation) * value; }
         }
         public Vector3 eulerAngles { get { return TM.ToEuler(rotation); } set { rotation = Quaternion.Euler(value.x, value.y, value.z); } }
-        public Vector3 lossyScale { get { return m_parent == null ? m_ls : TM.Mul(m_parent.lossyScale, m_ls); } }
+        public Vector3 lossyScale { get { return m_parent == null ? m_ls : Vector3.Scale(m_parent.lossyScale, m_ls); } }
         public Vector3 forward { get { return rotation * new Vector3(0, 0, 1); } set { rotation = Quaternion.LookRotation(value); } }
         public Vector3 right { get { return rotation * new Vector3(1, 0, 0); } }
         public Vector3 up { get { return rotation * new Vector3(0, 1, 0); } }
 
         public Vector3 TransformPoint(Vector3 p)
         {
-            Vector3 v = m_lr * TM.Mul(m_ls, p) + m_lp;
+            Vector3 v = m_lr * Vector3.Scale(m_ls, p) + m_lp;
             return m_parent == null ? v : m_parent.TransformPoint(v);
         }
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -131,7 +131,6 @@ namespace UnityEngine
     // Small vector/quaternion helpers the transform needs beyond the maths API the game calls.
     internal static class TM
     {
-        public static Vector3 Mul(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
         public static Vector3 Div(Vector3 a, Vector3 b)
         {
             return new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z);
