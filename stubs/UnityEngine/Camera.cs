@@ -47,7 +47,7 @@ namespace UnityEngine
 
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
-            Vector3 local = TM.Inverse(transform.rotation) * (position - transform.position);
+            Vector3 local = TransformMath.Inverse(transform.rotation) * (position - transform.position);
             float h = HalfHeight(local.z);
             float nx = h == 0 ? 0 : local.x / (h * aspect), ny = h == 0 ? 0 : local.y / h;
             return new Vector3(PixelX + (nx + 1f) * 0.5f * pixelWidth, PixelY + (ny + 1f) * 0.5f * pixelHeight, local.z);

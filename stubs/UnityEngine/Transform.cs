@@ -36,7 +36,7 @@ namespace UnityEngine
             if (worldPositionStays)
             {
                 position = wp; rotation = wr;
-                m_ls = p == null ? ws : TM.Div(ws, p.lossyScale);
+                m_ls = p == null ? ws : TransformMath.Div(ws, p.lossyScale);
             }
             Engine.RefreshTree(go);
         }
@@ -65,7 +65,7 @@ namespace UnityEngine
         public Vector3 localPosition { get { return m_lp; } set { m_lp = value; } }
         public Quaternion localRotation { get { return m_lr; } set { m_lr = value; } }
         public Vector3 localScale { get { return m_ls; } set { m_ls = value; } }
-        public Vector3 localEulerAngles { get { return TM.ToEuler(m_lr); } set { m_lr = Quaternion.Euler(value.x, value.y, value.z); } }
+        public Vector3 localEulerAngles { get { return TransformMath.ToEuler(m_lr); } set { m_lr = Quaternion.Euler(value.x, value.y, value.z); } }
 
         // ---- world
         public Vector3 position
@@ -76,9 +76,9 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get { return m_parent == null ? m_lr : m_parent.rotation * m_lr; }
-            set { m_lr = m_parent == null ? value : TM.Inverse(m_parent.rotation) * value; }
+            set { m_lr = m_parent == null ? value : TransformMath.Inverse(m_parent.rotation) * value; }
         }
-        public Vector3 eulerAngles { get { return TM.ToEuler(rotation); } set { rotation = Quaternion.Euler(value.x, value.y, value.z); } }
+        public Vector3 eulerAngles { get { return TransformMath.ToEuler(rotation); } set { rotation = Quaternion.Euler(value.x, value.y, value.z); } }
         public Vector3 lossyScale { get { return m_parent == null ? m_ls : Vector3.Scale(m_parent.lossyScale, m_ls); } }
         public Vector3 forward { get { return rotation * new Vector3(0, 0, 1); } set { rotation = Quaternion.LookRotation(value); } }
         public Vector3 right { get { return rotation * new Vector3(1, 0, 0); } }
@@ -92,10 +92,10 @@ namespace UnityEngine
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 v = m_parent == null ? p : m_parent.InverseTransformPoint(p);
-            return TM.Div(TM.Inverse(m_lr) * (v - m_lp), m_ls);
+            return TransformMath.Div(TransformMath.Inverse(m_lr) * (v - m_lp), m_ls);
         }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return TM.Inverse(rotation) * d; }
+        public Vector3 InverseTransformDirection(Vector3 d) { return TransformMath.Inverse(rotation) * d; }
 
         // ---- motion
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
@@ -129,7 +129,7 @@ namespace UnityEngine
     }
 
     // Small vector/quaternion helpers the transform needs beyond the maths API the game calls.
-    internal static class TM
+    internal static class TransformMath
     {
         public static Vector3 Div(Vector3 a, Vector3 b)
         {
