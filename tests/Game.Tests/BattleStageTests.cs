@@ -131,7 +131,7 @@ public class BattleStageTests
 		SpawnDrop("DP_Mail", 5);
 		QuietUntil(() => MenuGame.Shown("PanelMission"), 60, "the mission ");
 		MissionInfo mission = GameDataMng.BattleInfo.CurrentMission;
-		Assert.Contains(mission.ID, new[] { 101, 102, 103, 104 }); // the scene's MapLoop.mapNumber is 0: any but the last
+		Assert.Contains(mission.ID, new[] { 101, 102, 103, 104 }); // early in the scene's run of MapLoop.mapNumber 39 maps: one of the first three missions
 		Assert.Equal(mission.GetDesc(), MenuGame.Label("PanelMission/Mission/MissionName"));
 		Assert.Equal("0/" + mission.GetTarget(), MenuGame.Label("PanelMission/Mission/MissionNumber"));
 		NGUIHost.Click(MenuGame.Ui("PanelMission/Mission/ButtonClose"));
