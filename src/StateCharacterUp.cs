@@ -377,11 +377,11 @@ public class StateCharacterUp : SceneState
                                 // Error codes from the server: 100 means not enough diamonds, 101
                                 // means the local role data is out of date, and 102 means the role
                                 // is not unlocked.
-                                if (error == 100)
+                                if (error == (int)WebError.NotEnoughDiamond)
                                 {
                                     Utility.NotEnoughDiamond(gameObject);
                                 }
-                                else if (error == 101)
+                                else if (error == (int)WebError.InfoError)
                                 {
                                     // Resync the local level and price from the server's values
                                     // before redrawing. The screen is refreshed only once the
@@ -399,7 +399,7 @@ public class StateCharacterUp : SceneState
                                         SetAllProps();
                                     });
                                 }
-                                else if (error == 102)
+                                else if (error == (int)WebError.NotUnlock)
                                 {
                                     OnErrorUnlock(roleInfo);
                                 }
@@ -445,10 +445,10 @@ public class StateCharacterUp : SceneState
                     {
                         int error = Utility.GetWebError(msg);
                         Debug.Log("error = " + error);
-                        if (error == 100)
+                        if (error == (int)WebError.NotEnoughDiamond)
                         {
                             Utility.NotEnoughDiamond(gameObject);
-                        } else if (error == 102) {
+                        } else if (error == (int)WebError.NotUnlock) {
                             OnErrorUnlock(roleInfo);
                         }
                     }
@@ -491,7 +491,7 @@ public class StateCharacterUp : SceneState
                             {
                                 int error = Utility.GetWebError(msg);
                                 Debug.Log("error = " + error);
-                                if (error == 100)
+                                if (error == (int)WebError.NotEnoughDiamond)
                                 {
                                     Utility.NotEnoughDiamond(gameObject);
                                 }

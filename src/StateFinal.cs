@@ -267,7 +267,7 @@ public class StateFinal : SceneState
 				int error = Utility.GetWebError(msg);
 				Debug.Log("error = " + error);
 				// Error 100 is shown as not enough diamonds.
-				if (error == 100)
+				if (error == (int)WebError.NotEnoughDiamond)
 				{
 					UIMessageBox.Create(gameObject, new MessageBoxData()
 					{

@@ -493,7 +493,7 @@ foreach (KeyValuePair<int, RankInfo> kv in list) {
 					        GenericHelper.FindChildByName(player, "locked", true).SetActive(true);
 					        InitCharacterLock();
 					        // Server error 100 is treated as not enough diamonds.
-					        if (ret == 100) {
+					        if (ret == (int)WebError.NotEnoughDiamond) {
 								Utility.NotEnoughDiamond(gameObject);
 							}
 						}

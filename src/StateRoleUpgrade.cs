@@ -222,11 +222,11 @@ public class StateRoleUpgrade : SceneState
                             // Error 100 means too few diamonds, 101 sends back the server's level
                             // and price which replace the local ones, 102 means the role is
                             // locked.
-                            if (error == 100)
+                            if (error == (int)WebError.NotEnoughDiamond)
                             {
                                 Utility.NotEnoughDiamond(gameObject);
                             }
-                            else if (error == 101)
+                            else if (error == (int)WebError.InfoError)
                             {
                                 // These casts throw if the reply lacks the fields or holds
                                 // non-integers.
@@ -246,7 +246,7 @@ public class StateRoleUpgrade : SceneState
                                     SetAllProps();
                                 });
                             }
-                            else if (error == 102)
+                            else if (error == (int)WebError.NotUnlock)
                             {
                                 OnErrorUnlock(roleInfo);
                             }
@@ -284,11 +284,11 @@ public class StateRoleUpgrade : SceneState
                  {
                      int error = Utility.GetWebError(msg);
                      Debug.Log("error = " + error);
-                     if (error == 100)
+                     if (error == (int)WebError.NotEnoughDiamond)
                      {
                          Utility.NotEnoughDiamond(gameObject);
                      }
-                     else if (error == 102)
+                     else if (error == (int)WebError.NotUnlock)
                      {
                          OnErrorUnlock(roleInfo);
                      }

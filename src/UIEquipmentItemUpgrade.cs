@@ -325,10 +325,10 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 								// 100 = not enough diamonds on the server, 101 = level mismatch,
 								// with the server level returned in "Level"; the local level is
 								// overwritten before redrawing.
-								if (status == 100) {
+								if (status == (int)WebError.NotEnoughDiamond) {
 									Utility.NotEnoughDiamond(gameObject);
 								}
-								else if (status == 101) {
+								else if (status == (int)WebError.InfoError) {
 									int level = (int) msg["Level"];
 									upgraded.Level = level;
 									UIMessageBox.Create(gameObject, new MessageBoxData(){body = "您的武器信息有误"}, (n) =>
@@ -336,7 +336,7 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 											ShowWeapon();
 										});
 								}
-								else if (status == 102) {
+								else if (status == (int)WebError.NotUnlock) {
 									// 102 = the server does not consider the weapon owned; it is
 									// dropped locally and weapon is set to null, so the redraw
 									// shows it as unowned.
@@ -434,7 +434,7 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 				}else{
 					int status = Utility.GetWebError(msg);
 					Debug.Log("error = " + status);
-					if (status == 100) {
+					if (status == (int)WebError.NotEnoughDiamond) {
 						Utility.NotEnoughDiamond(gameObject);
 					}
 				}
@@ -467,10 +467,10 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 				}else{
 					int status = Utility.GetWebError(msg);
 					Debug.Log("error = " + status);
-					if (status == 100) {
+					if (status == (int)WebError.NotEnoughDiamond) {
 						Utility.NotEnoughDiamond(gameObject);
 					}
-					else if (status == 102) {
+					else if (status == (int)WebError.NotUnlock) {
 						GameDataMng.UserInfo.RemoveWeapon(upgraded);
 						if (weapon == upgraded) weapon = null;
 						UIMessageBox.Create(gameObject, new MessageBoxData(){body = "请先解锁该武器", Single = true}, (n) =>
