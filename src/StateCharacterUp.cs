@@ -324,22 +324,22 @@ public class StateCharacterUp : SceneState
             bool enough = false;
 
             //1 for 金币, 2 for 钻石
-            if (itemId == 1)
+            if (itemId == (int)ItemConfig.ItemID.Money)
             {
                 enough = GameDataMng.UserInfo.Gold >= amount;
             }
-            else if (itemId == 2)
+            else if (itemId == (int)ItemConfig.ItemID.Diamond)
             {
                 enough = GameDataMng.UserInfo.Diamond >= amount;
             }
 
             if (!enough) 
             {
-                if (itemId == 1)
+                if (itemId == (int)ItemConfig.ItemID.Money)
                 {
                     createInforTalkLabel("金币不足，是否去购买金币？", 1);
                 }
-                else if (itemId == 2)
+                else if (itemId == (int)ItemConfig.ItemID.Diamond)
                 {
                     createInforTalkLabel("钻石不足，是否去购买钻石？", 2);
                 }
@@ -348,7 +348,7 @@ public class StateCharacterUp : SceneState
             {
                 // The gold is deducted before the level is added. Both are local, so a failure
                 // between them is not rolled back.
-                if (itemId == 1)
+                if (itemId == (int)ItemConfig.ItemID.Money)
                 {
                     GameDataMng.UserInfo.UseGold(amount);
 
@@ -357,7 +357,7 @@ public class StateCharacterUp : SceneState
                     UIStateManager.share.ShowCommon(true);
                     SetAllProps();
                 }
-                else if (itemId == 2)
+                else if (itemId == (int)ItemConfig.ItemID.Diamond)
                 {
                     // The current level and price are sent so the server can reject a stale client
                     // with error 101.

@@ -176,11 +176,11 @@ public class StateRoleUpgrade : SceneState
             bool enoughtItem = false;
             // Item 1 is checked against Gold and item 2 against Diamond; any other id leaves
             // enoughtItem false and shows the shortage message.
-            if (itemId == 1)
+            if (itemId == (int)ItemConfig.ItemID.Money)
             {
                 enoughtItem = GameDataMng.UserInfo.Gold >= price;
             }
-            else if (itemId == 2)
+            else if (itemId == (int)ItemConfig.ItemID.Diamond)
             {
                 enoughtItem = GameDataMng.UserInfo.Diamond >= price;
             }
@@ -196,7 +196,7 @@ public class StateRoleUpgrade : SceneState
             }
             else
             {
-                if (itemId == 1)
+                if (itemId == (int)ItemConfig.ItemID.Money)
                 {
                     // Coin upgrades are applied locally with no server call.
                     GameDataMng.UserInfo.UseGold(price);
@@ -204,7 +204,7 @@ public class StateRoleUpgrade : SceneState
                     UIStateManager.share.ShowCommon(true);
                     SetAllProps();
                 }
-                else if (itemId == 2)
+                else if (itemId == (int)ItemConfig.ItemID.Diamond)
                 {
                     // Diamond upgrades wait for the server and change the level only on success.
                     WebRequestHelper.RoleUpgrade(roleInfo.ID, roleInfo.Level, price, roleInfo.UpgradeItem, roleInfo.UpgradePrice, (msg) =>

@@ -201,7 +201,7 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 
 				labelBuyPrice.text = weapon.GetBuyPrice(actionType).ToString();
 				// Buy item 1 is gold; any other value shows the diamond sprite.
-				spriteBuyItem.spriteName = weapon.GetBuyItem() == 1? "money" : "diamond";
+				spriteBuyItem.spriteName = weapon.GetBuyItem() == (int)ItemConfig.ItemID.Money? "money" : "diamond";
 			}
 		}
 		else
@@ -274,11 +274,11 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 		weapon.GetUpgradePrice(out itemId, out itemCost);
 
 		// Any price item other than 1 or 2 leaves the old text and sprite on the upgrade button.
-		if (itemId == 1) {
+		if (itemId == (int)ItemConfig.ItemID.Money) {
 			labelPrice.text = itemCost.ToString();
 			spritePrice.spriteName = "money";
 		}
-		else if (itemId == 2) {
+		else if (itemId == (int)ItemConfig.ItemID.Diamond) {
 			labelPrice.text = itemCost.ToString();
 			spritePrice.GetComponent<UISprite>().spriteName = "diamond";
 		}
@@ -297,7 +297,7 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 		ItemConfig item;
 		if (GameDataMng.GameInfo.ItemConfig.TryGetValue(itemId, out item)) {
 			if (item != null) {
-				if (itemId == 1) {
+				if (itemId == (int)ItemConfig.ItemID.Money) {
 					if (GameDataMng.UserInfo.Gold >= itemCost) {
 						GameDataMng.UserInfo.UseGold(itemCost);
 						weapon.AddOneLevel();
@@ -308,7 +308,7 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 						return;
 					}
 				}
-				else if (itemId == 2) {
+				else if (itemId == (int)ItemConfig.ItemID.Diamond) {
 					if (GameDataMng.UserInfo.Diamond >= itemCost) {
 						
 						// Sends the current level, so the server can compare it with its own
@@ -407,7 +407,7 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 	/// </summary>
 	void OnButtonBuy(GameObject go)
 	{
-		if (weapon.GetBuyItem() == 1) {
+		if (weapon.GetBuyItem() == (int)ItemConfig.ItemID.Money) {
 			if (GameDataMng.UserInfo.Gold < weapon.GetBuyPrice(actionType)) {
 				createInforTalkLabel("金币不足，是否去购买金币？",1);
 				return;
@@ -419,7 +419,7 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 			ShowAddLevel();
 			UIStateManager.share.freshWeapon();
 		}
-		else if (weapon.GetBuyItem() == 2) {
+		else if (weapon.GetBuyItem() == (int)ItemConfig.ItemID.Diamond) {
 			if (GameDataMng.UserInfo.Diamond < weapon.GetBuyPrice(actionType)) {
 				
 				createInforTalkLabel("钻石不足，是否去购买钻石？",2);
