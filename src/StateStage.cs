@@ -73,7 +73,7 @@ public class StateStage : SceneState
 			GameObject boomTipClick = GenericHelper.FindChildByName(buy, "SpriteTipClick", true);
 			UIEventListener.Get(boomTipClick).onClick = OnShowTip;
 			boomNumber = GenericHelper.FindChildByName(buy, "Number", true);
-			boomNumber.GetComponent<UILabel>().text = string.Format("{0}", (GameDataMng.UserInfo.GetItemNum(5)));
+			boomNumber.GetComponent<UILabel>().text = string.Format("{0}", (GameDataMng.UserInfo.GetItemNum(SkillDB.SkillEnum.Skill_PinpointBomb)));
 			UIEventListener.Get(button).onClick = OnBuyBoom;
 			// locked == 1 is treated as open here: the reward is shown as earned and the unopened
 			// cover is hidden.
@@ -194,7 +194,7 @@ public class StateStage : SceneState
 		// spent, then saved.
 		if(GameDataMng.UserInfo.Gold >= 800)
 		{
-			int count = GameDataMng.UserInfo.GetItemNum( 5);
+			int count = GameDataMng.UserInfo.GetItemNum(SkillDB.SkillEnum.Skill_PinpointBomb);
 			if(count >= 20)
 			{
 				MessageBoxData data = new MessageBoxData();
@@ -203,10 +203,10 @@ public class StateStage : SceneState
 				UIMessageBox.Create(this.gameObject, data, n => {});
 			}else
 			{
-				GameDataMng.UserInfo.AddItem(5);
+				GameDataMng.UserInfo.AddItem((int)SkillDB.SkillEnum.Skill_PinpointBomb);
 				GameDataMng.UserInfo.UseGold(800);
 				GameDataMng.UserInfo.Save();
-				boomNumber.GetComponent<UILabel>().text = string.Format("{0}", (GameDataMng.UserInfo.GetItemNum(5)));
+				boomNumber.GetComponent<UILabel>().text = string.Format("{0}", (GameDataMng.UserInfo.GetItemNum(SkillDB.SkillEnum.Skill_PinpointBomb)));
 			}
 		}else
 		{
