@@ -720,7 +720,7 @@ public class StateCharacterUp : SceneState
 
         UIMessageBox.Create(gameObject, data, (int n) =>
             {
-                if (n == 1)
+                if (n == MessageBoxData.OK)
                 {
                     if (type == 1)
                     {

@@ -287,7 +287,7 @@ public class StateFinal : SceneState
 			},
 			delegate(int n)
 			{
-				if (n == 1)
+				if (n == MessageBoxData.OK)
 				{
 					// Retry sends the same request again, so the same reward is requested.
 					request.Resend();

@@ -93,7 +93,7 @@ public class StateMilestone : SceneState
                 UIMilestoneContent.Create(gameObject, groupId, (x) =>
                 {
                     // Only a result of 1 from the content popup redraws the path.
-                    if (x == 1)
+                    if (x == MessageBoxData.OK)
                     {
                         InitPath();
                     }

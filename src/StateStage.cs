@@ -162,7 +162,7 @@ public class StateStage : SceneState
 
 		UIStageMission.Create(this.gameObject, stage, n =>
 		{
-			if(n == 1)
+			if(n == MessageBoxData.OK)
 			{
 				OnStartFight();
 			}

@@ -386,7 +386,7 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 		MessageBoxData data = new MessageBoxData(){body = str};
 		UIMessageBox.Create(gameObject, data, (n) =>
 			{
-				if (n == 1)
+				if (n == MessageBoxData.OK)
 				{
 					if(type == 1)
 					{

@@ -173,7 +173,7 @@ public class UILoading : MonoBehaviour {
             MessageBoxData data = new MessageBoxData() { body = "今日已签到", Single = true };
             UIMessageBox.Create(root.transform.parent.gameObject, data, (n) =>
 				{
-                    if (n == 1)
+                    if (n == MessageBoxData.OK)
                     {
 						ToSceneNotice();
                     }

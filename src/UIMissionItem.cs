@@ -157,7 +157,7 @@ class UIMissionItem : MonoBehaviour
         {
             UIMessageBox.Create(gameObject, new MessageBoxData() { body = "您的网络未连接，无法领奖，请检查您的网络后重试", OKString = "重试" }, n =>
             {
-                if (n == 1)
+                if (n == MessageBoxData.OK)
                 {
                     // Retry resends the same request, so its reply runs the same handler.
                     request.Resend();

@@ -137,7 +137,7 @@ public class UIStageMission : MonoBehaviour
         {
             mRoot.SetActive(false);
             if (mCallback != null)
-                mCallback(0);
+                mCallback(MessageBoxData.Cancel);
             DestroyMe();
         };
 
@@ -172,7 +172,7 @@ public class UIStageMission : MonoBehaviour
         GameDataMng.UserInfo.StageIdSelected = mStageId;
         mRoot.SetActive(false);
         if (mCallback != null)
-            mCallback(1);
+            mCallback(MessageBoxData.OK);
         DestroyMe();
     }
 
