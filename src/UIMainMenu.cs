@@ -129,14 +129,14 @@ public class UIMainMenu : MonoBehaviour {
             go.SetActive(true);
             GameObject sprite = GenericHelper.FindChildByName(go, "Medal", true);
             sprite.GetComponent<UISprite>().spriteName = string.Format("{0}{1}", "girl", i+1);
-            GameObject PeopleNo = GenericHelper.FindChildByName(go, "Name", true);
-            PeopleNo.GetComponent<UILabel>().text = friendName[i];
-            GameObject Number = GenericHelper.FindChildByName(go, "PeopleNo", true);
-            Number.GetComponent<UILabel>().text = (i + 1).ToString();
-            GameObject Num = GenericHelper.FindChildByName(go, "Number", true);
+            GameObject nicknameObj = GenericHelper.FindChildByName(go, "Name", true);
+            nicknameObj.GetComponent<UILabel>().text = friendName[i];
+            GameObject rankObj = GenericHelper.FindChildByName(go, "PeopleNo", true);
+            rankObj.GetComponent<UILabel>().text = (i + 1).ToString();
+            GameObject scoreObj = GenericHelper.FindChildByName(go, "Number", true);
             // Scores fall by rank with random noise, e.g. row 2 (i = 1) gives 100000 - 1000 -
             // 100..999, a value from 98001 to 98900.
-            Num.GetComponent<UILabel>().text = (100000 - i * 1000 - Random.Range(100, 1000)).ToString(); ;
+            scoreObj.GetComponent<UILabel>().text = (100000 - i * 1000 - Random.Range(100, 1000)).ToString(); ;
         }
         grid.GetComponent<UIGrid>().repositionNow = true;
     }
