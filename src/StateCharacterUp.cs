@@ -217,7 +217,7 @@ public class StateCharacterUp : SceneState
        
         // Casts force float division, for example 30 / 120 gives 0.25. A max of zero would give
         // NaN or infinity.
-        GenericHelper.FindChildByName(prob, "Progress Bar2", true).GetComponent<UISlider>().value = ((float)playerOne.GetArmor() / (float)playerOne.GetArmorMax());
+        GenericHelper.FindChildByName(prob, "Progress Bar2", true).GetComponent<UISlider>().value = (float)playerOne.GetArmor() / (float)playerOne.GetArmorMax();
 
         Prop1 = GenericHelper.FindChildByName(prob, "Prop1", true);
         if (!isMaxValue()) {
@@ -228,7 +228,7 @@ public class StateCharacterUp : SceneState
                 "/" + playerOne.GetHpMax().ToString(CultureInfo.InvariantCulture));
         }
       
-        GenericHelper.FindChildByName(prob, "Progress Bar1", true).GetComponent<UISlider>().value = ((float)playerOne.GetHp() / (float)playerOne.GetHpMax());
+        GenericHelper.FindChildByName(prob, "Progress Bar1", true).GetComponent<UISlider>().value = (float)playerOne.GetHp() / (float)playerOne.GetHpMax();
         Prop3 = GenericHelper.FindChildByName(prob, "Prop3", true);
         if (!isMaxValue()) {
             SetProps(Prop3, playerOne.GetScoreAdd().ToString()+"%", "/" + playerOne.GetScoreAddMax() + "%"

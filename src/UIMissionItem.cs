@@ -52,17 +52,17 @@ class UIMissionItem : MonoBehaviour
 
         this.missionInfo = missionInfo;
 
-        contentLabel.text = (missionInfo.GetDesc());
-        numberLabel.text = (missionInfo.GetRewardNum().ToString());
+        contentLabel.text = missionInfo.GetDesc();
+        numberLabel.text = missionInfo.GetRewardNum().ToString();
 
         ItemConfig itemConfig;
         if (GameDataMng.GameInfo.ItemConfig.TryGetValue(missionInfo.GetRewardId(), out itemConfig) && itemConfig != null)
         {
-            imageSprite.spriteName = (itemConfig.Image);
+            imageSprite.spriteName = itemConfig.Image;
         }
         else
         {
-            imageSprite.spriteName = (string.Empty);
+            imageSprite.spriteName = string.Empty;
         }
 
         // A reward claimed today shows the mission as finished; otherwise current progress is
@@ -81,8 +81,8 @@ class UIMissionItem : MonoBehaviour
 
     void ShowFull()
     {
-        conSlider.value = (1f);
-        cdLabel.text = (GetTarget(missionInfo.GetTarget()) + "/" + GetTarget(missionInfo.GetTarget()));
+        conSlider.value = 1f;
+        cdLabel.text = GetTarget(missionInfo.GetTarget()) + "/" + GetTarget(missionInfo.GetTarget());
 
         rewardBtn.SetActive(false);
         getFlag.SetActive(true);
@@ -91,8 +91,8 @@ class UIMissionItem : MonoBehaviour
     void ShowPart(bool isToday)
     {
         // GetTarget() of zero divides by zero here.
-        conSlider.value = ((float)missionInfo.Completion / (float)missionInfo.GetTarget());
-        cdLabel.text = (GetTarget(missionInfo.Completion) + "/" + GetTarget(missionInfo.GetTarget()));
+        conSlider.value = (float)missionInfo.Completion / (float)missionInfo.GetTarget();
+        cdLabel.text = GetTarget(missionInfo.Completion) + "/" + GetTarget(missionInfo.GetTarget());
         rewardBtn.SetActive(isToday == false && (missionInfo.Completion >= missionInfo.GetTarget()));
         getFlag.SetActive(isToday);
     }
@@ -130,7 +130,7 @@ class UIMissionItem : MonoBehaviour
             {
                 missionInfo.Complete(lastTime);
 
-                conSlider.value = (0f);
+                conSlider.value = 0f;
                 GameDataMng.UserInfo.AddItem(missionInfo.GetRewardId(), missionInfo.GetRewardNum());
                 UIStateManager.share.ShowCommon(true);
                 lastState = Utility.IsToday(missionInfo.LastTime);
@@ -141,7 +141,7 @@ class UIMissionItem : MonoBehaviour
                 Debug.Log("error = " + err);
                 if (err == (int)WebError.RewardGot)
                 {
-                    missionInfo.LastTime = (lastTime);
+                    missionInfo.LastTime = lastTime;
                     UIMessageBox.Create(gameObject, new MessageBoxData()
                     { body = "奖励已经领取，请明天再来", Single = true }, null);
                 }
