@@ -44,18 +44,14 @@ public class TextureColorChange : MonoBehaviour
 
         if (null != target)
         {
-            Renderer render1;
-
             if (target.GetComponent<SkinnedMeshRenderer>() != null)
             {
-                render1 = target.GetComponent<SkinnedMeshRenderer>();
+                render = target.GetComponent<SkinnedMeshRenderer>();
             }
             else
             {
-                render1 = target.GetComponent<MeshRenderer>();
+                render = target.GetComponent<MeshRenderer>();
             }
-
-            render = render1;
         }
 
 
