@@ -138,7 +138,7 @@ public class TextureColorChange : MonoBehaviour
         if (null != material)
         {
             material.color = sColor;
-            isSpecialShow = true; ;
+            isSpecialShow = true;
         }
     }
 

@@ -136,7 +136,7 @@ public class UIMainMenu : MonoBehaviour {
             GameObject scoreObj = GenericHelper.FindChildByName(go, "Number", true);
             // Scores fall by rank with random noise, e.g. row 2 (i = 1) gives 100000 - 1000 -
             // 100..999, a value from 98001 to 98900.
-            scoreObj.GetComponent<UILabel>().text = (100000 - i * 1000 - Random.Range(100, 1000)).ToString(); ;
+            scoreObj.GetComponent<UILabel>().text = (100000 - i * 1000 - Random.Range(100, 1000)).ToString();
         }
         grid.GetComponent<UIGrid>().repositionNow = true;
     }

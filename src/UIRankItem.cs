@@ -34,7 +34,7 @@ public class UIRankItem : MonoBehaviour {
         rank = rankObj.GetComponent<UILabel>();
         score = scoreObj.GetComponent<UILabel>();
         medal = picture.GetComponent<UISprite>();
-        selectOne.SetActive(false); ;
+        selectOne.SetActive(false);
         flag.GetComponent<UISprite>().spriteName = "Number3";
         flag.SetActive(true);
     }
