@@ -204,14 +204,14 @@ public class SpinWithTouch : MonoBehaviour
         m_goldPicture = GenericHelper.FindChildByName(m_buttonPrepare, "SkillPicture", true);
         m_roleUpgradeTip = GenericHelper.FindChildByName(m_lockLevelButton, "RoleUpgrade", true);
         m_roleUpgradeTip.SetActive(false);
-        UILabel _label1 = GenericHelper.FindChildByName(m_lockLevelButton.transform.parent.gameObject, "LabelLevel", true).GetComponent<UILabel>();
-        UILabel _label2 = GenericHelper.FindChildByName(m_lockLevelButton, "Label", true).GetComponent<UILabel>();
+        UILabel levelLabel = GenericHelper.FindChildByName(m_lockLevelButton.transform.parent.gameObject, "LabelLevel", true).GetComponent<UILabel>();
+        UILabel lockButtonLabel = GenericHelper.FindChildByName(m_lockLevelButton, "Label", true).GetComponent<UILabel>();
         // An unlocked hero shows its level and an upgrade button. A locked one shows its max level
         // and unlock price.
         if (roleInfo.IsUnLock())
         {
-            _label1.text = "Lv" + roleInfo.Level;
-            _label2.text = "升级";
+            levelLabel.text = "Lv" + roleInfo.Level;
+            lockButtonLabel.text = "升级";
             m_goldPicture.SetActive(false);
             GenericHelper.FindChildByName(m_buttonPrepare, "Sprite", true).SetActive(true);
             m_lockLevelButton.SetActive(true);
@@ -221,21 +221,21 @@ public class SpinWithTouch : MonoBehaviour
         }
         else
         {
-            _label2.text = "解锁";
-            _label1.text = "Lv" + roleInfo.GetMaxLevel();
-            UISprite _sprite = GenericHelper.FindChildByName(m_goldPicture, "Sprite", true).GetComponent<UISprite>();
-            UILabel _label = GenericHelper.FindChildByName(m_goldPicture, "LabelSkillName", true).GetComponent<UILabel>();
+            lockButtonLabel.text = "解锁";
+            levelLabel.text = "Lv" + roleInfo.GetMaxLevel();
+            UISprite priceSprite = GenericHelper.FindChildByName(m_goldPicture, "Sprite", true).GetComponent<UISprite>();
+            UILabel priceLabel = GenericHelper.FindChildByName(m_goldPicture, "LabelSkillName", true).GetComponent<UILabel>();
             // The diamond price is shown whenever it is above zero; otherwise the gold price is
             // shown.
             if (roleInfo.GetPriceDiamond() > 0)
             {
-                _sprite.spriteName = "diamond";
-                _label.text = roleInfo.GetPriceDiamond().ToString();
+                priceSprite.spriteName = "diamond";
+                priceLabel.text = roleInfo.GetPriceDiamond().ToString();
             }
             else
             {
-                _sprite.spriteName = "money";
-                _label.text = roleInfo.GetPriceGold().ToString();
+                priceSprite.spriteName = "money";
+                priceLabel.text = roleInfo.GetPriceGold().ToString();
             }
             GenericHelper.FindChildByName(m_buttonPrepare, "Sprite", true).SetActive(false);
             m_goldPicture.SetActive(true);
