@@ -22,12 +22,12 @@ public class MainMenuManager : MonoBehaviour
 
         // The state prefab name comes from the scene, for example scene "Main" gives
         // "UI/Prefab/pfMain_state".
-        var temp = "UI/Prefab/pf" + Application.loadedLevelName;
-        temp += "_state";
-        var prefab = Resources.Load<GameObject>(temp);
+        var path = "UI/Prefab/pf" + Application.loadedLevelName;
+        path += "_state";
+        var prefab = Resources.Load<GameObject>(path);
 
-        var option = Instantiate(prefab) as GameObject;
-        option.name = prefab.name;
+        var state = Instantiate(prefab) as GameObject;
+        state.name = prefab.name;
 		
 		if (audio)
 		{
