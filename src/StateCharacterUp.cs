@@ -217,7 +217,7 @@ public class StateCharacterUp : SceneState
        
         // Casts force float division, for example 30 / 120 gives 0.25. A max of zero would give
         // NaN or infinity.
-        GenericHelper.FindChildByName(prob, "Progress Bar2", true).GetComponent<UISlider>().value = ((float)playerOne.GetArmor() / (float)playerOne.GetArmorMax());
+        GenericHelper.FindChildByName(prob, "Progress Bar2", true).GetComponent<UISlider>().value = (float)playerOne.GetArmor() / (float)playerOne.GetArmorMax();
 
         Prop1 = GenericHelper.FindChildByName(prob, "Prop1", true);
         if (!isMaxValue()) {
@@ -228,7 +228,7 @@ public class StateCharacterUp : SceneState
                 "/" + playerOne.GetHpMax().ToString(CultureInfo.InvariantCulture));
         }
       
-        GenericHelper.FindChildByName(prob, "Progress Bar1", true).GetComponent<UISlider>().value = ((float)playerOne.GetHp() / (float)playerOne.GetHpMax());
+        GenericHelper.FindChildByName(prob, "Progress Bar1", true).GetComponent<UISlider>().value = (float)playerOne.GetHp() / (float)playerOne.GetHpMax();
         Prop3 = GenericHelper.FindChildByName(prob, "Prop3", true);
         if (!isMaxValue()) {
             SetProps(Prop3, playerOne.GetScoreAdd().ToString()+"%", "/" + playerOne.GetScoreAddMax() + "%"
@@ -324,22 +324,22 @@ public class StateCharacterUp : SceneState
             bool enough = false;
 
             //1 for 金币, 2 for 钻石
-            if (itemId == 1)
+            if (itemId == (int)ItemConfig.ItemID.Money)
             {
                 enough = GameDataMng.UserInfo.Gold >= amount;
             }
-            else if (itemId == 2)
+            else if (itemId == (int)ItemConfig.ItemID.Diamond)
             {
                 enough = GameDataMng.UserInfo.Diamond >= amount;
             }
 
             if (!enough) 
             {
-                if (itemId == 1)
+                if (itemId == (int)ItemConfig.ItemID.Money)
                 {
                     createInforTalkLabel("金币不足，是否去购买金币？", 1);
                 }
-                else if (itemId == 2)
+                else if (itemId == (int)ItemConfig.ItemID.Diamond)
                 {
                     createInforTalkLabel("钻石不足，是否去购买钻石？", 2);
                 }
@@ -348,7 +348,7 @@ public class StateCharacterUp : SceneState
             {
                 // The gold is deducted before the level is added. Both are local, so a failure
                 // between them is not rolled back.
-                if (itemId == 1)
+                if (itemId == (int)ItemConfig.ItemID.Money)
                 {
                     GameDataMng.UserInfo.UseGold(amount);
 
@@ -357,7 +357,7 @@ public class StateCharacterUp : SceneState
                     UIStateManager.share.ShowCommon(true);
                     SetAllProps();
                 }
-                else if (itemId == 2)
+                else if (itemId == (int)ItemConfig.ItemID.Diamond)
                 {
                     // The current level and price are sent so the server can reject a stale client
                     // with error 101.
@@ -377,11 +377,11 @@ public class StateCharacterUp : SceneState
                                 // Error codes from the server: 100 means not enough diamonds, 101
                                 // means the local role data is out of date, and 102 means the role
                                 // is not unlocked.
-                                if (error == 100)
+                                if (error == (int)WebError.NotEnoughDiamond)
                                 {
                                     Utility.NotEnoughDiamond(gameObject);
                                 }
-                                else if (error == 101)
+                                else if (error == (int)WebError.InfoError)
                                 {
                                     // Resync the local level and price from the server's values
                                     // before redrawing. The screen is refreshed only once the
@@ -399,7 +399,7 @@ public class StateCharacterUp : SceneState
                                         SetAllProps();
                                     });
                                 }
-                                else if (error == 102)
+                                else if (error == (int)WebError.NotUnlock)
                                 {
                                     OnErrorUnlock(roleInfo);
                                 }
@@ -445,10 +445,10 @@ public class StateCharacterUp : SceneState
                     {
                         int error = Utility.GetWebError(msg);
                         Debug.Log("error = " + error);
-                        if (error == 100)
+                        if (error == (int)WebError.NotEnoughDiamond)
                         {
                             Utility.NotEnoughDiamond(gameObject);
-                        } else if (error == 102) {
+                        } else if (error == (int)WebError.NotUnlock) {
                             OnErrorUnlock(roleInfo);
                         }
                     }
@@ -491,7 +491,7 @@ public class StateCharacterUp : SceneState
                             {
                                 int error = Utility.GetWebError(msg);
                                 Debug.Log("error = " + error);
-                                if (error == 100)
+                                if (error == (int)WebError.NotEnoughDiamond)
                                 {
                                     Utility.NotEnoughDiamond(gameObject);
                                 }
@@ -720,7 +720,7 @@ public class StateCharacterUp : SceneState
 
         UIMessageBox.Create(gameObject, data, (int n) =>
             {
-                if (n == 1)
+                if (n == MessageBoxData.OK)
                 {
                     if (type == 1)
                     {

@@ -201,7 +201,7 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 
 				labelBuyPrice.text = weapon.GetBuyPrice(actionType).ToString();
 				// Buy item 1 is gold; any other value shows the diamond sprite.
-				spriteBuyItem.spriteName = weapon.GetBuyItem() == 1? "money" : "diamond";
+				spriteBuyItem.spriteName = weapon.GetBuyItem() == (int)ItemConfig.ItemID.Money? "money" : "diamond";
 			}
 		}
 		else
@@ -274,11 +274,11 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 		weapon.GetUpgradePrice(out itemId, out itemCost);
 
 		// Any price item other than 1 or 2 leaves the old text and sprite on the upgrade button.
-		if (itemId == 1) {
+		if (itemId == (int)ItemConfig.ItemID.Money) {
 			labelPrice.text = itemCost.ToString();
 			spritePrice.spriteName = "money";
 		}
-		else if (itemId == 2) {
+		else if (itemId == (int)ItemConfig.ItemID.Diamond) {
 			labelPrice.text = itemCost.ToString();
 			spritePrice.GetComponent<UISprite>().spriteName = "diamond";
 		}
@@ -297,7 +297,7 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 		ItemConfig item;
 		if (GameDataMng.GameInfo.ItemConfig.TryGetValue(itemId, out item)) {
 			if (item != null) {
-				if (itemId == 1) {
+				if (itemId == (int)ItemConfig.ItemID.Money) {
 					if (GameDataMng.UserInfo.Gold >= itemCost) {
 						GameDataMng.UserInfo.UseGold(itemCost);
 						weapon.AddOneLevel();
@@ -308,7 +308,7 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 						return;
 					}
 				}
-				else if (itemId == 2) {
+				else if (itemId == (int)ItemConfig.ItemID.Diamond) {
 					if (GameDataMng.UserInfo.Diamond >= itemCost) {
 						
 						// Sends the current level, so the server can compare it with its own
@@ -325,10 +325,10 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 								// 100 = not enough diamonds on the server, 101 = level mismatch,
 								// with the server level returned in "Level"; the local level is
 								// overwritten before redrawing.
-								if (status == 100) {
+								if (status == (int)WebError.NotEnoughDiamond) {
 									Utility.NotEnoughDiamond(gameObject);
 								}
-								else if (status == 101) {
+								else if (status == (int)WebError.InfoError) {
 									int level = (int) msg["Level"];
 									upgraded.Level = level;
 									UIMessageBox.Create(gameObject, new MessageBoxData(){body = "您的武器信息有误"}, (n) =>
@@ -336,7 +336,7 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 											ShowWeapon();
 										});
 								}
-								else if (status == 102) {
+								else if (status == (int)WebError.NotUnlock) {
 									// 102 = the server does not consider the weapon owned; it is
 									// dropped locally and weapon is set to null, so the redraw
 									// shows it as unowned.
@@ -386,7 +386,7 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 		MessageBoxData data = new MessageBoxData(){body = str};
 		UIMessageBox.Create(gameObject, data, (n) =>
 			{
-				if (n == 1)
+				if (n == MessageBoxData.OK)
 				{
 					if(type == 1)
 					{
@@ -407,7 +407,7 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 	/// </summary>
 	void OnButtonBuy(GameObject go)
 	{
-		if (weapon.GetBuyItem() == 1) {
+		if (weapon.GetBuyItem() == (int)ItemConfig.ItemID.Money) {
 			if (GameDataMng.UserInfo.Gold < weapon.GetBuyPrice(actionType)) {
 				createInforTalkLabel("金币不足，是否去购买金币？",1);
 				return;
@@ -419,7 +419,7 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 			ShowAddLevel();
 			UIStateManager.share.freshWeapon();
 		}
-		else if (weapon.GetBuyItem() == 2) {
+		else if (weapon.GetBuyItem() == (int)ItemConfig.ItemID.Diamond) {
 			if (GameDataMng.UserInfo.Diamond < weapon.GetBuyPrice(actionType)) {
 				
 				createInforTalkLabel("钻石不足，是否去购买钻石？",2);
@@ -434,7 +434,7 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 				}else{
 					int status = Utility.GetWebError(msg);
 					Debug.Log("error = " + status);
-					if (status == 100) {
+					if (status == (int)WebError.NotEnoughDiamond) {
 						Utility.NotEnoughDiamond(gameObject);
 					}
 				}
@@ -467,10 +467,10 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 				}else{
 					int status = Utility.GetWebError(msg);
 					Debug.Log("error = " + status);
-					if (status == 100) {
+					if (status == (int)WebError.NotEnoughDiamond) {
 						Utility.NotEnoughDiamond(gameObject);
 					}
-					else if (status == 102) {
+					else if (status == (int)WebError.NotUnlock) {
 						GameDataMng.UserInfo.RemoveWeapon(upgraded);
 						if (weapon == upgraded) weapon = null;
 						UIMessageBox.Create(gameObject, new MessageBoxData(){body = "请先解锁该武器", Single = true}, (n) =>
