@@ -49,12 +49,12 @@ public class UIChargeItem :MonoBehaviour
 		MyDebug.Assert(productInfo != null, "productInfo is null!");
 		MyDebug.Assert(priceInfo != null, "priceInfo is null!");
 		pIconSprite.spriteName = string.Format("{0}_{1}", productInfo.Image, index);
-		// Gold icons exist only up to index 5; higher indices reuse the _5 sprite.
+		// Diamond icons exist only up to index 5; higher indices reuse the _5 sprite.
 		if(productInfo.ID == 2 && index >= 6)
 		{
 			pIconSprite.spriteName = string.Format("{0}_{1}", productInfo.Image, 5);
 		}
-		// Gold entries show the first-purchase label until firstPayFlag is set.
+		// Diamond entries show the first-purchase label until firstPayFlag is set.
 		if(productInfo.ID == 2 && GameDataMng.UserInfo.firstPayFlag == 0)
 		{
 			firstBuyObj.SetActive(true);
