@@ -222,7 +222,7 @@ public class BossBase : Barrier
 
         base.CustomDamage();
 		// The boss bar gets the remaining fraction, e.g. 300 of 1200 hp gives 0.25.
-		GSPanelMain.instance.IntoBoss(_health.HealthValue/((float)barrierData.hp),true);
+		GSPanelMain.instance.IntoBoss(_health.HealthValue/barrierData.hp,true);
     }
 
     protected override void CustomDie()

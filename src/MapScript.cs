@@ -61,7 +61,7 @@ public class MapScript : UnityEngine.MonoBehaviour
         // The prefab named by the map event config holds the spawn-point layout, with groups named
         // "Entry_" plus the event id padded to three digits, e.g. id 7 gives "Entry_007".
         UnityEngine.GameObject pathGO = UnityEngine.Resources.Load<UnityEngine.GameObject>(map_event_data.prefab);
-        UnityEngine.GameObject pathAsset = (UnityEngine.GameObject)UnityEngine.Object.Instantiate((UnityEngine.Object)pathGO);
+        UnityEngine.GameObject pathAsset = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(pathGO);
         d_spawnGroup = pathAsset.transform;
         d_spawnGroup.parent = _transform;
         d_spawnGroup.localPosition = UnityEngine.Vector3.zero;
@@ -290,7 +290,7 @@ public class MapScript : UnityEngine.MonoBehaviour
             DestroyImmediate(d_spawnGroup.gameObject);
 
         UnityEngine.GameObject pathGo = UnityEngine.Resources.Load<UnityEngine.GameObject>(map_event_data.prefab);
-        mapConfigGO = (UnityEngine.GameObject)UnityEngine.Object.Instantiate((UnityEngine.Object)pathGo);
+        mapConfigGO = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(pathGo);
         d_spawnGroup = mapConfigGO.transform;
         d_spawnGroup.parent = base.transform;
         d_spawnGroup.localPosition = UnityEngine.Vector3.zero;

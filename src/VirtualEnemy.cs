@@ -32,7 +32,7 @@ public class VirtualEnemy : Barrier
     {
         // Fires after a delay of half a second, only once for each activation.
         yield return new WaitForSeconds(0.5f);
-        GameObject go = Spawner.Spawn(m_bulletPrefab, m_model.transform.position, m_model.transform.rotation) as GameObject;
+        GameObject go = Spawner.Spawn(m_bulletPrefab, m_model.transform.position, m_model.transform.rotation);
         d_bullet = go.transform;
 
         SpawnerMissile missile = go.GetComponent<SpawnerMissile>();

@@ -43,7 +43,7 @@ namespace Assets.Scripts.Battle.Bullet
             GameObject shootObj = Resources.Load<GameObject>(bulletInfo.fx_target);
             if (shootObj != null)
             {
-                boom_Alarm = Spawner.Spawn(shootObj, transform.position, Quaternion.identity) as GameObject;
+                boom_Alarm = Spawner.Spawn(shootObj, transform.position, Quaternion.identity);
                 // Runs before Play so the first particles appear at the landing spot, not at the
                 // port.
                 ResetTarget();

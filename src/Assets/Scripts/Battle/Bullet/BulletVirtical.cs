@@ -41,7 +41,7 @@ namespace Assets.Scripts.Battle.Bullet
             GameObject shootObj = Resources.Load<GameObject>(bulletInfo.fx_target);
             if (shootObj != null)
             {
-                GameObject shootBoom = Spawner.Spawn(shootObj, transform.position, Quaternion.identity) as GameObject;
+                GameObject shootBoom = Spawner.Spawn(shootObj, transform.position, Quaternion.identity);
                 boom_Alarm = shootBoom.GetComponent<ParticleSystem>();
             }
         }
