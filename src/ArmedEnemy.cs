@@ -18,7 +18,7 @@ public class ArmedEnemy : Barrier
 	private float d_forwardSpeed = 0F;
 	private float moveDistance;
 	
-	private float lossTime = 0;
+	private float lastMoveTime = 0;
 	/// <summary>
 	/// Track-following enemies need a bezier length, so the flag is set before Start reads
 	/// bezierLength.
@@ -114,7 +114,7 @@ public class ArmedEnemy : Barrier
 			if (!isFight && isFirst)
 			{
 				isFight = true;
-				lossTime = Time.time;
+				lastMoveTime = Time.time;
 			} 
 			else
 			{
@@ -129,9 +129,9 @@ public class ArmedEnemy : Barrier
 		}
 		if(Transverse)
 		{
-			// Time.time is always above lossTime plus deltaTime one frame later, so this runs
+			// Time.time is always above lastMoveTime plus deltaTime one frame later, so this runs
 			// every frame after the first.
-			if(Time.time > lossTime + Time.deltaTime)
+			if(Time.time > lastMoveTime + Time.deltaTime)
 			{
 				if(initiateRight == true)
 				{
@@ -149,7 +149,7 @@ public class ArmedEnemy : Barrier
 						initiateRight = true;
 					_transform.Translate(-barrierData.speed*Time.deltaTime, 0f, 0f);
 				}
-				lossTime = Time.time;
+				lastMoveTime = Time.time;
 			}
 		}
 		else

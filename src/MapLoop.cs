@@ -174,9 +174,9 @@ public class MapLoop : MonoBehaviour
 				// queued for destruction.
 				if(d_curMap.m_gameObject.GetComponent<MapScript>().HaveBoss())
 				{
-					MapScript nextMapScrscript = d_nextMap.m_gameObject.GetComponent<MapScript>();
-					Transform barrierGroup =  nextMapScrscript.m_barrierGroup;
-					d_curMap.m_gameObject.GetComponent<MapScript>().SetBossParent(barrierGroup, nextMapScrscript);
+					MapScript nextMapScript = d_nextMap.m_gameObject.GetComponent<MapScript>();
+					Transform barrierGroup =  nextMapScript.m_barrierGroup;
+					d_curMap.m_gameObject.GetComponent<MapScript>().SetBossParent(barrierGroup, nextMapScript);
 				}
 				prepareDestroyMap = d_curMap.m_gameObject.GetComponent<MapScript>().m_mapPerfab;
 			}

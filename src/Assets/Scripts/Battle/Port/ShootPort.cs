@@ -182,8 +182,8 @@ namespace Assets.Scripts.Battle.Port
                 return 0;
             }
             // Random lane from the port's candidates. Null or empty means the centre lane.
-            int count = UnityEngine.Random.Range(0, xs.Count);
-            return xs[count];
+            int index = UnityEngine.Random.Range(0, xs.Count);
+            return xs[index];
         }
     }
 }
