@@ -67,7 +67,7 @@ public class StaticEnemy : Barrier
         _enemyDead.Play();
         GameRuntimeData.SetMission("Soldier", 1);
         MissionManager.Share.Count("KnifeWielding");
-        string name = gameObject.transform.gameObject.name;
+        string name = gameObject.name;
         // Soldiers whose object name contains this string also count toward the extra mission.
         if (name.Contains("FreeSoldier6"))
         {

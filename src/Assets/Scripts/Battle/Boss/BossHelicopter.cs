@@ -45,7 +45,7 @@ namespace Assets.Scripts.Battle.Boss
                     d_crashGround = true;
                     d_crashTime = Time.time;
                     // The explosion is placed at ground level (y = 0) under the wreck.
-                    Spawner.Spawn(crashExplode, new Vector3(_transform.transform.position.x, 0, _transform.transform.position.z), Quaternion.identity);
+                    Spawner.Spawn(crashExplode, new Vector3(_transform.position.x, 0, _transform.position.z), Quaternion.identity);
                 }
                 else
                 {

@@ -23,12 +23,12 @@ namespace Assets.Scripts.Battle.Boss
             }
 
             bDefeated = true;
-            StartCoroutine(Explode(0.0f, new Vector3(_transform.transform.position.x + 1.2f, 0.0f,
-                                                           _transform.transform.position.z + 1.45f)));
-            StartCoroutine(Explode(0.2f, new Vector3(_transform.transform.position.x - 1.6f, 0.0f,
-                                                           _transform.transform.position.z)));
-            StartCoroutine(Explode(0.1f, new Vector3(_transform.transform.position.x + 1.1f, 0.0f,
-                                                           _transform.transform.position.z - 3.3f)));
+            StartCoroutine(Explode(0.0f, new Vector3(_transform.position.x + 1.2f, 0.0f,
+                                                           _transform.position.z + 1.45f)));
+            StartCoroutine(Explode(0.2f, new Vector3(_transform.position.x - 1.6f, 0.0f,
+                                                           _transform.position.z)));
+            StartCoroutine(Explode(0.1f, new Vector3(_transform.position.x + 1.1f, 0.0f,
+                                                           _transform.position.z - 3.3f)));
             // Destruction comes after the last explosion (0.2 s). Drops and the encounter reset
             // wait until then.
             StartCoroutine(DestroyObj(1.0f));
