@@ -35,7 +35,7 @@ namespace Assets.Scripts.Battle.Bullet
             GameObject modelRes = Resources.Load<GameObject>(bulletInfo.model);
             NGUITools.AddChild(uiRoot, modelRes);
             model = GenericHelper.FindChildByName(uiRoot, "Model");
-            // Points the model upward for the rising phase. Line 385 flips it downward.
+            // Points the model upward for the rising phase. OnTrack flips it downward.
             model.transform.LookAt(model.transform.position+uiRoot.transform.up);
 
             GameObject shootObj = Resources.Load<GameObject>(bulletInfo.fx_target);
