@@ -48,7 +48,7 @@ public class ArmedEnemy : Barrier
 		{
 			// Starts at the end of the bezier segment; p_lastVP records that point so later frames
 			// move by the difference only.
-			p_runnedLength = bezierLength*1f;
+			p_runnedLength = bezierLength;
 
 			Quaternion startRotation;
 			MapLoop.instance.GetMapPosition(bezierScript, p_runnedLength, out p_lastVP, out startRotation);

@@ -118,7 +118,7 @@ public class Barrier : MonoBehaviour
     {
         if (d_hpTransform)
         {
-            d_hpSlider.foregroundWidget.enabled = flag;;
+            d_hpSlider.foregroundWidget.enabled = flag;
             d_hpSlider.backgroundWidget.enabled = flag;
         }
     }
