@@ -1,14 +1,14 @@
-using System;
+using UnityEngine;
 
-[UnityEngine.AddComponentMenu("Boss/Missile")]
-public class MissilePlain : UnityEngine.MonoBehaviour
+[AddComponentMenu("Boss/Missile")]
+public class MissilePlain : MonoBehaviour
 {
 	//爆炸粒子
-	public UnityEngine.GameObject m_exploEffect;
+	public GameObject m_exploEffect;
 
 	//引用对象
-	private UnityEngine.Animation myAnimation;
-	private UnityEngine.Transform myTransform;
+	private Animation myAnimation;
+	private Transform myTransform;
 
 	private bool d_isFired = false;
 	/// <summary>
@@ -17,7 +17,7 @@ public class MissilePlain : UnityEngine.MonoBehaviour
 	private float d_targetRoad = 0;
 	private bool d_yTrans = false;
 	private bool d_xTrans = false;
-	private UnityEngine.Vector3 d_moveVelocity = UnityEngine.Vector3.zero;
+	private Vector3 d_moveVelocity = Vector3.zero;
 	private float[] c_road = new float[] { -1.5f, 0.0f, 1.5f };
 	private float d_liveTime = 5f;
 
@@ -41,7 +41,7 @@ public class MissilePlain : UnityEngine.MonoBehaviour
 				// capped at 3 units per second; within 0.1 it snaps onto the lane. E.g. 1.5 away
 				// gives 2.25 units per second.
 				d_moveVelocity.x = d_targetRoad - myTransform.position.x;
-				if (UnityEngine.Mathf.Abs(d_moveVelocity.x) < 0.1f)
+				if (Mathf.Abs(d_moveVelocity.x) < 0.1f)
 				{
 					// The snap moves by the remaining world-x gap but Translate uses local axes,
 					// so it is exact only while the missile's right axis matches world x.
@@ -50,15 +50,15 @@ public class MissilePlain : UnityEngine.MonoBehaviour
 				}
 				else
 				{
-					if (UnityEngine.Mathf.Abs(d_moveVelocity.x) < 3)
+					if (Mathf.Abs(d_moveVelocity.x) < 3)
 					{
 						d_moveVelocity.x *= 1.5f;
-						if (UnityEngine.Mathf.Abs(d_moveVelocity.x) > 3)
+						if (Mathf.Abs(d_moveVelocity.x) > 3)
 						{
 							d_moveVelocity.x = d_moveVelocity.x > 0 ? 3 : -3;
 						}
 					}
-					myTransform.Translate(d_moveVelocity.x * UnityEngine.Time.deltaTime, 0, 0);
+					myTransform.Translate(d_moveVelocity.x * Time.deltaTime, 0, 0);
 				}
 			}
 
@@ -67,21 +67,21 @@ public class MissilePlain : UnityEngine.MonoBehaviour
 				// Height eases towards a fixed 1.35 at a speed equal to the remaining gap, then
 				// snaps within 0.1.
 				d_moveVelocity.y = 1.35f - myTransform.position.y;
-				if (UnityEngine.Mathf.Abs(d_moveVelocity.y) < 0.1f)
+				if (Mathf.Abs(d_moveVelocity.y) < 0.1f)
 				{
 					myTransform.Translate(0, d_moveVelocity.y, 0);
 					d_yTrans = false;
 				}
 				else
 				{
-					myTransform.Translate(0, d_moveVelocity.y * UnityEngine.Time.deltaTime, 0);
+					myTransform.Translate(0, d_moveVelocity.y * Time.deltaTime, 0);
 				}
 			}
 
-			myTransform.Translate(0, 0, d_moveVelocity.z * UnityEngine.Time.deltaTime);
+			myTransform.Translate(0, 0, d_moveVelocity.z * Time.deltaTime);
 
 			// The missile self-destructs 5 seconds after firing if nothing has called playDie.
-			d_liveTime -= UnityEngine.Time.deltaTime;
+			d_liveTime -= Time.deltaTime;
 			if (d_liveTime <= 0)
 				Destroy(gameObject);
 		}
@@ -93,7 +93,7 @@ public class MissilePlain : UnityEngine.MonoBehaviour
 		
 		if (m_exploEffect)
 		{
-			UnityEngine.Object.Instantiate(m_exploEffect, myTransform.position, myTransform.rotation);
+			Object.Instantiate(m_exploEffect, myTransform.position, myTransform.rotation);
 		}
 		Destroy(gameObject);
 	}
@@ -105,12 +105,12 @@ public class MissilePlain : UnityEngine.MonoBehaviour
 		// it flies level along its current heading.
 		myTransform.parent = null;
 		gameObject.layer = 10;
-		myTransform.rotation = UnityEngine.Quaternion.Euler(0, myTransform.eulerAngles.y, 0);
+		myTransform.rotation = Quaternion.Euler(0, myTransform.eulerAngles.y, 0);
 		myAnimation.Play();
 
 		// The seed is tenths of a second since startup, so missiles fired within the same 0.1 s
 		// get the same lane.
-		d_targetRoad = c_road[new System.Random((int)(UnityEngine.Time.realtimeSinceStartup * 10)).Next(3)];
+		d_targetRoad = c_road[new System.Random((int)(Time.realtimeSinceStartup * 10)).Next(3)];
 
 		d_moveVelocity.x = 0;
 		d_moveVelocity.y = 0;
