@@ -1,39 +1,41 @@
-using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
 
-[UnityEngine.AddComponentMenu("Map/Map Script")]
-public class MapScript : UnityEngine.MonoBehaviour
+[AddComponentMenu("Map/Map Script")]
+public class MapScript : MonoBehaviour
 {
     public BezierSpline bezierPath;
 
     public string m_mapType;
 
     //地图模型
-    public UnityEngine.GameObject m_mapPerfab;
+    public GameObject m_mapPerfab;
 
     //障碍物实体
-    public UnityEngine.Transform m_barrierGroup;
+    public Transform m_barrierGroup;
 
     //升级道具实体
-    public UnityEngine.Transform m_neutralGroup;
+    public Transform m_neutralGroup;
 
     //加速点
-    public UnityEngine.Transform mergePoint;
+    public Transform mergePoint;
 
     //创建出烘培文件，储存生成点坐标
-    private UnityEngine.Transform d_spawnGroup;
+    private Transform d_spawnGroup;
 
-    private UnityEngine.Transform _transform;
+    private Transform _transform;
 
     private static MapEventDB mapEventDB;
     private static BarrierDB barrierDB;
     private static DropDB dropDB;
-    private static UnityEngine.GameObject mapConfigGO;
+    private static GameObject mapConfigGO;
 
     //储存每个生成点和对应障碍物配置文件
-    private System.Collections.Generic.Dictionary<UnityEngine.Transform, BarrierData> d_barrierDic = new System.Collections.Generic.Dictionary<UnityEngine.Transform, BarrierData>();
+    private Dictionary<Transform, BarrierData> d_barrierDic = new Dictionary<Transform, BarrierData>();
 
     //储存每个生成点和对应掉落物配置文件
-    private System.Collections.Generic.Dictionary<UnityEngine.Transform, DropData> d_dropDic = new System.Collections.Generic.Dictionary<UnityEngine.Transform, DropData>();
+    private Dictionary<Transform, DropData> d_dropDic = new Dictionary<Transform, DropData>();
 
     //记录关卡总长度
     public float totalLength
@@ -60,25 +62,25 @@ public class MapScript : UnityEngine.MonoBehaviour
 
         // The prefab named by the map event config holds the spawn-point layout, with groups named
         // "Entry_" plus the event id padded to three digits, e.g. id 7 gives "Entry_007".
-        UnityEngine.GameObject pathGO = UnityEngine.Resources.Load<UnityEngine.GameObject>(map_event_data.prefab);
-        UnityEngine.GameObject pathAsset = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(pathGO);
+        GameObject pathGO = Resources.Load<GameObject>(map_event_data.prefab);
+        GameObject pathAsset = (GameObject)Object.Instantiate(pathGO);
         d_spawnGroup = pathAsset.transform;
         d_spawnGroup.parent = _transform;
-        d_spawnGroup.localPosition = UnityEngine.Vector3.zero;
-        d_spawnGroup.localRotation = UnityEngine.Quaternion.identity;
+        d_spawnGroup.localPosition = Vector3.zero;
+        d_spawnGroup.localRotation = Quaternion.identity;
 
         // Each event's entry group is looked up both directly under the layout root and one level
         // down, so a layout may nest its entry groups inside sub-groups.
         foreach (MapEvent current in map_event_data.mapEvents)
         {
             string parent_name = string.Format("Entry_{0:D3}", current.id);
-            UnityEngine.Transform child_transform = d_spawnGroup.Find(parent_name);
+            Transform child_transform = d_spawnGroup.Find(parent_name);
             if (child_transform != null)
             {
                 SpawnEntriesInGame(child_transform, current);
             }
 
-            foreach (UnityEngine.Transform child_list in d_spawnGroup)
+            foreach (Transform child_list in d_spawnGroup)
             {
                 child_transform = child_list.Find(parent_name);
                 if (child_transform != null)
@@ -94,9 +96,9 @@ public class MapScript : UnityEngine.MonoBehaviour
     }
 
     //读取配置文件，添加到两个dic里
-    void SpawnEntriesInGame(UnityEngine.Transform entry_xxx, MapEvent map_event)
+    void SpawnEntriesInGame(Transform entry_xxx, MapEvent map_event)
     {
-        foreach (UnityEngine.Transform child in entry_xxx)
+        foreach (Transform child in entry_xxx)
         {
             // Each spawn point draws its own event from the map event, so points in one entry
             // group can get different obstacles or pickups; -1 leaves the point empty.
@@ -135,7 +137,7 @@ public class MapScript : UnityEngine.MonoBehaviour
 
         if (m_barrierGroup)
         {
-            foreach (UnityEngine.Transform child in m_barrierGroup)
+            foreach (Transform child in m_barrierGroup)
             {
                 // Children whose name contains "Boss" are kept, since SetBossParent may move a
                 // boss onto the previous map while its group is torn down.
@@ -148,7 +150,7 @@ public class MapScript : UnityEngine.MonoBehaviour
 
         if (m_neutralGroup)
         {
-            foreach (UnityEngine.Transform child in m_neutralGroup)
+            foreach (Transform child in m_neutralGroup)
             {
                 Destroy(child.gameObject);
             }
@@ -158,21 +160,21 @@ public class MapScript : UnityEngine.MonoBehaviour
     }
 
     //读取生成点组，生成障碍物组和掉落物组
-    System.Collections.IEnumerator SpawnEntries(float wait_time)
+    IEnumerator SpawnEntries(float wait_time)
     {
-        yield return new UnityEngine.WaitForSeconds(wait_time);
+        yield return new WaitForSeconds(wait_time);
 
         if (m_barrierGroup != null)
         {
-            foreach (System.Collections.Generic.KeyValuePair<UnityEngine.Transform, BarrierData> pair in this.d_barrierDic)
+            foreach (KeyValuePair<Transform, BarrierData> pair in this.d_barrierDic)
             {
-                UnityEngine.ResourceRequest barrier_request = UnityEngine.Resources.LoadAsync<UnityEngine.GameObject>(pair.Value.prefab);
+                ResourceRequest barrier_request = Resources.LoadAsync<GameObject>(pair.Value.prefab);
                 // Each asset load is awaited one at a time, and a frame is yielded after every
                 // placement to spread the instantiation cost.
                 yield return barrier_request;
                 if (barrier_request.asset != null)
                 {
-                    UnityEngine.GameObject barrierGO = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(barrier_request.asset, pair.Key.position, pair.Key.rotation);
+                    GameObject barrierGO = (GameObject)Object.Instantiate(barrier_request.asset, pair.Key.position, pair.Key.rotation);
                     barrierGO.transform.parent = this.m_barrierGroup;
 
                     // The spawn point's world position is projected onto the spline: the nearest t
@@ -182,9 +184,9 @@ public class MapScript : UnityEngine.MonoBehaviour
                     float pathTime = this.GetTargetTime(pair.Key.position, 0f, 1f);
                     // up × forward gives the horizontal right-hand axis of the track at that t; it
                     // is zero if the track direction is vertical.
-                    UnityEngine.Vector3 xAxis = UnityEngine.Vector3.Cross(UnityEngine.Vector3.up, this.bezierPath.GetDirection(pathTime));
+                    Vector3 xAxis = Vector3.Cross(Vector3.up, this.bezierPath.GetDirection(pathTime));
                     xAxis.Normalize();
-                    UnityEngine.Vector3 bPoint = this.GetPoint(pathTime);
+                    Vector3 bPoint = this.GetPoint(pathTime);
 
                     bPoint.y = pair.Key.position.y;
                     barrierGO.transform.position = bPoint + xAxis * pair.Key.position.x;
@@ -208,14 +210,14 @@ public class MapScript : UnityEngine.MonoBehaviour
 
         if (m_neutralGroup != null)
         {
-            foreach (System.Collections.Generic.KeyValuePair<UnityEngine.Transform, DropData> pair in d_dropDic)
+            foreach (KeyValuePair<Transform, DropData> pair in d_dropDic)
             {
-                UnityEngine.ResourceRequest drop_request = UnityEngine.Resources.LoadAsync<UnityEngine.GameObject>(pair.Value.prefab);
+                ResourceRequest drop_request = Resources.LoadAsync<GameObject>(pair.Value.prefab);
                 yield return drop_request;
 
                 if (drop_request.asset != null)
                 {
-                    UnityEngine.GameObject dropGO = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(drop_request.asset, pair.Key.position, pair.Key.rotation);
+                    GameObject dropGO = (GameObject)Object.Instantiate(drop_request.asset, pair.Key.position, pair.Key.rotation);
                     dropGO.transform.parent = this.m_neutralGroup;
 
                     Drop dp = dropGO.GetComponent<Drop>();
@@ -227,14 +229,14 @@ public class MapScript : UnityEngine.MonoBehaviour
                         float time = this.GetTargetTime(pair.Key.position, 0f, 1f);
                         dp.bezierLength = this.GetLength(time);
 
-                        UnityEngine.Vector3 position = this.GetPoint(time);
-                        UnityEngine.Quaternion rotation = this.GetDirection(time);
-                        UnityEngine.Vector3 right = rotation * UnityEngine.Vector3.right;
-                        UnityEngine.Vector3 vt = pair.Key.position - position;
+                        Vector3 position = this.GetPoint(time);
+                        Quaternion rotation = this.GetDirection(time);
+                        Vector3 right = rotation * Vector3.right;
+                        Vector3 vt = pair.Key.position - position;
                         // Signed lateral offset from the curve: the distance from the curve point,
                         // negative when the spawn point lies to the left of the travel direction.
                         dp.bezierDistance = vt.magnitude;
-                        dp.bezierDistance *= ((UnityEngine.Vector3.Dot(right, vt) > 0f) ? 1f : -1f);
+                        dp.bezierDistance *= ((Vector3.Dot(right, vt) > 0f) ? 1f : -1f);
                     }
                     yield return null;
                 }
@@ -247,7 +249,7 @@ public class MapScript : UnityEngine.MonoBehaviour
     {
         // Editor preview reads the config files straight from the cache path into static databases
         // instead of using Database.instance; any missing file aborts the preview silently.
-        System.Collections.Generic.List<DataConfig> cfgs = GenericHelper.ReadGc(Database.cachePath + "MapEvent.bytes");
+        List<DataConfig> cfgs = GenericHelper.ReadGc(Database.cachePath + "MapEvent.bytes");
         if (cfgs != null)
         {
             mapEventDB = new MapEventDB(cfgs);
@@ -280,7 +282,7 @@ public class MapScript : UnityEngine.MonoBehaviour
         MapEventData map_event_data = mapEventDB.getMapEventData(m_mapType);
         if (map_event_data == null)
         {
-            UnityEngine.Debug.Log("Map Config doesn't exist!");
+            Debug.Log("Map Config doesn't exist!");
             return;
         }
 
@@ -289,23 +291,23 @@ public class MapScript : UnityEngine.MonoBehaviour
         if (d_spawnGroup)
             DestroyImmediate(d_spawnGroup.gameObject);
 
-        UnityEngine.GameObject pathGo = UnityEngine.Resources.Load<UnityEngine.GameObject>(map_event_data.prefab);
-        mapConfigGO = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(pathGo);
+        GameObject pathGo = Resources.Load<GameObject>(map_event_data.prefab);
+        mapConfigGO = (GameObject)Object.Instantiate(pathGo);
         d_spawnGroup = mapConfigGO.transform;
         d_spawnGroup.parent = base.transform;
-        d_spawnGroup.localPosition = UnityEngine.Vector3.zero;
-        d_spawnGroup.localRotation = UnityEngine.Quaternion.identity;
+        d_spawnGroup.localPosition = Vector3.zero;
+        d_spawnGroup.localRotation = Quaternion.identity;
 
         foreach (MapEvent current in map_event_data.mapEvents)
         {
             string parent_name = string.Format("Entry_{0:D3}", current.id);
-            UnityEngine.Transform child_transform = d_spawnGroup.Find(parent_name);
+            Transform child_transform = d_spawnGroup.Find(parent_name);
             if (child_transform != null)
             {
                 SpawnEntriesInEditor(child_transform, current);
             }
 
-            foreach (UnityEngine.Transform child_list in d_spawnGroup)
+            foreach (Transform child_list in d_spawnGroup)
             {
                 child_transform = child_list.Find(parent_name);
                 if (child_transform != null)
@@ -317,9 +319,9 @@ public class MapScript : UnityEngine.MonoBehaviour
     }
 
     //编辑器，生成物体
-    void SpawnEntriesInEditor(UnityEngine.Transform entry_xxx, MapEvent map_event)
+    void SpawnEntriesInEditor(Transform entry_xxx, MapEvent map_event)
     {
-        foreach (UnityEngine.Transform child in entry_xxx)
+        foreach (Transform child in entry_xxx)
         {
             int event_index = map_event.GetOneEvent();
             if (event_index == -1) continue;
@@ -329,19 +331,19 @@ public class MapScript : UnityEngine.MonoBehaviour
                 string event_name = map_event.GetEventName(event_index);
                 BarrierData barrier_data = barrierDB.getBarrierData(event_name);
                 // A missing barrier config is logged and its spawn point skipped.
-                if (barrier_data == null) { UnityEngine.Debug.Log("没有找到：" + event_name); continue; }
+                if (barrier_data == null) { Debug.Log("没有找到：" + event_name); continue; }
 
-                UnityEngine.GameObject barrier_go = UnityEngine.Resources.Load<UnityEngine.GameObject>(barrier_data.prefab);
-                UnityEngine.GameObject barrierGO = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(barrier_go, child.position, child.rotation);
+                GameObject barrier_go = Resources.Load<GameObject>(barrier_data.prefab);
+                GameObject barrierGO = (GameObject)Object.Instantiate(barrier_go, child.position, child.rotation);
                 // In the editor preview, spawned objects are parented to their spawn point, not to
                 // the barrier or neutral groups.
                 barrierGO.transform.parent = child;
 
                 //位置纠正
                 float time = GetTargetTime(child.position, 0f, 1f);
-                UnityEngine.Vector3 xAxis = UnityEngine.Vector3.Cross(UnityEngine.Vector3.up, bezierPath.GetDirection(time));
+                Vector3 xAxis = Vector3.Cross(Vector3.up, bezierPath.GetDirection(time));
                 xAxis.Normalize();
-                UnityEngine.Vector3 bPoint = GetPoint(time);
+                Vector3 bPoint = GetPoint(time);
                 bPoint.y = child.position.y;
                 barrierGO.transform.position = bPoint + xAxis * child.position.x;
 
@@ -353,8 +355,8 @@ public class MapScript : UnityEngine.MonoBehaviour
             {
                 DropData drop_data = dropDB.getDropData(map_event.GetEventName(event_index));
                 if (drop_data == null) continue;
-                UnityEngine.GameObject drop_go = UnityEngine.Resources.Load<UnityEngine.GameObject>(drop_data.prefab);
-                UnityEngine.GameObject dropGO = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(drop_go, child.position, child.rotation);
+                GameObject drop_go = Resources.Load<GameObject>(drop_data.prefab);
+                GameObject dropGO = (GameObject)Object.Instantiate(drop_go, child.position, child.rotation);
                 dropGO.transform.parent = child;
 
                 Drop dp = dropGO.GetComponent<Drop>();
@@ -376,9 +378,9 @@ public class MapScript : UnityEngine.MonoBehaviour
         MapEventData map_event_data = Database.instance.mapEventDB.getMapEventData(m_mapType);
         if (map_event_data == null) return false;
 
-        UnityEngine.GameObject path_go = UnityEngine.Resources.Load<UnityEngine.GameObject>(map_event_data.prefab);
-        UnityEngine.GameObject path_asset = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(path_go, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity);
-        UnityEngine.Transform spawnGroup = path_asset.transform;
+        GameObject path_go = Resources.Load<GameObject>(map_event_data.prefab);
+        GameObject path_asset = (GameObject)Object.Instantiate(path_go, Vector3.zero, Quaternion.identity);
+        Transform spawnGroup = path_asset.transform;
 
         foreach (MapEvent current in map_event_data.mapEvents)
         {
@@ -390,33 +392,33 @@ public class MapScript : UnityEngine.MonoBehaviour
                 continue;
 
             string parent_name = string.Format("Entry_{0:D3}", current.id);
-            UnityEngine.Transform child_transform = spawnGroup.Find(parent_name);
+            Transform child_transform = spawnGroup.Find(parent_name);
             if (child_transform != null)
             {
-                foreach (UnityEngine.Transform child_list in child_transform)
+                foreach (Transform child_list in child_transform)
                 {
                     // Only the first child is needed; the loop exits on its first iteration.
                     ret = child_list.position.z;
-                    UnityEngine.Object.Destroy(path_asset);
+                    Object.Destroy(path_asset);
                     return true;
                 }
             }
 
-            foreach (UnityEngine.Transform child_list in spawnGroup)
+            foreach (Transform child_list in spawnGroup)
             {
                 child_transform = child_list.Find(parent_name);
                 if (child_transform != null)
                 {
-                    foreach (UnityEngine.Transform child_list2 in child_transform)
+                    foreach (Transform child_list2 in child_transform)
                     {
                         ret = child_list2.position.z;
-                        UnityEngine.Object.Destroy(path_asset);
+                        Object.Destroy(path_asset);
                         return true;
                     }
                 }
             }
         }
-        UnityEngine.Object.Destroy(path_asset);
+        Object.Destroy(path_asset);
         return false;
     }
 
@@ -425,35 +427,35 @@ public class MapScript : UnityEngine.MonoBehaviour
     {
         // Lengths outside [0, totalLength] are clamped, so overshooting the end returns the final
         // t.
-        length = UnityEngine.Mathf.Clamp(length, 0f, this.bezierPath.totalLength);
+        length = Mathf.Clamp(length, 0f, this.bezierPath.totalLength);
         return this.bezierPath.GetTimeByLength(length);
     }
 
     //得到当前t点的世界坐标
-    public UnityEngine.Vector3 GetPoint(float t)
+    public Vector3 GetPoint(float t)
     {
         return this.bezierPath.GetPoint(t);
     }
 
     //得到当前t点的旋转方向
-    public UnityEngine.Quaternion GetDirection(float t)
+    public Quaternion GetDirection(float t)
     {
-        UnityEngine.Vector3 velocity = this.bezierPath.GetDirection(t);
-        return UnityEngine.Quaternion.LookRotation(velocity);
+        Vector3 velocity = this.bezierPath.GetDirection(t);
+        return Quaternion.LookRotation(velocity);
     }
 
     //得到当前t点，起始到该点的长度
     public float GetLength(float time)
     {
-        time = UnityEngine.Mathf.Clamp(time, 0f, 1f);
+        time = Mathf.Clamp(time, 0f, 1f);
         return this.bezierPath.GetLengthByTime(time);
     }
 
     //计算路程和对应的t
-    public float GetTargetTime(UnityEngine.Vector3 tar, float st, float et)
+    public float GetTargetTime(Vector3 tar, float st, float et)
     {
-        UnityEngine.Vector3 sr = this.bezierPath.GetPoint(st);
-        UnityEngine.Vector3 er = this.bezierPath.GetPoint(et);
+        Vector3 sr = this.bezierPath.GetPoint(st);
+        Vector3 er = this.bezierPath.GetPoint(et);
         if ((sr - er).magnitude < 0.1f)
             return (sr - tar).magnitude < (er - tar).magnitude ? st : et;
 
@@ -463,15 +465,15 @@ public class MapScript : UnityEngine.MonoBehaviour
     //判断是否含有Boss
     public bool HaveBoss()
     {
-        UnityEngine.GameObject boss = GenericHelper.FindChildByPartName(m_barrierGroup.gameObject, "Boss", true);
+        GameObject boss = GenericHelper.FindChildByPartName(m_barrierGroup.gameObject, "Boss", true);
         return boss != null;
     }
 
     //如果含有Boss则挂载到上一个关卡地图上
-    public void SetBossParent(UnityEngine.Transform parent, MapScript parentMS)
+    public void SetBossParent(Transform parent, MapScript parentMS)
     {
-        UnityEngine.Transform[] bosss = GenericHelper.FindChildByPartName(m_barrierGroup, "Boss", true);
-        foreach (UnityEngine.Transform cur in bosss)
+        Transform[] bosss = GenericHelper.FindChildByPartName(m_barrierGroup, "Boss", true);
+        foreach (Transform cur in bosss)
         {
             cur.parent = parent;
             BossBase bossBase = cur.GetComponent<BossBase>();
