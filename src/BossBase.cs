@@ -17,10 +17,6 @@ public class BossBase : Barrier
 {
     public GameObject crashSmoke;
     public GameObject crashExplode;
-    /// <summary>
-    /// Each Awake overwrites the static instance, so with more than one boss alive it points at the
-    /// last one that woke.
-    /// </summary>
     protected bool m_entry = true;
     protected bool d_isFirst = true;
     private float aniTime = -1;
@@ -60,6 +56,10 @@ public class BossBase : Barrier
     private float timeState;
     private List<float> actList = new List<float>();
     private AudioSource _bossRunAudio;
+    /// <summary>
+    /// Each Awake overwrites the static instance, so with more than one boss alive it points at the
+    /// last one that woke.
+    /// </summary>
     private static BossBase m_instance;
     private bool m_recorded = false;
 
