@@ -101,14 +101,14 @@ public class GuideManager
         AddGuideData(GuideType.FirstBattleControlMove, GuideType.GuideFirstBattle, GuideType.FirstBattleStartFight, 1, 0);
         AddGuideData(GuideType.FirstBattleFight, GuideType.GuideFirstBattle, GuideType.FirstBattleStartFight, 1, 0);
         AddGuideData(GuideType.FirstBattleAmmo, GuideType.GuideFirstBattle, GuideType.FirstBattleFight, 1, 1);
-        // These are the ids OnCheckGuideFinish scans, the enum values FirstBattlePrepareFight
-        // through End_firstbattle.
-        checkFinishIds.Add(2);
-        checkFinishIds.Add(3);
-        checkFinishIds.Add(4);
-        checkFinishIds.Add(5);
-        checkFinishIds.Add(6);
-        checkFinishIds.Add(7);
+        // These are the ids OnCheckGuideFinish scans, the steps FirstBattlePrepareFight through
+        // FirstBattleAmmo.
+        checkFinishIds.Add((int)GuideType.FirstBattlePrepareFight);
+        checkFinishIds.Add((int)GuideType.FirstBattleBuyItems);
+        checkFinishIds.Add((int)GuideType.FirstBattleStartFight);
+        checkFinishIds.Add((int)GuideType.FirstBattleControlMove);
+        checkFinishIds.Add((int)GuideType.FirstBattleFight);
+        checkFinishIds.Add((int)GuideType.FirstBattleAmmo);
 
     }
 
