@@ -318,7 +318,7 @@ public class GSMissionSuccess : MonoBehaviour
                 Debug.Log("error = " + ret);
                 // Error 100 is shown as "not enough diamonds" and clears m_rewarded, so the
                 // player can pick one card as the message asks.
-                if (ret == 100) 
+                if (ret == (int)WebError.NotEnoughDiamond) 
                 {
                     m_rewarded = false;
                     UIMessageBox.Create(this.gameObject,new MessageBoxData(){ body="您的钻石不足，请选择一个宝箱抽奖", Single = true},null);
@@ -333,7 +333,7 @@ public class GSMissionSuccess : MonoBehaviour
             {
                 // Button 1 resends the same request; any other choice gives up and just switches
                 // the labels so confirm can leave the screen.
-                if (n == 1)
+                if (n == MessageBoxData.OK)
                 {
                     request.Resend();
                 }

@@ -342,7 +342,7 @@ public class GSPanelMain : MonoBehaviour
 	                // Error code 100 is the not-enough-diamonds reply; it sends the player to the
 	                // results screen. Other error codes are only logged, and the death panel stays
 	                // open.
-	                if (error == 100)
+	                if (error == (int)WebError.NotEnoughDiamond)
 	                {
 	                    // 钻石不足
 	                    UIMessageBox.Create(gameObject, new MessageBoxData { body = "钻石不足", Single = true }, (n) =>
@@ -360,7 +360,7 @@ public class GSPanelMain : MonoBehaviour
 			{
 			    UIMessageBox.Create(gameObject, new MessageBoxData { body = "您的网络未连接，无法复活", OKString = "重试" }, (n) =>
 			    { 
-                        if (n == 1)
+                        if (n == MessageBoxData.OK)
 	                {
 	                    request.Resend();
 	                }
