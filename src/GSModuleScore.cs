@@ -192,11 +192,11 @@ public class GSModuleScore : MonoBehaviour
         if (m_comboLeft != null)
         {
             // The multiplier runs from 0 to 9, so the slider fill runs from 0 to 1.
-            m_comboLeft.value = (float)d_killCombo / 9f;
+            m_comboLeft.value = d_killCombo / 9f;
         }
         if (m_comboRight != null)
         {
-            m_comboRight.value = (float)d_killCombo / 9f;
+            m_comboRight.value = d_killCombo / 9f;
         }
     }
 

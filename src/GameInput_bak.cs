@@ -69,7 +69,7 @@ public class GameInput_bak : MonoBehaviour {
         {
             Touch finger = Input.GetTouch(i);
 
-            Vector3 touchPos = (Vector3)finger.position;
+            Vector3 touchPos = finger.position;
             float posRate = touchPos.x / Screen.width;
 
             // 0.3125 of the screen width is one axis unit. On a 1280-wide screen, 400 px of
@@ -102,7 +102,7 @@ public class GameInput_bak : MonoBehaviour {
             // The first frame only sets the origin. Deltas start from the next frame.
             if (touchFinger.phase != TouchPhase.Began)
             {
-                Vector3 touchPos = (Vector3)touchFinger.position;
+                Vector3 touchPos = touchFinger.position;
                 float posRate = touchPos.x / Screen.width;
 
                 float axisUnit = Screen.width * 0.3125f;

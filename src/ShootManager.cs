@@ -32,14 +32,14 @@ public class ShootManager : MonoBehaviour
 		string  prefab = "UI/Prefab/pfShoot";
 		prefab += "_169";
 		
-		GameObject obj = (GameObject)Resources.Load<GameObject>(prefab);
+		GameObject obj = Resources.Load<GameObject>(prefab);
 		Instantiate(obj);
 
 		Debug.Log ("role " + GameDataMng.UserInfo.RoleSelected + " is selected");
 		PlayerData roleData = GameDataMng.UserInfo.GetRoleSelected();
 
 
-		GameObject gameObjectPref = (GameObject)Resources.Load<GameObject>(roleData.prefab);
+		GameObject gameObjectPref = Resources.Load<GameObject>(roleData.prefab);
 		playerGameObject = Instantiate(gameObjectPref) as GameObject;
 		if(playerGameObject != null)
 		{
