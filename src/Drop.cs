@@ -41,11 +41,11 @@ public class Drop : MonoBehaviour
             TriggerBox dropBox = m_collectBox.GetComponent<TriggerBox>();
             if (dropBox.triggerSignals == null)
             {
-                dropBox.triggerSignals = new TriggerBox.VoidDelegate(OnCollectTrigger);
+                dropBox.triggerSignals = OnCollectTrigger;
             }
             else
             {
-                dropBox.triggerSignals += new TriggerBox.VoidDelegate(OnCollectTrigger);
+                dropBox.triggerSignals += OnCollectTrigger;
             }
         }
 

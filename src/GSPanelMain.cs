@@ -71,11 +71,11 @@ public class GSPanelMain : MonoBehaviour
 
     void Start()
     {
-        m_tweenHurtHint.SetOnFinished(new EventDelegate.Callback(OnTweenHurtHint));
+        m_tweenHurtHint.SetOnFinished(OnTweenHurtHint);
         m_tweenHurtHint.ResetToBeginning();
 
-        m_HintBarrierTween.SetOnFinished(new EventDelegate.Callback(OnHintBarrier));
-        m_ShootHeadTween.SetOnFinished(new EventDelegate.Callback(OnShootHead));
+        m_HintBarrierTween.SetOnFinished(OnHintBarrier);
+        m_ShootHeadTween.SetOnFinished(OnShootHead);
 
         UIEventListener.Get(m_pause).onClick = OnPause;
         UIEventListener.Get(m_resume).onClick = OnResume;
@@ -717,7 +717,7 @@ public class GSPanelMain : MonoBehaviour
         GameObject scrollViewObj = GenericHelper.FindChildByName(gameObject, "Scroll View", true);
         // Each time the tuning list is dragged to a new page, testFunction is pointed at the stat
         // for the centered page. The plus, minus, apply and restore buttons then act on that stat.
-        scrollViewObj.GetComponent<UIScrollView>().onDragFinished += new UIScrollView.OnDragNotification(() =>
+        scrollViewObj.GetComponent<UIScrollView>().onDragFinished += () =>
              {
                  GameObject gridOjb = GenericHelper.FindChildByName(gameObject, "Grid", true);
                  string centerObjName = gridOjb.GetComponent<UICenterOnChild>().centeredObject.name;
@@ -773,7 +773,7 @@ public class GSPanelMain : MonoBehaviour
                          SetTestFunction(test3, GameDataMng.BattleInfo.VolumeLeft);
                      }
                  }
-             });
+             };
         GameObject _grid = GenericHelper.FindChildByName(scrollViewObj, "Grid", true);
         _grid.GetComponent<UIGrid>().Reposition();
     }

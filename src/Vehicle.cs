@@ -52,11 +52,11 @@ public class Vehicle : Drop
             TriggerBox box = vehicleBox.GetComponent<TriggerBox>();
             if (box.triggerSignals == null)
             {
-                box.triggerSignals = new TriggerBox.VoidDelegate(OnVehicleTrigger);
+                box.triggerSignals = OnVehicleTrigger;
             }
             else
             {
-                box.triggerSignals += new TriggerBox.VoidDelegate(OnVehicleTrigger);
+                box.triggerSignals += OnVehicleTrigger;
             }
         }
         Vector3 localEndPos = m_model.transform.localPosition;
