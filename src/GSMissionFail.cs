@@ -7,7 +7,7 @@ using UnityEngine;
 [AddComponentMenu("UI/GS MissionFail")]
 public class GSMissionFail : MonoBehaviour
 {
-    private UnityEngine.GameObject mGameObject;
+    private GameObject mGameObject;
     public GameObject m_setting;
 
     // Use this for initialization

@@ -681,8 +681,8 @@ public class PlayerShoot : MonoBehaviour
 			_controller.Move (MoveHorizontal + _transform.up * d_verticalSpeed *  Time.deltaTime);
 
             RaycastHit hit;
-            Physics.Raycast(base.transform.position, base.transform.right, out hit, 5, 1 << UnityEngine.LayerMask.NameToLayer("Wall"));
-            Debug.DrawRay(base.transform.position, base.transform.TransformDirection(Vector3.right) * 5, Color.red);
+            Physics.Raycast(transform.position, transform.right, out hit, 5, 1 << LayerMask.NameToLayer("Wall"));
+            Debug.DrawRay(transform.position, transform.TransformDirection(Vector3.right) * 5, Color.red);
             if (hit.transform != null)
             {
                 Debug.Log(hit.transform.name);
