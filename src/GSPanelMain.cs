@@ -283,8 +283,7 @@ public class GSPanelMain : MonoBehaviour
         GameObject cdPrefab = Resources.Load<GameObject>("UI/Prefab/CountDown");
         // Each resume builds a fresh countdown under this panel; time stays frozen until its
         // callback runs ApplyResume.
-        GameObject _m_moduleCountDown = NGUITools.AddChild(gameObject, cdPrefab);
-        m_moduleCountDown = _m_moduleCountDown.GetComponent<GSModuleCountDown>();
+        m_moduleCountDown = NGUITools.AddChild(gameObject, cdPrefab).GetComponent<GSModuleCountDown>();
         m_moduleCountDown.StartCountDown(ApplyResume);
     }
 

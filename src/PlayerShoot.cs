@@ -1283,7 +1283,6 @@ public class PlayerShoot : MonoBehaviour
     {
         // clearCharge blocks all damage until ChargeEnable runs when the 1 s tween completes.
         clearCharge = true;
-        Hashtable hashtable;
         // Deals 100000 damage to every Health found on or above a Rayhit collider within 70 units.
         ClearScreen(70);
 
@@ -1294,14 +1293,13 @@ public class PlayerShoot : MonoBehaviour
 
         // The start position is saved so ChargeEnable can undo the 50 unit move on z.
         chargeLocalPos = m_chargeEffect.transform.localPosition;
-        hashtable = iTween.Hash(new object[]
-        {
+        Hashtable hashtable = iTween.Hash(
             "z",50,
             "oncompletetarget",this.gameObject,
             "oncomplete","ChargeEnable",
             "time",1,
             "easetype",iTween.EaseType.linear
-        });
+        );
 
         iTween.MoveBy(m_chargeEffect,hashtable);
     }
