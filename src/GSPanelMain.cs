@@ -383,14 +383,14 @@ public class GSPanelMain : MonoBehaviour
     {
         // A restart costs 5 energy on a boss stage and 1 otherwise; the energy is spent before the
         // reload starts.
-        int stage = UIStageMission.isBossStage ? 5 : 1;
-        if (GameDataMng.UserInfo.Energy < stage)
+        int energy = UIStageMission.isBossStage ? 5 : 1;
+        if (GameDataMng.UserInfo.Energy < energy)
         {
             UIMessageBox.Create(gameObject, new MessageBoxData { body = "您的体力不足", Single = true }, null);
         }
         else
         {
-            GameDataMng.UserInfo.UseEnergy(stage);
+            GameDataMng.UserInfo.UseEnergy(energy);
             StartCoroutine(MyBlurEffect.MyBlurLoad());
         }
     }
@@ -787,7 +787,7 @@ public class GSPanelMain : MonoBehaviour
         labelRate.GetComponent<UILabel>().text = getValue.ToString();
         // The value read when the page is wired is kept as the restore value; apply sets the
         // chosen value and then restores this one after 3 seconds.
-        float defaultSpeed = getValue;
+        float defaultValue = getValue;
         float rate = getValue;
         UIEventListener.Get(btnMinus).onClick = (go) =>
         {
@@ -812,12 +812,12 @@ public class GSPanelMain : MonoBehaviour
         {
             // rate starts at the value shown and is changed by the plus and minus buttons.
             testFunction(rate);
-            StartCoroutine(WaitForSecondRevert(defaultSpeed));
+            StartCoroutine(WaitForSecondRevert(defaultValue));
         };
         UIEventListener.Get(btnRevert).onClick = (go) =>
         {
-            testFunction(defaultSpeed);
-            labelRate.GetComponent<UILabel>().text = defaultSpeed.ToString();
+            testFunction(defaultValue);
+            labelRate.GetComponent<UILabel>().text = defaultValue.ToString();
         };
     }
 

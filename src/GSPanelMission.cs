@@ -60,9 +60,9 @@ public class GSPanelMission : MonoBehaviour {
 	}
 	
 	void Init(){
-		GameObject mGameObject = GenericHelper.FindChildByName(gameObject.transform.gameObject, "Mission");
+		GameObject mission = GenericHelper.FindChildByName(gameObject.transform.gameObject, "Mission");
 		missionConfig = GameRuntimeData.GetMission(MISSIONTYPE);
-		mGameObject.SetActive(true);
+		mission.SetActive(true);
 		m_missionFinish.SetActive(false);
 		//有关卡
 		
@@ -82,8 +82,8 @@ public class GSPanelMission : MonoBehaviour {
 		// The mission must be registered before CurrentMission is read on the next two lines.
 		GameDataMng.BattleInfo.AddMission(missionConfig[randId].id);
 		SetMissionNumber(GameDataMng.BattleInfo.CurrentMission);
-		GenericHelper.FindChildByName(mGameObject,"MissionName").GetComponent<UILabel>().text = GameDataMng.BattleInfo.CurrentMission.GetDesc();
-		GameObject buttonClose = GenericHelper.FindChildByName(mGameObject,"ButtonClose");
+		GenericHelper.FindChildByName(mission,"MissionName").GetComponent<UILabel>().text = GameDataMng.BattleInfo.CurrentMission.GetDesc();
+		GameObject buttonClose = GenericHelper.FindChildByName(mission,"ButtonClose");
 		UIEventListener.Get(buttonClose).onClick = OnButtonClose;
 	}
 	

@@ -40,15 +40,15 @@ public class GSStageMission : MonoBehaviour {
 	}
 	
 	public void UpdateMission(){
-		List<int> temp = MissionManager.Share.GetMissionNumber();
+		List<int> missionNumber = MissionManager.Share.GetMissionNumber();
 		for(int i=0; i<missionName.Count; i++){
 			// Completion is tested against conditionDefault, but the label shows conditionShow in
 			// both numbers, so the label reads "full" once done.
-			if(temp[i] >= missionList[i].conditionDefault){
+			if(missionNumber[i] >= missionList[i].conditionDefault){
 				nameLabel[i].text = missionName[i]+string.Format("({0}/{1})",missionList[i].conditionShow,missionList[i].conditionShow);
 				mission[i].GetComponent<UIToggle>().value = true;
 			}else{
-				nameLabel[i].text = missionName[i]+string.Format("({0}/{1})",temp[i],missionList[i].conditionShow);
+				nameLabel[i].text = missionName[i]+string.Format("({0}/{1})",missionNumber[i],missionList[i].conditionShow);
 			}
 		}
 	}

@@ -15,8 +15,8 @@ public class PlayerGuide : MonoBehaviour {
 
 	void CreateUI()
 	{
-		var insTan = Resources.Load<GameObject>("UI/Prefab/GuideArrow");
-		arrowObj = Instantiate(insTan) as GameObject;
+		var arrowPrefab = Resources.Load<GameObject>("UI/Prefab/GuideArrow");
+		arrowObj = Instantiate(arrowPrefab) as GameObject;
 	}
 	
 	/// <summary>
@@ -59,8 +59,8 @@ public class PlayerGuide : MonoBehaviour {
 			if (SquMaskObj == null) {
 
 				//选中框
-				var objTan = Resources.Load<GameObject>("UI/Prefab/GuideMask");
-				SquMaskObj = Instantiate (objTan) as GameObject;
+				var maskPrefab = Resources.Load<GameObject>("UI/Prefab/GuideMask");
+				SquMaskObj = Instantiate (maskPrefab) as GameObject;
 			}
 			SquMaskObj.transform.parent = onClickEventTF;
 			SquMaskObj.transform.localPosition = maskPosition;
