@@ -78,12 +78,12 @@ public class FlameThrower : Weapon
     {
         //"水柱"的朝向
         Vector3 spoutDir;
-        bool result_bool;
-        bool isHit = GSModuleScore.instance.HitDetermine(weaponData.GetBaseData().range, out spoutDir, out result_bool);
+        bool bAimed;
+        bool isHit = GSModuleScore.instance.HitDetermine(weaponData.GetBaseData().range, out spoutDir, out bAimed);
 
         if (isHit)
         {
-            AimedFS(result_bool);
+            AimedFS(bAimed);
         }
         // 前置条件 : 命中检测成功 + 当前射击状态开启 + 仍有弹药 + 当前时间在发射周期后
 
