@@ -71,11 +71,11 @@ public class GSPanelMain : MonoBehaviour
 
     void Start()
     {
-        m_tweenHurtHint.SetOnFinished(new EventDelegate.Callback(OnTweenHurtHint));
+        m_tweenHurtHint.SetOnFinished(OnTweenHurtHint);
         m_tweenHurtHint.ResetToBeginning();
 
-        m_HintBarrierTween.SetOnFinished(new EventDelegate.Callback(OnHintBarrier));
-        m_ShootHeadTween.SetOnFinished(new EventDelegate.Callback(OnShootHead));
+        m_HintBarrierTween.SetOnFinished(OnHintBarrier);
+        m_ShootHeadTween.SetOnFinished(OnShootHead);
 
         UIEventListener.Get(m_pause).onClick = OnPause;
         UIEventListener.Get(m_resume).onClick = OnResume;
@@ -283,8 +283,7 @@ public class GSPanelMain : MonoBehaviour
         GameObject cdPrefab = Resources.Load<GameObject>("UI/Prefab/CountDown");
         // Each resume builds a fresh countdown under this panel; time stays frozen until its
         // callback runs ApplyResume.
-        GameObject _m_moduleCountDown = NGUITools.AddChild(gameObject, cdPrefab);
-        m_moduleCountDown = _m_moduleCountDown.GetComponent<GSModuleCountDown>();
+        m_moduleCountDown = NGUITools.AddChild(gameObject, cdPrefab).GetComponent<GSModuleCountDown>();
         m_moduleCountDown.StartCountDown(ApplyResume);
     }
 
@@ -342,7 +341,7 @@ public class GSPanelMain : MonoBehaviour
 	                // Error code 100 is the not-enough-diamonds reply; it sends the player to the
 	                // results screen. Other error codes are only logged, and the death panel stays
 	                // open.
-	                if (error == 100)
+	                if (error == (int)WebError.NotEnoughDiamond)
 	                {
 	                    // 钻石不足
 	                    UIMessageBox.Create(gameObject, new MessageBoxData { body = "钻石不足", Single = true }, (n) =>
@@ -360,7 +359,7 @@ public class GSPanelMain : MonoBehaviour
 			{
 			    UIMessageBox.Create(gameObject, new MessageBoxData { body = "您的网络未连接，无法复活", OKString = "重试" }, (n) =>
 			    { 
-                        if (n == 1)
+                        if (n == MessageBoxData.OK)
 	                {
 	                    request.Resend();
 	                }
@@ -384,14 +383,14 @@ public class GSPanelMain : MonoBehaviour
     {
         // A restart costs 5 energy on a boss stage and 1 otherwise; the energy is spent before the
         // reload starts.
-        int stage = UIStageMission.isBossStage ? 5 : 1;
-        if (GameDataMng.UserInfo.Energy < stage)
+        int energy = UIStageMission.isBossStage ? 5 : 1;
+        if (GameDataMng.UserInfo.Energy < energy)
         {
             UIMessageBox.Create(gameObject, new MessageBoxData { body = "您的体力不足", Single = true }, null);
         }
         else
         {
-            GameDataMng.UserInfo.UseEnergy(stage);
+            GameDataMng.UserInfo.UseEnergy(energy);
             StartCoroutine(MyBlurEffect.MyBlurLoad());
         }
     }
@@ -717,7 +716,7 @@ public class GSPanelMain : MonoBehaviour
         GameObject scrollViewObj = GenericHelper.FindChildByName(gameObject, "Scroll View", true);
         // Each time the tuning list is dragged to a new page, testFunction is pointed at the stat
         // for the centered page. The plus, minus, apply and restore buttons then act on that stat.
-        scrollViewObj.GetComponent<UIScrollView>().onDragFinished += new UIScrollView.OnDragNotification(() =>
+        scrollViewObj.GetComponent<UIScrollView>().onDragFinished += () =>
              {
                  GameObject gridOjb = GenericHelper.FindChildByName(gameObject, "Grid", true);
                  string centerObjName = gridOjb.GetComponent<UICenterOnChild>().centeredObject.name;
@@ -773,7 +772,7 @@ public class GSPanelMain : MonoBehaviour
                          SetTestFunction(test3, GameDataMng.BattleInfo.VolumeLeft);
                      }
                  }
-             });
+             };
         GameObject _grid = GenericHelper.FindChildByName(scrollViewObj, "Grid", true);
         _grid.GetComponent<UIGrid>().Reposition();
     }
@@ -788,7 +787,7 @@ public class GSPanelMain : MonoBehaviour
         labelRate.GetComponent<UILabel>().text = getValue.ToString();
         // The value read when the page is wired is kept as the restore value; apply sets the
         // chosen value and then restores this one after 3 seconds.
-        float defaultSpeed = getValue;
+        float defaultValue = getValue;
         float rate = getValue;
         UIEventListener.Get(btnMinus).onClick = (go) =>
         {
@@ -813,12 +812,12 @@ public class GSPanelMain : MonoBehaviour
         {
             // rate starts at the value shown and is changed by the plus and minus buttons.
             testFunction(rate);
-            StartCoroutine(WaitForSecondRevert(defaultSpeed));
+            StartCoroutine(WaitForSecondRevert(defaultValue));
         };
         UIEventListener.Get(btnRevert).onClick = (go) =>
         {
-            testFunction(defaultSpeed);
-            labelRate.GetComponent<UILabel>().text = defaultSpeed.ToString();
+            testFunction(defaultValue);
+            labelRate.GetComponent<UILabel>().text = defaultValue.ToString();
         };
     }
 

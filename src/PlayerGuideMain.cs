@@ -1,415 +1,173 @@
 using UnityEngine;
 using System;
-using System.Collections.Generic;
 
 /// <summary>
-/// Per-guide step data: the parent step, the prerequisite steps, the click count needed and whether
-/// finishing it also finishes the parent.
+/// 功能：新手指引的控制管理器
 /// </summary>
-public class stGuide
-{
-    public int id;
-    public int parentId;
-    public int end;
-    public List<int> sucessIds;
-    public int max;
-    //客户端
-    public int start;
-    public int success;
-    public int num;
-}
-/// <summary>
-/// Lazily created tutorial-state singleton. It reads guide records from user data, or from a local
-/// list in debug mode.
-/// </summary>
-public class GuideManager
-{
-    public enum GuideType
-    {
-        Null,
-        //新手指导流程
-        GuideFirstBattle,
-        FirstBattlePrepareFight,
-        FirstBattleBuyItems,
-        FirstBattleStartFight,
-        FirstBattleControlMove,
-        FirstBattleFight,
-        FirstBattleAmmo,
-        End_firstbattle,
-        end_guide,
-    }
+public class PlayerGuideMain : MonoBehaviour {
 
-    List<int> checkFinishIds = new List<int>();
+    /// <summary>
+    /// Null until createPlayerGuidePre runs, so getGuide returns null before the first InitData
+    /// that passes CheckGuide.
+    /// </summary>
+    private PlayerGuide guide;
+    protected GameObject newPlayerGuideObj = null;
+    private Transform mParent;
+    private Transform mEventTF;
+    private Action mDestoryAction;
+    protected static PlayerGuideMain mShare = null;
 
-    bool firstlogin = true;
-
-    bool mDebug;
-    List<Guide> mDebugGuide = new List<Guide>();
-    List<stGuide> mGuideData = new List<stGuide>();
-    int mCurType;
-    bool mIsGuiding;
-
-    private GuideManager()
-    {
-        mIsGuiding = false;
-    }
-    protected static GuideManager mShare = null;
-    public static GuideManager Share
+    public PlayerGuide getGuide
     {
         get
         {
-            if (mShare == null)
-            {
-                mShare = new GuideManager();
-                // An empty saved guide list is taken to mean the player has never logged in.
-                if (GameDataMng.UserInfo.GetGuideInfo().Count > 0)
-                {
-                    mShare.firstlogin = false;
-                }
-                else {
-                    mShare.firstlogin = true;
-                }
+            return guide;
+        }
+    }
 
-                mShare.InitGuideDatum();
+    /// <summary>
+    /// Lazy singleton: creates a "UserGuide" object on first access; Awake also assigns mShare, so
+    /// a scene-placed instance takes the slot.
+    /// </summary>
+    public static PlayerGuideMain share{
+        get{
+            if (mShare == null) {
+                GameObject go = new GameObject ();
+                mShare = go.AddComponent<PlayerGuideMain> ();
+                go.name = "UserGuide";
             }
             return mShare;
         }
     }
-    void AddGuideData(GuideType id, GuideType parentid, GuideType sucessid, int max, int end)
-    {
-        stGuide p = new stGuide();
-        p.id = (int)id;
-        p.parentId = (int)parentid;
-        p.sucessIds = new List<int>();
-        if ((int)sucessid > 0)
-        {
-            p.sucessIds.Add((int)sucessid);
-        }
-        p.max = max;
-        p.end = end;
-
-        mGuideData.Add(p);
-    }
-    void InitGuideDatum()
-    {
-        // Fight and ControlMove both depend only on StartFight, so either can trigger after it.
-        // Ammo has end = 1, which also finishes its parent GuideFirstBattle.
-        AddGuideData(GuideType.GuideFirstBattle, GuideType.Null, GuideType.Null, 1, 0);
-        AddGuideData(GuideType.FirstBattlePrepareFight, GuideType.GuideFirstBattle, GuideType.Null, 1, 0);
-        AddGuideData(GuideType.FirstBattleBuyItems, GuideType.GuideFirstBattle, GuideType.FirstBattlePrepareFight, 1, 0);
-        AddGuideData(GuideType.FirstBattleStartFight, GuideType.GuideFirstBattle, GuideType.FirstBattleBuyItems, 1, 0);
-        AddGuideData(GuideType.FirstBattleControlMove, GuideType.GuideFirstBattle, GuideType.FirstBattleStartFight, 1, 0);
-        AddGuideData(GuideType.FirstBattleFight, GuideType.GuideFirstBattle, GuideType.FirstBattleStartFight, 1, 0);
-        AddGuideData(GuideType.FirstBattleAmmo, GuideType.GuideFirstBattle, GuideType.FirstBattleFight, 1, 1);
-        // These are the ids OnCheckGuideFinish scans, the enum values FirstBattlePrepareFight
-        // through End_firstbattle.
-        checkFinishIds.Add(2);
-        checkFinishIds.Add(3);
-        checkFinishIds.Add(4);
-        checkFinishIds.Add(5);
-        checkFinishIds.Add(6);
-        checkFinishIds.Add(7);
-
+    void Awake(){
+        mShare = this;
     }
 
     /// <summary>
-    /// Closes only the first guide found started but unfinished, so each call completes at most one
-    /// step.
+    /// 新手指导
     /// </summary>
-    public void OnCheckGuideFinish()
-    {
-        foreach (int item in checkFinishIds)
-        {
-            Guide g = GetServerGuide(item);
-            if (g != null && g.start == 1 && g.success == 0)
-            {
-                FinishGuide(item);
-                return;
+    /// <param name="parent">相关父控件 一般作为object的父控件</param>
+    /// <param name="eventTF">需要加速点击响应的目标(点击objectFinger 之后的 响应位置)</param>
+    /// <param name="type">指导类型</param>
+    /// <param name="callback">回调方法（当前步骤结束之后的回调）</param>
+    /// <param name="destroySelf">是否当前步骤结束后销毁自身</param>
+    /// <returns>是否满足新手指导条件</returns>
+    public bool InitData(Transform parent,Transform eventTF ,GuideManager.GuideType type , System.Action callback = null , bool destroySelf = false){
+        // Stored before the guide check so SetNewPlayerData can read them, even when this call
+        // ends up showing nothing.
+        mParent = parent;
+        mEventTF = eventTF;
+        //判断新手引导是否满足 “类型”条件
+        if (GuideManager.Share.CheckGuide(type)) {
+            //调取新手引导预设
+            if (newPlayerGuideObj == null){
+                createPlayerGuidePre();
             }
-        }
-    }
-
-    public int CurType
-    {
-        get { return mCurType; }
-        set { mCurType = value; }
-    }
-    public Boolean IsGuiding
-    {
-        get { return mIsGuiding; }
-        set { mIsGuiding = value; }
-    }
-
-    public Boolean isfirstlogin
-    {
-        get { return this.firstlogin; }
-    }
-
-    public void setfirstlogin(Boolean first)
-    {
-        this.firstlogin = first;
-    }
-    stGuide GetLocalGuide(int id)
-    {
-        stGuide guide = null;
-        foreach (stGuide item in mGuideData)
-        {
-            if (item.id == id)
-            {
-                guide = item;
-                break;
+            //设置新手引导
+            if(newPlayerGuideObj != null){
+                // The wrapped callback only reaches PlayerGuide for FirstBattleAmmo; for every
+                // other step it is never passed on, so neither callback nor destroySelf takes
+                // effect there.
+                SetNewPlayerData(type,()=>{
+                    if(callback != null){
+                        callback();
+                    }
+                    if(destroySelf){
+                        DestroyNewPlayerGuide();
+                    }
+                });
             }
-        }
-        return guide;
-    }
-    Guide GetServerGuide(int id)
-    {
-        List<Guide> tmp = null;
-        if (mDebug)
-        {
-            tmp = mDebugGuide;
-        }
-        else
-        {
-            tmp = GameDataMng.UserInfo.GetGuideInfo();
-        }
-        Guide guide = null;
-        foreach (Guide item in tmp)
-        {
-            if (item.id == id)
-            {
-                guide = item;
-                break;
-            }
-        }
-        return guide;
-    }
-    void AddServerGuide(Guide result)
-    {
-        List<Guide> tmp = null;
-        if (mDebug)
-        {
-            tmp = mDebugGuide;
-        }
-        else
-        {
-            tmp = GameDataMng.UserInfo.GetGuideInfo();
-        }
-        tmp.Add(result);
-    }
-    /// <summary>
-    /// Unknown local ids are ignored. A missing server record is created first, then marked done
-    /// because num 1 meets max 1. Recurses up the parent chain when end is 1.
-    /// </summary>
-    void FinishGuide(int id)
-    {
-        stGuide localguide = GetLocalGuide(id);
-        if (localguide == null)
-        {
-            return;
-        }
-        Guide guide = GetServerGuide(id);
-        if (guide == null)
-        {
-            guide = new Guide();
-            AddServerGuide(guide);
-        }
-        guide.id = id;
-        guide.num = 1;
-        guide.start = 1;
-        if (guide.num >= localguide.max)
-        {
-            guide.success = 1;
-        }
-        else
-        {
-            guide.success = 0;
-        }
-        // Guiding stops before the parent recursion, so the parent never re-enables it.
-        mIsGuiding = false;
-        if (!mDebug)
-        {
-            GameDataMng.UserInfo.UpdateGuideInfo(new Guide() { id = localguide.id, start = guide.start, success = guide.success, num = guide.num });
-        }
-
-        if (localguide.end == 1)
-        {
-            int toCheck = localguide.parentId;
-            if (toCheck > 0)
-            {
-                FinishGuide(toCheck);
-            }
-        }
-    }
-    public void OnClick(GameObject go)
-    {
-        GuideClickEvent t = GuideClickEvent.Get(go);
-        if (t != null)
-        {
-            int id = t.id;
-            FinishGuide(id);
-            PlayerGuideMain.share.DestroyNewPlayerGuide();
-        }
-    }
-    public Boolean IsClicked(GuideType guideid)
-    {
-        int id = (int)guideid;
-        List<Guide> tmp = null;
-        if (mDebug)
-        {
-            tmp = mDebugGuide;
-        }
-        else
-        {
-            tmp = GameDataMng.UserInfo.GetGuideInfo();
-        }
-        Guide guide = null;
-        foreach (Guide item in tmp)
-        {
-            if (item.id == id)
-            {
-                guide = item;
-                break;
-            }
-        }
-        if (guide != null && guide.success > 0)
-        {
+            // Returns true whenever CheckGuide passes, even if the type shows no step (end_guide
+            // or an unlisted type).
             return true;
         }
         return false;
     }
+
     /// <summary>
-    /// Returns true and records the step as started only when it isn't done yet and every
-    /// prerequisite has succeeded.
+    /// 新手指导的数据设置
     /// </summary>
-    public Boolean CheckGuide(GuideType guideid)
-    {
-        int id = (int)guideid;
-        List<Guide> tmp = null;
-        if (mDebug)
-        {
-            tmp = mDebugGuide;
-        }
-        else
-        {
-            tmp = GameDataMng.UserInfo.GetGuideInfo();
-        }
-        stGuide localguide = GetLocalGuide(id);
-        if (localguide == null)
-        {
-            return false;
-        }
+    /// <param name="type">新手指导类型</param>
+    private void SetNewPlayerData(GuideManager.GuideType type , Action callback = null){
+        // The step id is the enum's integer value.
+        guide.id = (int)type;
+        bool isInit = true;
 
-        Guide guide = null;
-        foreach (Guide item in tmp)
-        {
-            if (item.id == id)
-            {
-                guide = item;
+        // All steps share one set of offsets and scales; only the text differs, and only
+        // FirstBattleAmmo passes extra arguments and the callback.
+        switch (type){
+            case GuideManager.GuideType.FirstBattlePrepareFight: 
+                guide.GuidePlayerStep(newPlayerGuideObj, "点击这里\n准备战斗", mParent, mEventTF,new Vector3(0, 100, 0), new Vector3(0,0,0), new Vector3(-300, 240, 0),
+                                      new Vector3(1,1,0), new Vector3(0, 0, 0), new Vector3(2.5f, 2.5f, 0));
                 break;
-            }
-        }
-        if (guide != null && guide.success > 0)
-        {
-            return false;
-        }
-        int exist = 1;
-        // exist takes the success of each prerequisite found. A missing prerequisite or one with
-        // success 0 blocks the step.
-        foreach (int item in localguide.sucessIds)
-        {
-            Boolean exit = false;
-            foreach (Guide g in tmp)
-            {
-                if (g.id == item)
-                {
-                    exit = true;
-                    exist = g.success;
-                    break;
-                }
-            }
-            if (exist == 0)
-            {
+            case GuideManager.GuideType.FirstBattleBuyItems: 
+                guide.GuidePlayerStep(newPlayerGuideObj, "点击这里\n购买道具",mParent, mEventTF,new Vector3(0, 100, 0), new Vector3(0,0,0), new Vector3(-300, 240, 0),
+                                      new Vector3(1,1,0), new Vector3(0, 0, 0), new Vector3(2.5f, 2.5f, 0));
                 break;
-            }
-            if (exit == false)
-            {
-                exist = 0;
+            case GuideManager.GuideType.FirstBattleStartFight: 
+                guide.GuidePlayerStep(newPlayerGuideObj, "点击这里\n开始战斗", mParent , mEventTF,new Vector3(0, 100, 0), new Vector3(0,0,0), new Vector3(-300, 240, 0),
+                                      new Vector3(1,1,0), new Vector3(0, 0, 0), new Vector3(2.5f, 2.5f, 0));
                 break;
-            }
+            case GuideManager.GuideType.FirstBattleControlMove: 
+                guide.GuidePlayerStep(newPlayerGuideObj, "按住这里\n控制人物移动和准星", mParent,mEventTF, new Vector3(0, 100, 0), new Vector3(0,0,0), new Vector3(-300, 240, 0),
+                                      new Vector3(1,1,0), new Vector3(0, 0, 0), new Vector3(2.5f, 2.5f, 0));
+                break;
+            case GuideManager.GuideType.FirstBattleFight: 
+                guide.GuidePlayerStep(newPlayerGuideObj, "按住这里\n开始射击", mParent, mEventTF,new Vector3(0, 100, 0), new Vector3(0,0,0), new Vector3(-300, 240, 0),
+                                      new Vector3(1,1,0), new Vector3(0, 0, 0), new Vector3(2.5f, 2.5f, 0));
+                break;
+            case GuideManager.GuideType.FirstBattleAmmo: 
+                guide.GuidePlayerStep(newPlayerGuideObj, "当弹夹打光时\n松开射击键即可恢复弹量", mParent, mEventTF,new Vector3(0, 100, 0), new Vector3(0,0,0), new Vector3(-300, 240, 0),
+                                      new Vector3(1,1,0), new Vector3(0, 0, 0), new Vector3(2.5f, 2.5f, 0),false,0f,1,callback);
+                break;
+            case GuideManager.GuideType.end_guide:
+                isInit = false;
+                break;
+            default:
+                isInit = false;
+                break;
         }
-        if (exist == 0)
-        {
-            return false;
+        // IsGuiding is set only for a type that displayed a step; end_guide and unknown types
+        // leave it unchanged.
+        if (isInit) {
+            GuideManager.Share.IsGuiding = true;
         }
-
-        if (localguide.max > 0 && guide != null && guide.num >= localguide.max)
-        {
-            return false;
-        }
-        Boolean needsave = true;
-        if (guide != null)
-        {
-            // A record that is started but has no progress is already saved, so it isn't sent
-            // again.
-            if (guide.start == 1 && guide.success == 0 && guide.num == 0)
-            {
-                needsave = false;
-            }
-        }
-        else
-        {
-            guide = new Guide() { id = localguide.id, start = 1 };
-            tmp.Add(guide);
-        }
-        if (!mDebug)
-        {
-            if (needsave)
-            {
-                GameDataMng.UserInfo.AddGuideInfo(new Guide() { id = localguide.id, start = 1 });
-            }
-        }
-
-        return true;
     }
 
-    public Boolean CheckFinish()
-    {
-        // The process value must equal the local step count minus one.
-        return (GameDataMng.UserInfo.CheckGuideFinish() && mGuideData.Count - 1 == (GameDataMng.UserInfo.GetGuideProcess()));
-
-    }
-
-    public Boolean CheckSuccess(GuideType guideId)
-    {
-        return GameDataMng.UserInfo.CheckGuideSuccess((int)guideId);
+    private void createPlayerGuidePre(){
+        newPlayerGuideObj = new GameObject("PlayerGuideMain");
+        guide = newPlayerGuideObj.AddComponent<PlayerGuide>();
     }
 
     /// <summary>
-    /// Dropping the singleton makes the next Share access rebuild state from the current user's
-    /// data.
+    /// Tears down the whole manager, not only the current step: clears the singleton so the next
+    /// share access builds a new one.
     /// </summary>
-    public void Reset()
-    {
-        GuideManager.mShare = null;
-
-        GC.Collect();
-    }
-}
-
-public class GuideClickEvent : MonoBehaviour
-{
-    public int id;
-    /// <summary>
-    /// Adds the component when missing, so it never returns null.
-    /// </summary>
-    public static GuideClickEvent Get(GameObject go)
-    {
-        GuideClickEvent t = go.GetComponent<GuideClickEvent>();
-        if (t == null)
+    public void DestroyNewPlayerGuide() {
+        if(mDestoryAction != null)
         {
-            t = go.AddComponent<GuideClickEvent>();
+            mDestoryAction();
         }
-        return t;
+        // Finish is reported only when a guide object exists, so destroying before any step was
+        // shown skips OnCheckGuideFinish.
+        if (guide != null) {
+            GuideManager.Share.OnCheckGuideFinish();
+            guide.OnLeave();
+        }
+        if(mShare != null)
+        {
+            mShare = null;
+        }
+        if (null != newPlayerGuideObj) {
+            GameObject.Destroy (newPlayerGuideObj);
+        }
+        GameObject.Destroy(gameObject);
     }
+    /// <summary>
+    /// 销毁新手引导预设
+    /// </summary>
+    public void OnLeave(){
+        DestroyNewPlayerGuide();
+    }
+
 }
