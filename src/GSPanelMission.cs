@@ -60,7 +60,7 @@ public class GSPanelMission : MonoBehaviour {
 	}
 	
 	void Init(){
-		GameObject mission = GenericHelper.FindChildByName(gameObject.transform.gameObject, "Mission");
+		GameObject mission = GenericHelper.FindChildByName(gameObject, "Mission");
 		missionConfig = GameRuntimeData.GetMission(MISSIONTYPE);
 		mission.SetActive(true);
 		m_missionFinish.SetActive(false);
@@ -88,7 +88,7 @@ public class GSPanelMission : MonoBehaviour {
 	}
 	
 	void OnButtonClose(GameObject go){
-		gameObject.transform.gameObject.SetActive(false);
+		gameObject.SetActive(false);
 		GameDataMng.BattleInfo.ClearMission();	//添加了一个清空任务的接口
 	}
 	
@@ -96,24 +96,24 @@ public class GSPanelMission : MonoBehaviour {
 		// Gold is added before any animation runs, so the reward stays paid even if the panel is
 		// hidden during the waits.
 		GameDataMng.UserInfo.AddGold(info.GetRewardNum());
-		GenericHelper.FindChildByName(gameObject.transform.gameObject,"MissionNumber").GetComponent<UILabel>().text = string.Format("{0}/{1}",info.Completion,info.GetTarget());
+		GenericHelper.FindChildByName(gameObject,"MissionNumber").GetComponent<UILabel>().text = string.Format("{0}/{1}",info.Completion,info.GetTarget());
 		animation.PlayQueued("missionFade",QueueMode.PlayNow);
 		yield return new WaitForSeconds(1.0f);
-		GameObject mission = GenericHelper.FindChildByName(gameObject.transform.gameObject, "Mission");
+		GameObject mission = GenericHelper.FindChildByName(gameObject, "Mission");
 		mission.transform.localScale = Vector3.one;
 		mission.SetActive(false);
-		GameObject missionFinish = GenericHelper.FindChildByName(gameObject.transform.gameObject, "MissionFinish");
+		GameObject missionFinish = GenericHelper.FindChildByName(gameObject, "MissionFinish");
 		missionFinish.SetActive(true);
 		// The position is saved here so it can be restored after the finish animation has moved
 		// the object.
 		Vector3 missionFinishVector = missionFinish.transform.position;
-		GameObject rewardObj = GenericHelper.FindChildByName(gameObject.transform.gameObject,"Spritereward");
+		GameObject rewardObj = GenericHelper.FindChildByName(gameObject,"Spritereward");
 		GameObject[] labels = GenericHelper.FindChildrenByName(rewardObj,"Label");
 		foreach(GameObject label in labels)
 		{
 			label.GetComponent<UILabel>().text = info.GetRewardNum().ToString();
 		}
-		GenericHelper.FindChildByName(gameObject.transform.gameObject, "LabelMissionFinish").SetActive(false);
+		GenericHelper.FindChildByName(gameObject, "LabelMissionFinish").SetActive(false);
 		animation.PlayQueued("missionFinish",QueueMode.CompleteOthers);
 		yield return new WaitForSeconds(2.0f);
 		m_missionFinish.SetActive(true);
@@ -122,12 +122,12 @@ public class GSPanelMission : MonoBehaviour {
 		animation.PlayQueued("missionFinishFade",QueueMode.CompleteOthers);
 		yield return new WaitForSeconds(1.0f);
 		missionFinish.SetActive(false);
-		GenericHelper.FindChildByName(gameObject.transform.gameObject, "MissionFinish").SetActive(false);
+		GenericHelper.FindChildByName(gameObject, "MissionFinish").SetActive(false);
 		// The transform is restored so the next activation starts from the authored pose.
 		missionFinish.transform.position = missionFinishVector;
 		missionFinish.transform.rotation = Quaternion.identity;
 		missionFinish.transform.localScale = Vector3.one;
-		gameObject.transform.gameObject.SetActive(false);
+		gameObject.SetActive(false);
 		GameDataMng.BattleInfo.ClearMission();
 	}
 	public void OnMisionFinish()
