@@ -4,7 +4,7 @@ using UnityEngine;
 [AddComponentMenu("UI/GS Module Score")]
 public class GSModuleScore : MonoBehaviour
 {
-    private static int iAccount = 1;
+    private static int iRewardSlot = 1;
 
     const float d_killTimeout = 5f;
 
@@ -283,22 +283,22 @@ public class GSModuleScore : MonoBehaviour
 
         Vector3 vv = new Vector3(this.transform.position.x, this.transform.position.y + 100.0F, this.transform.position.z);
 
-        // iAccount is static, so all instances share the rotation of centre, then left by 220,
+        // iRewardSlot is static, so all instances share the rotation of centre, then left by 220,
         // then right by 220. This spreads rewards given in quick succession.
-        if (iAccount == 1)
+        if (iRewardSlot == 1)
         {
             vv = new Vector3(this.transform.position.x, this.transform.position.y + 100.0F, this.transform.position.z);
-            iAccount++;
+            iRewardSlot++;
         }
-        else if (iAccount == 2)
+        else if (iRewardSlot == 2)
         {
             vv = new Vector3(this.transform.position.x - 220, this.transform.position.y + 100.0F, this.transform.position.z);
-            iAccount++;
+            iRewardSlot++;
         }
-        else if (iAccount == 3)
+        else if (iRewardSlot == 3)
         {
             vv = new Vector3(this.transform.position.x + 220, this.transform.position.y + 100.0F, this.transform.position.z);
-            iAccount = 1;
+            iRewardSlot = 1;
         }
 
         goNew.transform.position = orgPos;
@@ -308,7 +308,7 @@ public class GSModuleScore : MonoBehaviour
 
     /// <summary>
     /// Does the same as OnSetRewardNumber but flies the icon 150 above instead of 100. It shares
-    /// the same iAccount rotation.
+    /// the same iRewardSlot rotation.
     /// </summary>
     public void OnSetRewardNumberStar(DropData dd)
     {
@@ -325,20 +325,20 @@ public class GSModuleScore : MonoBehaviour
 
         Vector3 vv = new Vector3(this.transform.position.x, this.transform.position.y + 100.0F, this.transform.position.z);
 
-        if (iAccount == 1)
+        if (iRewardSlot == 1)
         {
             vv = new Vector3(this.transform.position.x, this.transform.position.y + 150.0F, this.transform.position.z);
-            iAccount++;
+            iRewardSlot++;
         }
-        else if (iAccount == 2)
+        else if (iRewardSlot == 2)
         {
             vv = new Vector3(this.transform.position.x - 220, this.transform.position.y + 150.0F, this.transform.position.z);
-            iAccount++;
+            iRewardSlot++;
         }
-        else if (iAccount == 3)
+        else if (iRewardSlot == 3)
         {
             vv = new Vector3(this.transform.position.x + 220, this.transform.position.y + 150.0F, this.transform.position.z);
-            iAccount = 1;
+            iRewardSlot = 1;
         }
 
         goNew.transform.position = orgPos;

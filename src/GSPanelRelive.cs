@@ -21,18 +21,18 @@ public class GSPanelRelive  : MonoBehaviour
 			_gameOverAudio.Play();	
 		}
 
-		GameObject m_NumberThree = GenericHelper.FindChildByName(gameObject,"NumberThree",true);
-		GameObject m_NumberTwo = GenericHelper.FindChildByName(gameObject,"NumberTwo",true);
-		GameObject m_NumberOne = GenericHelper.FindChildByName(gameObject,"NumberOne",true);
+		GameObject numberThree = GenericHelper.FindChildByName(gameObject,"NumberThree",true);
+		GameObject numberTwo = GenericHelper.FindChildByName(gameObject,"NumberTwo",true);
+		GameObject numberOne = GenericHelper.FindChildByName(gameObject,"NumberOne",true);
 		GameObject m_panelDead = GenericHelper.FindChildByName(gameObject,"Panel - Dead",true);
-		m_tweenThree = m_NumberThree.GetComponent<TweenScale>();
-		m_tweenTwo = m_NumberTwo.GetComponent<TweenScale>();
-		m_tweenOne = m_NumberOne.GetComponent<TweenScale>();
+		m_tweenThree = numberThree.GetComponent<TweenScale>();
+		m_tweenTwo = numberTwo.GetComponent<TweenScale>();
+		m_tweenOne = numberOne.GetComponent<TweenScale>();
 		m_deadAlpha = m_panelDead.GetComponent<TweenAlpha>();
 		
-		m_SpriteThree = m_NumberThree.GetComponent<UISprite>();
-		m_SpriteTwo = m_NumberTwo.GetComponent<UISprite>();
-		m_SpriteOne = m_NumberOne.GetComponent<UISprite>();
+		m_SpriteThree = numberThree.GetComponent<UISprite>();
+		m_SpriteTwo = numberTwo.GetComponent<UISprite>();
+		m_SpriteOne = numberOne.GetComponent<UISprite>();
 		// Each tween's finish callback starts the next number, so the countdown runs as the chain
 		// 3 -> 2 -> 1 -> fade.
 		m_tweenThree.SetOnFinished(OnTween3);
@@ -53,18 +53,18 @@ public class GSPanelRelive  : MonoBehaviour
 	/// </summary>
 	void InitObject()
 	{
-		GameObject m_NumberThree = GenericHelper.FindChildByName(gameObject,"NumberThree",true);
-		GameObject m_NumberTwo = GenericHelper.FindChildByName(gameObject,"NumberTwo",true);
-		GameObject m_NumberOne = GenericHelper.FindChildByName(gameObject,"NumberOne",true);
+		GameObject numberThree = GenericHelper.FindChildByName(gameObject,"NumberThree",true);
+		GameObject numberTwo = GenericHelper.FindChildByName(gameObject,"NumberTwo",true);
+		GameObject numberOne = GenericHelper.FindChildByName(gameObject,"NumberOne",true);
 		GameObject m_panelDead = GenericHelper.FindChildByName(gameObject,"Panel - Dead",true);
-		m_tweenThree = m_NumberThree.GetComponent<TweenScale>();
-		m_tweenTwo = m_NumberTwo.GetComponent<TweenScale>();
-		m_tweenOne = m_NumberOne.GetComponent<TweenScale>();
+		m_tweenThree = numberThree.GetComponent<TweenScale>();
+		m_tweenTwo = numberTwo.GetComponent<TweenScale>();
+		m_tweenOne = numberOne.GetComponent<TweenScale>();
 		m_deadAlpha = m_panelDead.GetComponent<TweenAlpha>();
 		
-		m_SpriteThree = m_NumberThree.GetComponent<UISprite>();
-		m_SpriteTwo = m_NumberTwo.GetComponent<UISprite>();
-		m_SpriteOne = m_NumberOne.GetComponent<UISprite>();
+		m_SpriteThree = numberThree.GetComponent<UISprite>();
+		m_SpriteTwo = numberTwo.GetComponent<UISprite>();
+		m_SpriteOne = numberOne.GetComponent<UISprite>();
 	}
 	
 	void OnEnable()
