@@ -121,7 +121,7 @@ public class StateAccount : SceneState
             UIMessageBox.Create(this.gameObject, data, (n) => 
             {
                 // Button 1 retries the same request; any other answer enters the game offline.
-                if(n == 1)
+                if(n == MessageBoxData.OK)
                     loginRequest.Resend();
                 else
                     LoginGame(false);
@@ -145,7 +145,7 @@ public class StateAccount : SceneState
             data.OKString = "重试";
             // Only button 0 continues offline; the retry button just closes the box without
             // resending.
-            UIMessageBox.Create(this.gameObject, data, (n) => { if(n == 0) {LoginGame(false); }  });
+            UIMessageBox.Create(this.gameObject, data, (n) => { if(n == MessageBoxData.Cancel) {LoginGame(false); }  });
         }
     }
     void LoginGame(bool isWeb = false)
