@@ -47,7 +47,7 @@ public class GenericHelper
         var Childs = go.transform.GetComponentsInChildren<Transform>(includeInactive);
         foreach(var i in Childs) {
             // Ordinal comparison, so case and culture must match exactly.
-            if(string.Compare(i.name, childname, System.StringComparison.Ordinal) == 0) {
+            if(string.Compare(i.name, childname, StringComparison.Ordinal) == 0) {
                 ret.Add(i.gameObject);
             }
         }
@@ -125,10 +125,10 @@ public class GenericHelper
         }
         return transformList.ToArray();
     }
-    public static T FindChildWidgetByName<T>(UnityEngine.GameObject parent, string name, bool includeInactive = true) where T : UIWidget
+    public static T FindChildWidgetByName<T>(GameObject parent, string name, bool includeInactive = true) where T : UIWidget
     {
         // Null when the child is missing or has no component of type T.
-        UnityEngine.GameObject gameObject = GenericHelper.FindChildByName(parent, name, includeInactive);
+        GameObject gameObject = GenericHelper.FindChildByName(parent, name, includeInactive);
         if (gameObject != null)
         {
             return gameObject.GetComponent<T>();
@@ -141,17 +141,17 @@ public class GenericHelper
     /// </summary>
     /// <param name="root"></param>
     /// <param name="layername"></param>
-    public static void SetLayer(UnityEngine.GameObject root, string layername)
+    public static void SetLayer(GameObject root, string layername)
     {
         // An unknown layer name gives -1 from NameToLayer; the root is also set again in the loop,
         // since GetComponentsInChildren includes it.
-        root.layer = UnityEngine.LayerMask.NameToLayer(layername);
+        root.layer = LayerMask.NameToLayer(layername);
 
         // Inactive children are not included, so their layer stays as it was.
-        UnityEngine.Transform[] childList = root.transform.GetComponentsInChildren<UnityEngine.Transform>();
-        foreach (UnityEngine.Transform t in childList)
+        Transform[] childList = root.transform.GetComponentsInChildren<Transform>();
+        foreach (Transform t in childList)
         {
-            t.gameObject.layer = UnityEngine.LayerMask.NameToLayer(layername);
+            t.gameObject.layer = LayerMask.NameToLayer(layername);
         }
     } 
 
