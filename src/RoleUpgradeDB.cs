@@ -147,7 +147,7 @@ public class RoleUpgradeStage
 
 public class RoleUpgradeDB
 {
-    public Dictionary<int, RoleUpgradeConfig> ruleUpgradeConfig;
+    public Dictionary<int, RoleUpgradeConfig> roleUpgradeConfig;
 
     public RoleUpgradeDB(List<DataConfig> list_gc)
     {
@@ -158,8 +158,8 @@ public class RoleUpgradeDB
     /// Throws KeyNotFoundException for an unknown id. Nothing in the constructor shown here fills
     /// the table.
     /// </summary>
-    public RoleUpgradeConfig GetRuleUpgradeConfig(int RuleId)
+    public RoleUpgradeConfig GetRoleUpgradeConfig(int roleId)
     {
-        return ruleUpgradeConfig[RuleId];
+        return roleUpgradeConfig[roleId];
     }
 }
