@@ -66,18 +66,18 @@ public class StateAccount : SceneState
     void FillInfoByLast()
     {
         accountInput_l.value = LoginHistory.Instance().GetInfo();
-        List<string> temp = LoginHistory.Instance().accounts;
+        List<string> accounts = LoginHistory.Instance().accounts;
         popupList.Clear();
         // Empty entries are skipped; at most the entries at indices 0 to 9 are added, so empty
         // ones within those count toward the ten.
-        for(int i =0 ; i < temp.Count ; i ++)
+        for(int i =0 ; i < accounts.Count ; i ++)
         {
-            if(string.IsNullOrEmpty(temp[i])==false)
+            if(string.IsNullOrEmpty(accounts[i])==false)
             {
                 //list 10个历史记录
                 if(i >=10)
                     break;
-                popupList.AddItem(temp[i]);
+                popupList.AddItem(accounts[i]);
             }
         }
     }

@@ -5,8 +5,8 @@ public class TimeHelper
 {
 	public static string Format(int seconds)
 	{
-		int num = seconds / 60;
+		int minutes = seconds / 60;
 		seconds %= 60;
-		return string.Format("{0:D2}:{1:D2}", num, seconds);
+		return string.Format("{0:D2}:{1:D2}", minutes, seconds);
 	}
 }

@@ -34,8 +34,8 @@ public class WeaponDB
 	public override string ToString () {
 		// Returns null rather than an empty string when there are no weapons.
 		string result = null;
-		foreach (WeaponData shootdata in weaponData) {
-			result += shootdata.ToString () + "\n";
+		foreach (WeaponData weapon in weaponData) {
+			result += weapon.ToString () + "\n";
 		}
 		return result;
 	}
