@@ -22,7 +22,7 @@ public class StateAccount : SceneState
     public override void OnEnter()
     {
         UIStateManager.share.ShowCommon(false);
-        base.gameObject.SetActive(true);
+        gameObject.SetActive(true);
         loginPanel.SetActive(true);
         // Start is called by hand because OnEnter can run before Unity's Start; m_init keeps the
         // setup from running twice.
@@ -33,7 +33,7 @@ public class StateAccount : SceneState
 
     public override void OnLeave()
     {
-        base.gameObject.SetActive(false);
+        gameObject.SetActive(false);
     }
     void Start()
     {
@@ -72,7 +72,7 @@ public class StateAccount : SceneState
         // ones within those count toward the ten.
         for(int i =0 ; i < accounts.Count ; i ++)
         {
-            if(string.IsNullOrEmpty(accounts[i])==false)
+            if(!string.IsNullOrEmpty(accounts[i]))
             {
                 //list 10个历史记录
                 if(i >=10)
@@ -153,7 +153,7 @@ public class StateAccount : SceneState
         // Records the account before switching state, so both online and offline entries are
         // remembered.
         LoginHistory.Instance().SetInfo(GameDataMng.UserInfo.Account);
-        if (isWeb == true)
+        if (isWeb)
         {
             // Online login goes to the notice screen; offline skips straight to the main menu.
             UIStateManager.share.ToStateNotice();
