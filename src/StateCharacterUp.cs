@@ -627,12 +627,12 @@ public class StateCharacterUp : SceneState
         // on leave, these fields fail the test and are skipped.
         if (weaponLeft)
         {
-            GameObject.Destroy(weaponLeft.gameObject);
+            GameObject.Destroy(weaponLeft);
         }
 
         if (weaponRight)
         {
-            GameObject.Destroy(weaponRight.gameObject);
+            GameObject.Destroy(weaponRight);
         }
     }
 

@@ -72,7 +72,7 @@ public class StateCharge : SceneState {
         tabs.Add(IndexDiamond, btnDiamond);
 
 		shopList = GenericHelper.FindChildByName (gameObject, shopListName, true);
-		shopListItem = GenericHelper.FindChildByName (shopList.gameObject, shopListItemName, true);
+		shopListItem = GenericHelper.FindChildByName (shopList, shopListItemName, true);
 	}
 
 	void OnReturnMain(GameObject go) {

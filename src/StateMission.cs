@@ -33,7 +33,7 @@ public class StateMission : SceneState
 
     void Init()
     {
-        GameObject btnReturn = GenericHelper.FindChildByName(this.transform.gameObject, "Button - Return");
+        GameObject btnReturn = GenericHelper.FindChildByName(this.gameObject, "Button - Return");
         UIEventListener.Get(btnReturn).onClick = OnButtonReturn;
     }
     
@@ -42,7 +42,7 @@ public class StateMission : SceneState
     /// </summary>
     void InitMissionList()
     {
-        GameObject gridParent = GenericHelper.FindChildByName(this.transform.gameObject, "Grid");
+        GameObject gridParent = GenericHelper.FindChildByName(this.gameObject, "Grid");
         GameObject templateMission = GenericHelper.FindChildByName(gridParent, "Template_Item");
 
         foreach (var item in GameDataMng.UserInfo.userMissions)

@@ -114,15 +114,15 @@ public class UICharacterItem : MonoBehaviour
 	private void ClearWeapon()
 	{
 		if(weaponLeft)
-			Destroy(weaponLeft.gameObject);
+			Destroy(weaponLeft);
 		if(weaponRight)
-			Destroy(weaponRight.gameObject);
+			Destroy(weaponRight);
 	}
 
 	public void Clear()
 	{
 		if(uiCharater)
-			Destroy(uiCharater.gameObject);
+			Destroy(uiCharater);
 		ClearWeapon();
 		Destroy(this);
 	}

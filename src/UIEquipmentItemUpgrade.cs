@@ -280,7 +280,7 @@ public class UIEquipmentItemUpgrade : MonoBehaviour
 		}
 		else if (itemId == (int)ItemConfig.ItemID.Diamond) {
 			labelPrice.text = itemCost.ToString();
-			spritePrice.GetComponent<UISprite>().spriteName = "diamond";
+			spritePrice.spriteName = "diamond";
 		}
 
 		labelToMax.text = weapon.GetCostMax().ToString();

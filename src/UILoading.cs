@@ -196,7 +196,7 @@ public class UILoading : MonoBehaviour {
 	void ToSceneNotice()
 	{
 		signinScene.SetActive(false);
-		signinScene.transform.parent.transform.gameObject.SetActive(false);
+		signinScene.transform.parent.gameObject.SetActive(false);
 		mainScene.SetActive(true);
 		noticeScene.SetActive(true);
 	}

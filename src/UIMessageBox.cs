@@ -22,7 +22,7 @@ public class UIMessageBox : MonoBehaviour {
         // root stays null if none is.
         do {
             box.root = GenericHelper.FindChildByName(trans.gameObject, "Panel - Confirm", true);
-            trans = trans.transform.parent;
+            trans = trans.parent;
         } while (box.root == null && trans != null);
 
         box.mdata = data;
