@@ -112,13 +112,13 @@ foreach (KeyValuePair<int, RankInfo> kv in list) {
 		GenericHelper.FindChildByName(m_buyRole.transform.parent.gameObject, "LabelName", true).GetComponent<UILabel>().text = role.GetNameUI();
 		GenericHelper.FindChildByName(m_buyRole.transform.parent.gameObject, "LabelLevel", true).GetComponent<UILabel>().text = "Lv" + role.Level;
 		m_goldPicture = GenericHelper.FindChildByName (m_enterPrepare, "SkillPicture", true);
-		UILabel l = GenericHelper.FindChildByName (m_buyRole.transform.parent.gameObject, "LabelLevel", true).GetComponent<UILabel>();
-		UILabel n = GenericHelper.FindChildByName (m_buyRole, "Label", true).GetComponent<UILabel>();
+		UILabel levelLabel = GenericHelper.FindChildByName (m_buyRole.transform.parent.gameObject, "LabelLevel", true).GetComponent<UILabel>();
+		UILabel lockButtonLabel = GenericHelper.FindChildByName (m_buyRole, "Label", true).GetComponent<UILabel>();
 		m_roleUpgradeTip = GenericHelper.FindChildByName (m_buyRole, "RoleUpgrade", true);
 		m_roleUpgradeTip.SetActive(false);
 		if (role.IsUnLock()) {
-			l.text = "Lv" + role.Level;
-			n.text = "升级";
+			levelLabel.text = "Lv" + role.Level;
+			lockButtonLabel.text = "升级";
 			m_goldPicture.SetActive(false);
 			GenericHelper.FindChildByName (m_enterPrepare, "Sprite", true).SetActive(true);
 			m_buyRole.SetActive(true);
@@ -126,18 +126,18 @@ foreach (KeyValuePair<int, RankInfo> kv in list) {
 			m_prepareLeft.SetActive(true);
 			m_prepareRight.SetActive(true);
 		} else {
-			n.text = "解锁";
-			l.text = "Lv" + role.GetMaxLevel();
-			UISprite sprite_picture = GenericHelper.FindChildByName (m_goldPicture, "Sprite", true).GetComponent<UISprite>();
-			UILabel gold = GenericHelper.FindChildByName (m_goldPicture, "LabelSkillName", true).GetComponent<UILabel>();
+			lockButtonLabel.text = "解锁";
+			levelLabel.text = "Lv" + role.GetMaxLevel();
+			UISprite priceSprite = GenericHelper.FindChildByName (m_goldPicture, "Sprite", true).GetComponent<UISprite>();
+			UILabel priceLabel = GenericHelper.FindChildByName (m_goldPicture, "LabelSkillName", true).GetComponent<UILabel>();
 			// A diamond price takes priority; the gold price is shown only when the diamond price
 			// is 0 or less.
 			if (role.GetPriceDiamond() > 0) {
-				sprite_picture.spriteName = "diamond";
-				gold.text = role.GetPriceDiamond().ToString();
+				priceSprite.spriteName = "diamond";
+				priceLabel.text = role.GetPriceDiamond().ToString();
 			} else {
-				sprite_picture.spriteName = "money";
-				gold.text = role.GetPriceGold().ToString();
+				priceSprite.spriteName = "money";
+				priceLabel.text = role.GetPriceGold().ToString();
 			}
 			GenericHelper.FindChildByName (m_enterPrepare, "Sprite", true).SetActive(false);
 			m_goldPicture.SetActive(true);
