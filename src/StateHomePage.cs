@@ -342,9 +342,9 @@ foreach (KeyValuePair<int, RankInfo> kv in list) {
 	
 	private void InitButtonEvent()
 	{
-		GameObject m_btnLeave = GenericHelper.FindChildByName(gameObject, "Button-Exit", true);
+		GameObject btnLeave = GenericHelper.FindChildByName(gameObject, "Button-Exit", true);
 		GameObject btn_milestone = GenericHelper.FindChildByName(gameObject, "Button - Milestone", true);
-		UIEventListener.Get(m_btnLeave).onClick = LogoutCallback;
+		UIEventListener.Get(btnLeave).onClick = LogoutCallback;
 		UIEventListener.Get(m_enterMission).onClick = OnEnterMission;
 		UIEventListener.Get(m_enterShop).onClick = OnEnterShop;
 		UIEventListener.Get(m_enterPrepare).onClick = OnbuyRole;
