@@ -565,8 +565,8 @@ public class StateCharacterUp : SceneState
 
     void ShowCharater()
     {
-        GameObject tmp = GenericHelper.FindChildByName(uiCharater, "Model", true);
-        Animation anim = tmp.GetComponent<Animation>();
+        GameObject model = GenericHelper.FindChildByName(uiCharater, "Model", true);
+        Animation anim = model.GetComponent<Animation>();
 
         //Update avatar.
         WeaponData weaponData = GameRuntimeData.GetPlayerWeaponSelected();
@@ -650,12 +650,12 @@ public class StateCharacterUp : SceneState
         {
             // The template stays in the grid as the source of the clones and is never added to
             // clothesList.
-            GameObject foodItem = NGUITools.AddChild(objGrid, objTemplate);
+            GameObject clothesItem = NGUITools.AddChild(objGrid, objTemplate);
 
-            GameObject select = GenericHelper.FindChildByName(foodItem, "Spriteselect", true);
-            GameObject labelpart = GenericHelper.FindChildByName(foodItem, "ShopName", true);
+            GameObject select = GenericHelper.FindChildByName(clothesItem, "Spriteselect", true);
+            GameObject labelpart = GenericHelper.FindChildByName(clothesItem, "ShopName", true);
             GameObject titlelabel = GenericHelper.FindChildByName(labelpart, "Label", true);
-            GameObject clotheMask = GenericHelper.FindChildByName(foodItem, "SuitMask", true);
+            GameObject clotheMask = GenericHelper.FindChildByName(clothesItem, "SuitMask", true);
             select.SetActive(false);
             if (i == 0)
             {
@@ -668,8 +668,8 @@ public class StateCharacterUp : SceneState
                 titlelabel.GetComponent<UILabel>().text = string.Empty;
             }
             
-            foodItem.SetActive(true);
-            clothesList.Add(foodItem);
+            clothesItem.SetActive(true);
+            clothesList.Add(clothesItem);
         }
 
         objGrid.GetComponent<UIGrid>().repositionNow = true;

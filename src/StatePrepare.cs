@@ -78,9 +78,9 @@ public class StatePrepare : SceneState
         {
             GameObject itemItem = NGUITools.AddChild(gridParent, templateItem);
             itemItem.SetActive(true);
-            UIItemItem missionItem = itemItem.AddComponent<UIItemItem>();
-            missionItem.Init(one);
-            listItems.Add(missionItem);
+            UIItemItem uiItem = itemItem.AddComponent<UIItemItem>();
+            uiItem.Init(one);
+            listItems.Add(uiItem);
 
             // Only the first created item row is handed to the first-battle buy-items guide.
             if (isFirstItem)
