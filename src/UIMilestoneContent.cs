@@ -31,13 +31,13 @@ public class UIMilestoneContent : MonoBehaviour {
         mRoot.SetActive(true);
         // Acquire stays hidden unless the checks below pass.
         buttonAcquire.SetActive(false);
-        UIEventListener.Get(buttonCancel).onClick = (delegate(GameObject go) {
+        UIEventListener.Get(buttonCancel).onClick = delegate(GameObject go) {
                 mRoot.SetActive(false);
                 if (mCallback != null) {
                     mCallback(MessageBoxData.Cancel);
                 }
                 DestroyMe();
-            });
+            };
 
         UIEventListener.Get(buttonAcquire).onClick = OnButtonAcquire;
         MilestoneConfig config = Database.instance.milestoneConfigDB.GetMilestoneConfig(mMileageId);
