@@ -33,7 +33,7 @@ public class UICharacterItem : MonoBehaviour
 	public void Init(RoleInfo roleInfo)
 	{
 		this.roleInfo = roleInfo;
-		GameObject prefab = UnityEngine.Resources.Load<GameObject>(roleInfo.GetUIName());
+		GameObject prefab = Resources.Load<GameObject>(roleInfo.GetUIName());
 		uiCharater = NGUITools.AddChild(gameObject, prefab);
 		uiLock = GenericHelper.FindChildByName(gameObject, "locked", true);
 	}
@@ -93,7 +93,7 @@ public class UICharacterItem : MonoBehaviour
 
 		ClearWeapon();
 
-		GameObject prefab = UnityEngine.Resources.Load<GameObject>(weaponData.prefabUI);
+		GameObject prefab = Resources.Load<GameObject>(weaponData.prefabUI);
 		ShowOneWeapon(prefab, ref weaponRight, "main_hand");
 		// Two-handed-style weapons reuse the same prefab for the off hand.
 		if(weaponData.offHand)
