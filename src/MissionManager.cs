@@ -53,13 +53,13 @@ public class MissionManager : ScriptableObject
     }
     public List<int> GetMissionNumber()
     {
-        List<int> tmp = new List<int>();
-        tmp.Clear();
+        List<int> numbers = new List<int>();
+        numbers.Clear();
         foreach (KeyValuePair<string, int> condition in missionCondition)
         {
-            tmp.Add(condition.Value);
+            numbers.Add(condition.Value);
         }
-        return tmp;
+        return numbers;
     }
     /// <summary>
     /// Conditions not configured for the stage are ignored.
