@@ -33,7 +33,7 @@ public class UICharacterItem : MonoBehaviour
 	public void Init(RoleInfo roleInfo)
 	{
 		this.roleInfo = roleInfo;
-		GameObject prefab = UnityEngine.Resources.Load<GameObject>(roleInfo.GetUIName());
+		GameObject prefab = Resources.Load<GameObject>(roleInfo.GetUIName());
 		uiCharater = NGUITools.AddChild(gameObject, prefab);
 		uiLock = GenericHelper.FindChildByName(gameObject, "locked", true);
 	}
@@ -93,7 +93,7 @@ public class UICharacterItem : MonoBehaviour
 
 		ClearWeapon();
 
-		GameObject prefab = UnityEngine.Resources.Load<GameObject>(weaponData.prefabUI);
+		GameObject prefab = Resources.Load<GameObject>(weaponData.prefabUI);
 		ShowOneWeapon(prefab, ref weaponRight, "main_hand");
 		// Two-handed-style weapons reuse the same prefab for the off hand.
 		if(weaponData.offHand)
@@ -114,15 +114,15 @@ public class UICharacterItem : MonoBehaviour
 	private void ClearWeapon()
 	{
 		if(weaponLeft)
-			Destroy(weaponLeft.gameObject);
+			Destroy(weaponLeft);
 		if(weaponRight)
-			Destroy(weaponRight.gameObject);
+			Destroy(weaponRight);
 	}
 
 	public void Clear()
 	{
 		if(uiCharater)
-			Destroy(uiCharater.gameObject);
+			Destroy(uiCharater);
 		ClearWeapon();
 		Destroy(this);
 	}
