@@ -21,7 +21,7 @@ public class CarSpawn : MonoBehaviour
 			// Reset to the full interval, so any overshoot of the frame is dropped.
 			d_timer = m_spawnInterval;
 
-			Instantiate(m_egg, this.transform.position + new Vector3(0, 0, 0), this.transform.rotation);
+			Instantiate(m_egg, this.transform.position, this.transform.rotation);
 
 		}
 	}

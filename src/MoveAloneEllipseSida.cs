@@ -13,7 +13,7 @@ class MoveAloneEllipseSida : MonoBehaviour
 
     void Update()
     {
-        float distance = Time.deltaTime * 1;
+        float distance = Time.deltaTime;
         sida += distance;
         //速度补充
         distance *= ACpluseBS(sida);
