@@ -43,9 +43,9 @@ public class ForwardEnemy : Barrier
         _enemyDead.clip = Dead;
         _enemyDead.playOnAwake = false;
         InitBarrier();
-        // The float Range excludes the maximum, so with rockLevel 3 the index is 0 to 2 and picks
+        // The int Range excludes the maximum, so with rockLevel 3 the index is 0 to 2 and picks
         // a range of 0, 2 or 4.5; larger rockLevel values can leave rockRange at 0.
-        int index = (int)Random.Range(0, rockLevel);
+        int index = Random.Range(0, rockLevel);
 
         if(index < rangeList.Length)
         {
