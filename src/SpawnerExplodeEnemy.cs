@@ -30,10 +30,10 @@ public class SpawnerExplodeEnemy : MonoBehaviour
     {
         if (other.attachedRigidbody)
         {
-            Health temp = other.attachedRigidbody.GetComponent<Health>();
-            if (temp)
+            Health health = other.attachedRigidbody.GetComponent<Health>();
+            if (health)
             {
-                temp.OnDamage(d_damage, false);
+                health.OnDamage(d_damage, false);
             }
         }
 

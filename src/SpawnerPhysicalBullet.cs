@@ -42,23 +42,23 @@ public class SpawnerPhysicalBullet : MonoBehaviour
         {
             // Health is read from the collider's parent, so every collider on hitLayers needs a
             // parent.
-            Health temp = v.transform.parent.GetComponent<Health>();
-            if (temp)
+            Health health = v.transform.parent.GetComponent<Health>();
+            if (health)
             {
                 // A normal bullet damages everything it overlaps this frame, then explodes. A
                 // kindled one passes through and sets each new body on fire once.
                 if (!isKindled)
                 {
-                    temp.OnDamage(d_damage, false);
+                    health.OnDamage(d_damage, false);
                 }
                 else
                 {
                     // Only the last body hit is remembered, so alternating between two bodies hits
                     // each again.
-                    if (temp != LastBodyHealth)
+                    if (health != LastBodyHealth)
                     {
-                        temp.OnDamage(d_damage, true);
-                        LastBodyHealth = temp;
+                        health.OnDamage(d_damage, true);
+                        LastBodyHealth = health;
                     }
                 }
             }
