@@ -61,13 +61,13 @@ public class SpawnerMissile : MonoBehaviour
             // reused missile appears intact.
             d_isExplosion = true;
             // Assumes the prefab has Model and FX children; a null here would throw.
-            GameObject go1 = GenericHelper.FindChildByName(gameObject, "Model", true);
+            GameObject model = GenericHelper.FindChildByName(gameObject, "Model", true);
 
-            go1.SetActive(false);
+            model.SetActive(false);
 
-            GameObject go2 = GenericHelper.FindChildByName(gameObject, "FX", true);
+            GameObject fx = GenericHelper.FindChildByName(gameObject, "FX", true);
 
-            go2.SetActive(false);
+            fx.SetActive(false);
 
             
 
@@ -77,13 +77,13 @@ public class SpawnerMissile : MonoBehaviour
 
     void OnDisable()
     {
-        GameObject go1 = GenericHelper.FindChildByName(gameObject, "Model", true);
-        if(go1!=null)
-            go1.SetActive(true);
+        GameObject model = GenericHelper.FindChildByName(gameObject, "Model", true);
+        if(model!=null)
+            model.SetActive(true);
 
-        GameObject go2 = GenericHelper.FindChildByName(gameObject, "FX", true);
-        if (go2 != null)
-            go2.SetActive(true);
+        GameObject fx = GenericHelper.FindChildByName(gameObject, "FX", true);
+        if (fx != null)
+            fx.SetActive(true);
 
         d_isExplosion = false;
     }
