@@ -24,7 +24,7 @@ public class TargetEnemy : Barrier
         }
     }
 
-    protected override void CustomDisposed(Vector3 toward_player)
+    protected override void CustomDisposed(Vector3 toward_barrier)
     {
         d_forwardSpeed = Mathf.Lerp(d_forwardSpeed, this.barrierData.speed, m_speedSmoothing * Time.deltaTime);
 
