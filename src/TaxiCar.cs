@@ -60,8 +60,7 @@ public class TaxiCar : Barrier
 				{
 					modelFire = GenericHelper.FindChildByName(transform.gameObject,"ModelFire",true);
 					modelFire.SetActive(true);
-					Renderer render = null;
-					render = modelFire.GetComponent<MeshRenderer>();
+					Renderer render = modelFire.GetComponent<MeshRenderer>();
 					if(null != render && render.materials.Length > 0)
 					{
 						// The fire material becomes the material used for effects.
