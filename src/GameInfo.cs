@@ -198,10 +198,10 @@ public class GameInfo
     /// </summary>
     public  ItemConfig FindItem(int id)
     {
-        ItemConfig mCache;
-        ItemConfig.TryGetValue(id, out mCache);
+        ItemConfig item;
+        ItemConfig.TryGetValue(id, out item);
         
-        return mCache;
+        return item;
     }
     public void Save()
     {
