@@ -238,11 +238,11 @@ public class MapManager : MonoBehaviour {
 			}
 		}
 		int rand = Random.Range (1, weightMax + 1);
-		int tmp = 0;
+		int weightSum = 0;
 		string ret = null;
 		foreach (var it in arr) {
-			tmp += it.mapSolutionWeight;
-			if(rand <= tmp){
+			weightSum += it.mapSolutionWeight;
+			if(rand <= weightSum){
 				ret = it.mapSolutionName;
 				break;
 			}
