@@ -21,12 +21,12 @@ public class SpawnerVirtualBullet : MonoBehaviour
 
     void Update()
     {
-        float dist = d_speed * Time.deltaTime;
+        float step = d_speed * Time.deltaTime;
 
-        _transform.Translate(0, 0, dist);
+        _transform.Translate(0, 0, step);
         // Ends at whichever limit comes first: the lifetime or the remaining distance set by the
         // caller.
-        this.dist -= dist;
+        this.dist -= step;
 
         if (Time.time > d_spawnTime + d_lifeTime || this.dist < 0)
         {
