@@ -100,7 +100,7 @@ public class ArmedEnemy : Barrier
 		float product = Vector3.Dot(player_forward, toward_barrier);
 		if (product > 0f)
 		{
-			if ((null != gameObject.GetComponent<Health>()))
+			if (null != gameObject.GetComponent<Health>())
 			{
 				Health health = gameObject.GetComponent<Health>();
 				if (!health.IsFirstHit())

@@ -23,7 +23,7 @@ public class ArmedStaticEnemy : Barrier
         float product = Vector3.Dot(player_forward, toward_barrier);
         if (product > 0.0f)
         {
-            if ((null != gameObject.GetComponent<Health>()))
+            if (null != gameObject.GetComponent<Health>())
             {
                 Health health = gameObject.GetComponent<Health>();
                 if (!health.IsFirstHit())

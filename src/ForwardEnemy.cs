@@ -140,7 +140,7 @@ public class ForwardEnemy : Barrier
             return;
         }
         Vector3 normal = MapLoop.instance.GetNormal(bezierScript, p_runnedLength);
-        Vector3 offset = (transform.position - center);
+        Vector3 offset = transform.position - center;
         // The lateral position is the offset's length along the (unit) normal.
         float dotX = Vector3.Dot(offset, normal);
         var range = speed * Time.deltaTime;

@@ -101,7 +101,7 @@ public class Hostage : Barrier
        		// 玩家在杀手的前方区域（屏幕右方）
        		if(dotProduct > 0)
        		{
-				if((null != gameObject.GetComponent<Health>()))
+				if(null != gameObject.GetComponent<Health>())
             	{
                 	Health health = gameObject.GetComponent<Health>();
                 	// The HP bar stays hidden until the hostage has been hit once.
@@ -146,7 +146,7 @@ public class Hostage : Barrier
 		StartCoroutine(DestroyCage());
 
 		Health health = gameObject.GetComponent<Health>();
-		if((null != gameObject.GetComponent<Health>()))
+		if(null != gameObject.GetComponent<Health>())
 		{
 			health.fireEffect.SetActive(false);
 			health.laserEffect.SetActive(false);

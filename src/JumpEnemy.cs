@@ -20,7 +20,7 @@ public class JumpEnemy : ForwardEnemy
 		// 玩家在杀手的前方区域（屏幕右方）
 		if(dotProduct > 0)
 		{
-			if((null != gameObject.GetComponent<Health>()))
+			if(null != gameObject.GetComponent<Health>())
             {
                 Health health = gameObject.GetComponent<Health>();
                 if(!health.IsFirstHit())
@@ -50,7 +50,7 @@ public class JumpEnemy : ForwardEnemy
         // 玩家在杀手的前方区域（屏幕右方）
         if(dotProduct > 0)
         {
-			if((null != gameObject.GetComponent<Health>()))
+			if(null != gameObject.GetComponent<Health>())
             {
                 Health health = gameObject.GetComponent<Health>();
                 if(!health.IsFirstHit())

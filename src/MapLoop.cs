@@ -196,7 +196,7 @@ public class MapLoop : MonoBehaviour
 		}
 		
 		// The old scene is kept until the player is 20 units into the new map, per the note above.
-		if(d_runnedLength > (20.0f))
+		if(d_runnedLength > 20.0f)
 			if(prepareDestroyMap != null)
 				Destroy(prepareDestroyMap);
 	}

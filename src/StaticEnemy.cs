@@ -22,7 +22,7 @@ public class StaticEnemy : Barrier
         // 玩家在杀手的前方区域（屏幕右方）
         if(dotProduct > 0)
         {
-			if((null != gameObject.GetComponent<Health>()))
+			if(null != gameObject.GetComponent<Health>())
             {
                 Health health = gameObject.GetComponent<Health>();
                 if(!health.IsFirstHit())
