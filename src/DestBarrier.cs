@@ -77,7 +77,7 @@ public class DestBarrier : Barrier
         
         var dropData = new DropData();
         // The int overload of Range excludes the maximum, so the award is 1 or 2.
-        dropData.buff = UnityEngine.Random.Range(1, 3);
+        dropData.buff = Random.Range(1, 3);
         dropData.picture = "add_" + dropData.buff;
         GameScore.score += (int)dropData.buff;
         GSModuleScore.instance.OnSetRewardNumber(dropData);

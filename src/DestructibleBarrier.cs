@@ -214,7 +214,7 @@ public class DestructibleBarrier : Barrier
 		m_hasShowed = true;
 
 		var dropData = new DropData ();
-		dropData.buff = UnityEngine.Random.Range (1, 3);
+		dropData.buff = Random.Range (1, 3);
 		dropData.picture = "add_" + dropData.buff;
 		GameScore.score += (int)dropData.buff;
 		GSModuleScore.instance.OnSetRewardNumber (dropData);

@@ -116,7 +116,7 @@ namespace Assets.Scripts.Battle.Port
             if (viTempList.Count == 0)
                 return 0;
             
-            int index = UnityEngine.Random.Range(0, viTempList.Count);
+            int index = Random.Range(0, viTempList.Count);
             int tempIndex = viTempList[index];
             viTempList.Remove(tempIndex);
             return xs[tempIndex];

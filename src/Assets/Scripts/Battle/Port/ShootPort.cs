@@ -182,7 +182,7 @@ namespace Assets.Scripts.Battle.Port
                 return 0;
             }
             // Random lane from the port's candidates. Null or empty means the centre lane.
-            int index = UnityEngine.Random.Range(0, xs.Count);
+            int index = Random.Range(0, xs.Count);
             return xs[index];
         }
     }
