@@ -43,9 +43,9 @@ public class ForwardEnemy : Barrier
         _enemyDead.clip = Dead;
         _enemyDead.playOnAwake = false;
         InitBarrier();
-        // The float Range excludes the maximum, so with rockLevel 3 the index is 0 to 2 and picks
+        // The int Range excludes the maximum, so with rockLevel 3 the index is 0 to 2 and picks
         // a range of 0, 2 or 4.5; larger rockLevel values can leave rockRange at 0.
-        int index = (int)Random.Range(0, rockLevel);
+        int index = Random.Range(0, rockLevel);
 
         if(index < rangeList.Length)
         {
@@ -140,7 +140,7 @@ public class ForwardEnemy : Barrier
             return;
         }
         Vector3 normal = MapLoop.instance.GetNormal(bezierScript, p_runnedLength);
-        Vector3 offset = (transform.position - center);
+        Vector3 offset = transform.position - center;
         // The lateral position is the offset's length along the (unit) normal.
         float dotX = Vector3.Dot(offset, normal);
         var range = speed * Time.deltaTime;

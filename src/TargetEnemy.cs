@@ -24,7 +24,7 @@ public class TargetEnemy : Barrier
         }
     }
 
-    protected override void CustomDisposed(Vector3 toward_player)
+    protected override void CustomDisposed(Vector3 toward_barrier)
     {
         d_forwardSpeed = Mathf.Lerp(d_forwardSpeed, this.barrierData.speed, m_speedSmoothing * Time.deltaTime);
 
@@ -39,7 +39,7 @@ public class TargetEnemy : Barrier
         // 玩家在杀手的前方区域（屏幕右方）
         if(dotProduct > 0)
         {
-			if((null != gameObject.GetComponent<Health>()))
+			if(null != gameObject.GetComponent<Health>())
             {
                 Health health = gameObject.GetComponent<Health>();
                 if(!health.IsFirstHit())

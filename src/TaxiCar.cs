@@ -43,7 +43,7 @@ public class TaxiCar : Barrier
             // 玩家在杀手的前方区域（屏幕右方）
             if (dotProduct > 0)
             {
-                if ((null != gameObject.GetComponent<Health>()))
+                if (null != gameObject.GetComponent<Health>())
                 {
                     Health health = gameObject.GetComponent<Health>();
                     if (!health.IsFirstHit())
@@ -60,8 +60,7 @@ public class TaxiCar : Barrier
 				{
 					modelFire = GenericHelper.FindChildByName(transform.gameObject,"ModelFire",true);
 					modelFire.SetActive(true);
-					Renderer render = null;
-					render = modelFire.GetComponent<MeshRenderer>();
+					Renderer render = modelFire.GetComponent<MeshRenderer>();
 					if(null != render && render.materials.Length > 0)
 					{
 						// The fire material becomes the material used for effects.
