@@ -24,11 +24,11 @@ public class GSPanelRelive  : MonoBehaviour
 		GameObject numberThree = GenericHelper.FindChildByName(gameObject,"NumberThree",true);
 		GameObject numberTwo = GenericHelper.FindChildByName(gameObject,"NumberTwo",true);
 		GameObject numberOne = GenericHelper.FindChildByName(gameObject,"NumberOne",true);
-		GameObject m_panelDead = GenericHelper.FindChildByName(gameObject,"Panel - Dead",true);
+		GameObject panelDead = GenericHelper.FindChildByName(gameObject,"Panel - Dead",true);
 		m_tweenThree = numberThree.GetComponent<TweenScale>();
 		m_tweenTwo = numberTwo.GetComponent<TweenScale>();
 		m_tweenOne = numberOne.GetComponent<TweenScale>();
-		m_deadAlpha = m_panelDead.GetComponent<TweenAlpha>();
+		m_deadAlpha = panelDead.GetComponent<TweenAlpha>();
 		
 		m_SpriteThree = numberThree.GetComponent<UISprite>();
 		m_SpriteTwo = numberTwo.GetComponent<UISprite>();
@@ -42,7 +42,7 @@ public class GSPanelRelive  : MonoBehaviour
 		
 		// The first run ends by hiding the dead panel and calling GSPanelMain.OnFinal.
 		StartCountDown(delegate(){
-			m_panelDead.SetActive(false);
+			panelDead.SetActive(false);
 			GSPanelMain.instance.OnFinal();
 		});
 	}
@@ -56,11 +56,11 @@ public class GSPanelRelive  : MonoBehaviour
 		GameObject numberThree = GenericHelper.FindChildByName(gameObject,"NumberThree",true);
 		GameObject numberTwo = GenericHelper.FindChildByName(gameObject,"NumberTwo",true);
 		GameObject numberOne = GenericHelper.FindChildByName(gameObject,"NumberOne",true);
-		GameObject m_panelDead = GenericHelper.FindChildByName(gameObject,"Panel - Dead",true);
+		GameObject panelDead = GenericHelper.FindChildByName(gameObject,"Panel - Dead",true);
 		m_tweenThree = numberThree.GetComponent<TweenScale>();
 		m_tweenTwo = numberTwo.GetComponent<TweenScale>();
 		m_tweenOne = numberOne.GetComponent<TweenScale>();
-		m_deadAlpha = m_panelDead.GetComponent<TweenAlpha>();
+		m_deadAlpha = panelDead.GetComponent<TweenAlpha>();
 		
 		m_SpriteThree = numberThree.GetComponent<UISprite>();
 		m_SpriteTwo = numberTwo.GetComponent<UISprite>();
