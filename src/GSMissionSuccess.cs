@@ -113,12 +113,12 @@ public class GSMissionSuccess : MonoBehaviour
 		Dictionary<int, int> reward = config.firstReward;
 		foreach (KeyValuePair<int, int> kr in reward)
 		{
-			if(kr.Key == 1)
+			if(kr.Key == (int)ItemConfig.ItemID.Money)
 			{
 				goldLabel.GetComponent<UILabel>().text = "×"+kr.Value;
 				GameDataMng.UserInfo.AddGold(kr.Value);
 			}
-			if(kr.Key == 2)
+			if(kr.Key == (int)ItemConfig.ItemID.Diamond)
 			{
 				diomondLabel.GetComponent<UILabel>().text = "×"+kr.Value;
 				GameDataMng.UserInfo.AddDiamond(kr.Value);		
