@@ -27,7 +27,7 @@ public class GSMissionSuccess : MonoBehaviour
     /// <summary>
     /// Dim grey tint applied to the cards that were not picked.
     /// </summary>
-    Color Color = new Color(0.470588235f, 0.470588235f, 0.470588235f);
+    Color dimColor = new Color(0.470588235f, 0.470588235f, 0.470588235f);
 	void OnEnable()
 	{
 		mGameObject = gameObject;
@@ -226,9 +226,9 @@ public class GSMissionSuccess : MonoBehaviour
             {
                 GetReward(c, 1003);
 
-                back.GetComponent<UISprite>().color = Color;
-                sp.GetComponent<UISprite>().color = Color;
-                l.GetComponent<UILabel>().color = Color;
+                back.GetComponent<UISprite>().color = dimColor;
+                sp.GetComponent<UISprite>().color = dimColor;
+                l.GetComponent<UILabel>().color = dimColor;
             }
         }
 
