@@ -555,7 +555,7 @@ public class GSPanelMain : MonoBehaviour
 
     private void OnHintBarrier()
     {
-        m_Hint.gameObject.SetActive(false);
+        m_Hint.SetActive(false);
         m_HintBarrierTween.enabled = false;
     }
     private void OnShootHead()
