@@ -106,8 +106,7 @@ public class Weapon : MonoBehaviour
 		audioJam = gameObject.AddComponent<AudioSource>();
 		audioJam.playOnAwake = false;
 		audioJam.loop = true;
-		AudioClip ac = Resources.Load("Audios/no_bullets") as AudioClip;
-		audioJam.clip = ac;
+		audioJam.clip = Resources.Load("Audios/no_bullets") as AudioClip;
 
 		// Base volumes are stored before the user setting is applied; a volume of 0.8 at setting
 		// 0.5 becomes 0.4.
