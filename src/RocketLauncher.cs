@@ -19,7 +19,7 @@ public class RocketLauncher : MonoBehaviour {
 		// and rotation.
 		if ( string.Compare( other.tag, "Player" ) == 0 )
 		{
-			Instantiate( m_rocket, transform.position + new Vector3(0, 0, 0), transform.rotation);
+			Instantiate( m_rocket, transform.position, transform.rotation);
 		}
 	}
 }
