@@ -164,17 +164,17 @@ public class GuideManager
     }
     Guide GetServerGuide(int id)
     {
-        List<Guide> tmp = null;
+        List<Guide> guides = null;
         if (mDebug)
         {
-            tmp = mDebugGuide;
+            guides = mDebugGuide;
         }
         else
         {
-            tmp = GameDataMng.UserInfo.GetGuideInfo();
+            guides = GameDataMng.UserInfo.GetGuideInfo();
         }
         Guide guide = null;
-        foreach (Guide item in tmp)
+        foreach (Guide item in guides)
         {
             if (item.id == id)
             {
@@ -186,16 +186,16 @@ public class GuideManager
     }
     void AddServerGuide(Guide result)
     {
-        List<Guide> tmp = null;
+        List<Guide> guides = null;
         if (mDebug)
         {
-            tmp = mDebugGuide;
+            guides = mDebugGuide;
         }
         else
         {
-            tmp = GameDataMng.UserInfo.GetGuideInfo();
+            guides = GameDataMng.UserInfo.GetGuideInfo();
         }
-        tmp.Add(result);
+        guides.Add(result);
     }
     /// <summary>
     /// Unknown local ids are ignored. A missing server record is created first, then marked done
@@ -254,17 +254,17 @@ public class GuideManager
     public Boolean IsClicked(GuideType guideid)
     {
         int id = (int)guideid;
-        List<Guide> tmp = null;
+        List<Guide> guides = null;
         if (mDebug)
         {
-            tmp = mDebugGuide;
+            guides = mDebugGuide;
         }
         else
         {
-            tmp = GameDataMng.UserInfo.GetGuideInfo();
+            guides = GameDataMng.UserInfo.GetGuideInfo();
         }
         Guide guide = null;
-        foreach (Guide item in tmp)
+        foreach (Guide item in guides)
         {
             if (item.id == id)
             {
@@ -285,14 +285,14 @@ public class GuideManager
     public Boolean CheckGuide(GuideType guideid)
     {
         int id = (int)guideid;
-        List<Guide> tmp = null;
+        List<Guide> guides = null;
         if (mDebug)
         {
-            tmp = mDebugGuide;
+            guides = mDebugGuide;
         }
         else
         {
-            tmp = GameDataMng.UserInfo.GetGuideInfo();
+            guides = GameDataMng.UserInfo.GetGuideInfo();
         }
         stGuide localguide = GetLocalGuide(id);
         if (localguide == null)
@@ -301,7 +301,7 @@ public class GuideManager
         }
 
         Guide guide = null;
-        foreach (Guide item in tmp)
+        foreach (Guide item in guides)
         {
             if (item.id == id)
             {
@@ -319,7 +319,7 @@ public class GuideManager
         foreach (int item in localguide.sucessIds)
         {
             Boolean exit = false;
-            foreach (Guide g in tmp)
+            foreach (Guide g in guides)
             {
                 if (g.id == item)
                 {
@@ -360,7 +360,7 @@ public class GuideManager
         else
         {
             guide = new Guide() { id = localguide.id, start = 1 };
-            tmp.Add(guide);
+            guides.Add(guide);
         }
         if (!mDebug)
         {
