@@ -182,11 +182,11 @@ public class GSPanelMain : MonoBehaviour
         }
         if (m_mileageLabel != null)
         {
-            int tmp = (int)GameScore.mileage;
+            int mileage = (int)GameScore.mileage;
 
             // The distance is padded to four digits: 37 shows as "0037"; values of 10000 or more
             // show in full.
-            m_mileageLabel.text = string.Format("{0:D4}", tmp);
+            m_mileageLabel.text = string.Format("{0:D4}", mileage);
         }
     }
 
@@ -500,10 +500,10 @@ public class GSPanelMain : MonoBehaviour
         m_panelFinal.SetActive(true);
         m_scoreInFinal.text = string.Format("{0}", GameScore.totalGolden);
         m_expInFinal.text = string.Format("{0}", GameScore.experience);
-        int d = (int)GameScore.mileage;
-        GameDataMng.UserInfo.SetMileages(d);
+        int mileage = (int)GameScore.mileage;
+        GameDataMng.UserInfo.SetMileages(mileage);
         GameDataMng.UserInfo.AddGold(GameScore.totalGolden);
-        GameRuntimeData.SetMission("Milage", d);
+        GameRuntimeData.SetMission("Milage", mileage);
         GameRuntimeData.SetMission("Star", GameScore.stars);
     }
 
