@@ -95,10 +95,10 @@ public class FlyingHeart : MonoBehaviour
 
     enum HeartState
     {
-        RunAway = 0,
         /// <summary>
         /// The state is never initialised, so it starts at the default value 0, RunAway.
         /// </summary>
+        RunAway = 0,
         BeingAttracted = 10,
         GetAttracted = 20
     }
