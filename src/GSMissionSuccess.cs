@@ -27,7 +27,7 @@ public class GSMissionSuccess : MonoBehaviour
     /// <summary>
     /// Dim grey tint applied to the cards that were not picked.
     /// </summary>
-    Color Color = new Color(0.470588235f, 0.470588235f, 0.470588235f);
+    Color dimColor = new Color(0.470588235f, 0.470588235f, 0.470588235f);
 	void OnEnable()
 	{
 		mGameObject = gameObject;
@@ -113,12 +113,12 @@ public class GSMissionSuccess : MonoBehaviour
 		Dictionary<int, int> reward = config.firstReward;
 		foreach (KeyValuePair<int, int> kr in reward)
 		{
-			if(kr.Key == 1)
+			if(kr.Key == (int)ItemConfig.ItemID.Money)
 			{
 				goldLabel.GetComponent<UILabel>().text = "×"+kr.Value;
 				GameDataMng.UserInfo.AddGold(kr.Value);
 			}
-			if(kr.Key == 2)
+			if(kr.Key == (int)ItemConfig.ItemID.Diamond)
 			{
 				diomondLabel.GetComponent<UILabel>().text = "×"+kr.Value;
 				GameDataMng.UserInfo.AddDiamond(kr.Value);		
@@ -226,9 +226,9 @@ public class GSMissionSuccess : MonoBehaviour
             {
                 GetReward(c, 1003);
 
-                back.GetComponent<UISprite>().color = Color;
-                sp.GetComponent<UISprite>().color = Color;
-                l.GetComponent<UILabel>().color = Color;
+                back.GetComponent<UISprite>().color = dimColor;
+                sp.GetComponent<UISprite>().color = dimColor;
+                l.GetComponent<UILabel>().color = dimColor;
             }
         }
 
